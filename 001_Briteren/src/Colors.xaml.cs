@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Briteren
+{
+	[XamlFilePath("Styles\\Colors.xaml")]
+	public partial class Colors : ResourceDictionary
+	{
+		public Colors()
+		{
+			// Fills this dictionary from Styles/Colors.xaml; lookups before this find nothing.
+			InitializeComponent();
+		}
+	}
+}

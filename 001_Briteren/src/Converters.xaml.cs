@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Briteren
+{
+    [XamlFilePath("Styles\\Converters.xaml")]
+    public partial class Converters : ResourceDictionary
+    {
+        public Converters()
+        {
+            // Fills this dictionary from Styles/Converters.xaml; lookups before this find nothing.
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace Briteren
+{
+	[XamlFilePath("Styles\\Fonts.xaml")]
+	public partial class Fonts : ResourceDictionary
+	{
+		public Fonts()
+		{
+			// Fills this dictionary from Styles/Fonts.xaml; lookups before this find nothing.
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using SQLite;
+
+namespace Briteren.Protocol
+{    
+    /// <summary>
+    /// Chooses which anti-loss parameter is used.
+    /// </summary>
+    public class AntiLostToggle
+    {
+        [PrimaryKey, AutoIncrement]
+        public int Id { get; set; }
+        public byte Set { get; set; } // 0 Mode 1 Rssi
+    }
+}

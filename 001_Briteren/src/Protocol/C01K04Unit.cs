@@ -1,0 +1,20 @@
+using SQLite;
+
+namespace Briteren.Protocol
+{    
+    /// <summary>
+    /// Each field holds a unit or format choice as a byte code.
+    /// </summary>
+    public class C01K04Unit
+    {
+        [PrimaryKey, AutoIncrement]
+        public int Id { get; set; }
+        public byte Distance { get; set; }
+        public byte Weight { get; set; }
+        public byte Temperature { get; set; }
+        /// <summary>
+        /// The column is named after this property, so renaming it changes the schema.
+        /// </summary>
+        public byte TimeForat { get; set; }
+    }
+}

@@ -1,0 +1,149 @@
+using System;
+using Briteren.Protocol;
+
+namespace Briteren
+{
+    public class SleepItemModel
+    {
+        C05K03Sleep model;
+
+        public SleepItemModel(C05K03Sleep model)
+        {
+            this.model = model;
+        }
+
+        public string Date
+        {
+            get
+            {
+                // Sdate is yyyyMMdd; month and day are padded to two digits.
+                uint date = model.Sdate;
+                return String.Format("{0:D2}", date / 10000) + "/" + String.Format("{0:D2}", (date % 10000) / 100) + "/" + String.Format("{0:D2}", (date % 100));
+            }
+        }
+
+        /// <summary>
+        /// sleep3 - sleep3.png
+        /// </summary>
+        public string Img
+        {
+            get
+            {
+                // Writes 1 into the model itself to avoid dividing by zero. LightMin then reads 1
+                // for this record.
+                if (model.LightMin == 0) model.LightMin = 1;
+                // The deep-to-light ratio picks the icon: 200 deep and 60 light give 3.33, so
+                // "sleep3". No deep sleep shows "awake".
+                float t = model.DeepMin / (float)model.LightMin;
+                if (model.DeepMin > 0)
+                {
+                    if (t > 3) return "sleep3";
+                    else if (t > 2) return "sleep2";
+                    else return "sleep1";
+                }
+                else
+                {
+                    return "awake";
+                }
+            }
+        }
+
+        public string StartTime
+        {
+            get
+            {
+                // Times are packed as hhmm: 2305 gives 23 and 5. Minutes are not padded.
+                int h = model.StartTime / 100;
+                int m = model.StartTime % 100;
+                return h.ToString() + ":" + m.ToString();
+            }
+        }
+
+        public string StopTime
+        {
+            get
+            {
+                int h = model.StopTime / 100;
+                int m = model.StopTime % 100;
+                return h.ToString() + ":" + m.ToString();
+            }
+        }
+
+        public string Quality
+        {
+            get
+            {
+                // Quality 3, 2 and 1 map to 100, 60 and 30 percent. Any other value shows as awake
+                // with 0%.
+                if (model.quality == 3) return Resources.Resource.Excellent + "(100%)";
+                else if (model.quality == 2) return Resources.Resource.Excellent + "(60%)";
+                else if (model.quality == 1) return Resources.Resource.Excellent + "(30%)";
+                else return Resources.Resource.Awake + "(0%)";
+            }
+        }
+
+        public string DeepMin
+        {
+            get
+            {
+                return model.DeepMin.ToString() ?? "";
+            }
+        }
+
+        public string LightMin
+        {
+            get
+            {
+                return model.LightMin.ToString() ?? "";
+            }
+        }
+
+        public string AwakeTimes
+        {
+            get
+            {
+                return model.AwakeTimes.ToString() ?? "";
+            }
+        }
+
+        /// <summary>
+        /// Duration between hhmm times: 2230 to 2345 gives 1 hour 15.
+        /// </summary>
+        public string TotalMin
+        {
+            get
+            {
+                int sh = model.StartTime / 100;
+                int sm = model.StartTime % 100;
+                int eh = model.StopTime / 100;
+                int em = model.StopTime % 100;
+                int m, t;
+                if (model.StartTime < model.StopTime)
+                {
+                    m = eh - sh;
+                    t = em - sm;
+                    // Borrows an hour when stop minutes are below start minutes.
+                    if (em < sm)
+                    {
+                        m--;
+                        t += 60;
+                    }
+                }
+                else
+                {
+                    // A stop at or before the start counts as past midnight: 2330 to 0715 gives 7
+                    // hours 45. Equal times give 24 hours 0.
+                    m = eh + (23 - sh);
+                    t = em + (60 - sm);
+                    if (t >= 60)
+                    {
+                        m++;
+                        t -= 60;
+                    }
+                }
+                return m.ToString() + Resources.Resource.Hour + t.ToString() + Resources.Resource.Minute;
+            }
+        }
+
+    }
+}

@@ -1,0 +1,93 @@
+using System;
+using System.Threading;
+using Android.Content;
+using Android.Content.PM;
+using Android.Net;
+using Android.Provider;
+using Android.Support.V4.App;
+using Android.Support.V4.Content;
+using Briteren.Services;
+using Xamarin.Forms;
+using Xamarin.Forms.Platform.Android;
+using Application = Android.App.Application;
+using BmpConvert = Com.Jieli.Bmp_convert.BmpConvert;
+using IOnConvertListener = Com.Jieli.Bmp_convert.IOnConvertListener;
+
+namespace Briteren.Droid
+{
+    /// <summary>
+    /// Opens the picker activity, then converts the cropped picture into a bgp_w0 file beside it
+    /// before handing the path back.
+    /// </summary>
+    class CutImageHandle_Droid : ICutImageHandle
+    {
+        private static Context Context => Forms.Context ?? Application.Context;
+        public void StartCutImage(Action<string> finish, int sourceType)
+        {
+            Intent targetAct = new Intent(Context, typeof(MediaPickerActivity));
+            targetAct.PutExtra("sourceType", sourceType);
+            Context.StartActivity(targetAct);
+            // Handlers are added to a static event and never removed, so each call adds one more
+            // handler and every earlier one also runs on the next crop.
+            MediaPickerActivity.ImageCut += str =>
+            {
+                if (finish != null)
+                {
+                    try
+                    {
+                        BmpConvert convert = new BmpConvert();
+                        string outputPath = str;
+                        // The output sits in the same folder as the cropped image, cut at the last
+                        // '/'.
+                        string outputBinPath = outputPath.Substring(0, outputPath.LastIndexOf("/")) + "/bgp_w0";
+                        // Conversion failures are only logged; finish is still called with the
+                        // cropped path.
+                        convert.BitmapConvert(outputPath, outputBinPath, null);
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine(e.Message);
+                    }
+
+                    // 防止图片未生成即被调用读取
+                    Thread.Sleep(1000);
+
+                    finish(str);
+                }
+            };
+        }
+
+        /// <summary>
+        /// Same flow as above, starting from an existing image path instead of a source type.
+        /// </summary>
+        public void StartCutImage(Action<string> finish, string path)
+        {
+            Intent targetAct = new Intent(Context, typeof(MediaPickerActivity));
+            targetAct.PutExtra("path", path);
+            Context.StartActivity(targetAct);
+            // 静态对象保存对当前类的引用，点击截图后静态对象更改，修改的是同一个对象，否则会创建一个新的对象
+            MediaPickerActivity.ImageCut += str =>
+            {
+                if (finish != null)
+                {
+                    try
+                    {
+                        BmpConvert convert = new BmpConvert();
+                        string outputPath = str;
+                        string outputBinPath = outputPath.Substring(0, outputPath.LastIndexOf("/")) + "/bgp_w0";
+                        convert.BitmapConvert(outputPath, outputBinPath, null);
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine(e.Message);
+                    }
+
+                    // 防止图片未生成即被调用读取
+                    Thread.Sleep(1000);
+
+                    finish(str);
+                }
+            };
+        }
+    }
+}
