@@ -1,0 +1,122 @@
+// Stand-in for the watch (a device): one GATT service 0000ae3a with the write characteristic 0000ae3b and
+// the notify characteristic 0000ae3c. It keeps every byte array the app writes and never answers by
+// itself: a run plays the watch with Notify.
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+
+namespace Robotics.Mobile.Core.Bluetooth.LE
+{
+    public class StandInWatch : IDevice
+    {
+        public static readonly Guid ServiceId = new Guid("0000ae3a-0000-1000-8000-00805f9b34fb");
+        public static readonly Guid WriteId = new Guid("0000ae3b-0000-1000-8000-00805f9b34fb");
+        public static readonly Guid NotifyId = new Guid("0000ae3c-0000-1000-8000-00805f9b34fb");
+
+        readonly StandInCharacteristic write = new StandInCharacteristic(WriteId, CharacteristicPropertyType.WriteWithoutResponse);
+        readonly StandInCharacteristic notify = new StandInCharacteristic(NotifyId, CharacteristicPropertyType.Notify | CharacteristicPropertyType.Read);
+        readonly StandInService service;
+
+        public StandInWatch(string name, Guid id)
+        {
+            Name = name;
+            ID = id;
+            service = new StandInService(ServiceId, new ICharacteristic[] { write, notify });
+        }
+
+        public event EventHandler ServicesDiscovered;
+        public Guid ID { get; }
+        public string Name { get; }
+        public IList<IService> Services { get; } = new List<IService>();
+        public bool IsConnected { get; internal set; }
+        internal Action Disconnected;
+
+        /// <summary>Every byte array the app wrote, in order.</summary>
+        public List<byte[]> Written => write.Written;
+
+        public void DiscoverServices()
+        {
+            Task.Run(() =>
+            {
+                if (Services.Count == 0)
+                    Services.Add(service);
+                ServicesDiscovered?.Invoke(this, EventArgs.Empty);
+            });
+        }
+
+        /// <summary>Sends bytes to the app on the notify characteristic, once it listens.</summary>
+        public void Notify(byte[] value)
+        {
+            notify.Notify(value);
+        }
+
+        /// <summary>Ends the link as a watch going out of range does.</summary>
+        public void Drop()
+        {
+            IsConnected = false;
+            Disconnected?.Invoke();
+        }
+    }
+
+    class StandInService : IService
+    {
+        public StandInService(Guid id, IList<ICharacteristic> characteristics)
+        {
+            ID = id;
+            all = characteristics;
+        }
+
+        readonly IList<ICharacteristic> all;
+        public event EventHandler CharacteristicsDiscovered;
+        public Guid ID { get; }
+        public IList<ICharacteristic> Characteristics { get; } = new List<ICharacteristic>();
+
+        public void DiscoverCharacteristics()
+        {
+            Task.Run(() =>
+            {
+                if (Characteristics.Count == 0)
+                    foreach (var c in all)
+                        Characteristics.Add(c);
+                CharacteristicsDiscovered?.Invoke(this, EventArgs.Empty);
+            });
+        }
+    }
+
+    class StandInCharacteristic : ICharacteristic
+    {
+        public StandInCharacteristic(Guid id, CharacteristicPropertyType properties)
+        {
+            ID = id;
+            Properties = properties;
+        }
+
+        bool updating;
+        public readonly List<byte[]> Written = new List<byte[]>();
+        public event EventHandler<CharacteristicReadEventArgs> ValueUpdated;
+        public Guid ID { get; }
+        public CharacteristicPropertyType Properties { get; }
+        public bool CanRead => (Properties & CharacteristicPropertyType.Read) != 0;
+        public bool CanWrite => (Properties & (CharacteristicPropertyType.WriteWithoutResponse | CharacteristicPropertyType.AppleWriteWithoutResponse)) != 0;
+        public byte[] Value { get; private set; }
+
+        public void Write(byte[] data)
+        {
+            lock (Written)
+                Written.Add((byte[])data.Clone());
+        }
+
+        public void StartUpdates()
+        {
+            updating = true;
+        }
+
+        public void Notify(byte[] value)
+        {
+            if (!updating)
+                return;
+            Value = value;
+            ValueUpdated?.Invoke(this, new CharacteristicReadEventArgs { Characteristic = this });
+        }
+    }
+}
