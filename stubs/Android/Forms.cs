@@ -1,0 +1,280 @@
+// Stand-in for Xamarin.Forms.Platform.Android (Forms.Init, FormsAppCompatActivity, PageRenderer, ExportRenderer)
+// and Xamarin.Essentials' Android Platform class. Forms runs on the host's main thread; the page on screen gets
+// OnAppearing/OnDisappearing as the Android renderers give them, and alerts are answered by the run.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Threading.Tasks;
+using Android.Content;
+using Android.OS;
+using Android.StandIn;
+using Xamarin.Forms;
+using Xamarin.Forms.Internals;
+
+namespace Xamarin.Forms
+{
+    [AttributeUsage(AttributeTargets.Assembly, AllowMultiple = true)]
+    public sealed class ExportRendererAttribute : HandlerAttribute
+    {
+        public ExportRendererAttribute(Type handler, Type target) : base(handler, target)
+        {
+            Handler = handler;
+            Target = target;
+        }
+
+        public Type Handler { get; }
+        public Type Target { get; }
+    }
+
+    public static class Forms
+    {
+        static bool registered;
+        public static Context Context { get; private set; }
+
+        public static void Init(Context activity, Bundle bundle)
+        {
+            Context = activity;
+            Host.EnsureStarted();
+            if (!(Device.PlatformServices is PlatformServices))
+                Device.PlatformServices = new PlatformServices();
+            if (registered) return;
+            registered = true;
+            DependencyService.Register<ISystemResourcesProvider, SystemResources>();
+            MessagingCenter.Subscribe<Page, AlertArguments>(typeof(Forms), "Xamarin.SendAlert", (p, a) => Screen.OnAlert(a));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(typeof(Forms), "Xamarin.ShowActionSheet", (p, a) => Screen.OnActionSheet(a));
+        }
+    }
+
+    class SystemResources : ISystemResourcesProvider
+    {
+        public IResourceDictionary GetSystemResources() => new ResourceDictionary();
+    }
+
+    /// <summary>Device.PlatformServices on the host's main thread.</summary>
+    class PlatformServices : IPlatformServices
+    {
+        public bool IsInvokeRequired => !Host.IsMainThread;
+        public OSAppTheme RequestedTheme => OSAppTheme.Light;
+        public string RuntimePlatform => Device.Android;
+        public void BeginInvokeOnMainThread(Action action) => Host.Post(action);
+        public void StartTimer(TimeSpan interval, Func<bool> callback) { Host.EnsureStarted(); Host.Looper.StartTimer(interval, callback); }
+        public Ticker CreateTicker() => new MainTicker();
+        public Assembly[] GetAssemblies() => AppDomain.CurrentDomain.GetAssemblies();
+        public string GetHash(string input) => GetMD5Hash(input);
+        public string GetMD5Hash(string input) =>
+            string.Concat(MD5.Create().ComputeHash(Encoding.UTF8.GetBytes(input)).Select(b => b.ToString("x2")));
+        public double GetNamedSize(NamedSize size, Type targetElementType, bool useOldSizes) =>
+            size == NamedSize.Micro ? 10 : size == NamedSize.Small ? 14 : size == NamedSize.Medium ? 17 : size == NamedSize.Large ? 22 : 14;
+        public Color GetNamedColor(string name) => Color.Default;
+        public async Task<System.IO.Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
+            await new HttpClient().GetStreamAsync(uri);
+        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public void OpenUriAction(Uri uri) => Host.Write("[host] open " + uri);
+        public void QuitApplication() => Host.Kill();
+        public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
+    }
+
+    /// <summary>Animation frames every 16 ms on the main thread.</summary>
+    class MainTicker : Ticker
+    {
+        Timer timer;
+        protected override void EnableTimer() =>
+            timer = new Timer(_ => Host.Post(() => SendSignals()), null, 16, 16);
+        protected override void DisableTimer() { timer?.Dispose(); timer = null; }
+    }
+
+    /// <summary>What the activity shows: the app's top modal page or main page, down to the current tab or pushed page.</summary>
+    static class Screen
+    {
+        static Application app;
+        static List<Page> shown = new List<Page>();
+        static readonly ConditionalWeakTable<Page, object> watched = new ConditionalWeakTable<Page, object>();
+        static readonly ConditionalWeakTable<Page, object> renderers = new ConditionalWeakTable<Page, object>();
+
+        internal static void Load(Application application)
+        {
+            app = application;
+            shown = new List<Page>();
+            app.PropertyChanged += (s, e) => { if (e.PropertyName == "MainPage") Changed(); };
+            app.ModalPushed += (s, e) => Changed();
+            app.ModalPopped += (s, e) => Changed();
+        }
+
+        static void Changed() => Host.Post(Update);
+
+        static List<Page> Chain()
+        {
+            var chain = new List<Page>();
+            if (app == null) return chain;
+            var modal = app.MainPage?.Navigation.ModalStack;
+            var page = modal != null && modal.Count > 0 ? modal[modal.Count - 1] : app.MainPage;
+            while (page != null)
+            {
+                chain.Add(page);
+                page = page is IPageContainer<Page> c ? c.CurrentPage : page is FlyoutPage f ? f.Detail : null;
+            }
+            return chain;
+        }
+
+        /// <summary>Disappearing for the pages that left the screen, appearing for those now on it.</summary>
+        internal static void Update()
+        {
+            var now = Chain();
+            foreach (var p in shown.Where(p => !now.Contains(p)).Reverse()) p.SendDisappearing();
+            var old = shown;
+            shown = now;
+            foreach (var p in now.Where(p => !old.Contains(p)))
+            {
+                Watch(p);
+                p.IsPlatformEnabled = true;
+                Host.Write("[page] " + p.GetType().Name + (string.IsNullOrEmpty(p.Title) ? "" : " \"" + p.Title + "\""));
+                lock (Host.Shown) Host.Shown.Add(p.GetType().Name);
+                p.SendAppearing();
+                Render(p);
+            }
+        }
+
+        static void Watch(Page p)
+        {
+            if (watched.TryGetValue(p, out _)) return;
+            watched.Add(p, null);
+            if (p is NavigationPage n)
+            {
+                n.Pushed += (s, e) => Changed();
+                n.Popped += (s, e) => Changed();
+                n.PoppedToRoot += (s, e) => Changed();
+            }
+            p.PropertyChanged += (s, e) => { if (e.PropertyName == "CurrentPage" || e.PropertyName == "Detail") Changed(); };
+        }
+
+        static Dictionary<Type, Type> exported;
+
+        /// <summary>Creates the ExportRenderer'd renderer of a page the first time it is shown.</summary>
+        static void Render(Page page)
+        {
+            if (exported == null)
+                exported = AppDomain.CurrentDomain.GetAssemblies().Where(a => !a.IsDynamic)
+                    .SelectMany(a => a.GetCustomAttributes<ExportRendererAttribute>())
+                    .GroupBy(a => a.Handler).ToDictionary(g => g.Key, g => g.Last().Target);
+            if (renderers.TryGetValue(page, out _) || !exported.TryGetValue(page.GetType(), out var type)) return;
+            var renderer = (Xamarin.Forms.Platform.Android.PageRenderer)Activator.CreateInstance(type, Forms.Context);
+            renderers.Add(page, renderer);
+            renderer.SetElement(page);
+        }
+
+        internal static void OnAlert(AlertArguments a)
+        {
+            var alert = new Alert { Title = a.Title, Message = a.Message, Buttons = new[] { a.Accept, a.Cancel }.Where(b => b != null).ToArray() };
+            lock (Host.Alerts) Host.Alerts.Add(alert);
+            if (a.Accept == null)
+            {
+                Host.Write("[alert] " + alert + " [" + a.Cancel + "]");
+                a.SetResult(false);
+                return;
+            }
+            Answer(alert, n => a.SetResult(n == 0), () => Host.Answers.TryDequeue(out var v)
+                ? (v is bool b ? (b ? 0 : 1) : Array.IndexOf(alert.Buttons, v as string)) : 1);
+        }
+
+        internal static void OnActionSheet(ActionSheetArguments a)
+        {
+            var buttons = (a.Buttons ?? new string[0]).Concat(new[] { a.Destruction, a.Cancel }).Where(b => b != null).ToArray();
+            var alert = new Alert { Title = a.Title, Buttons = buttons };
+            lock (Host.Alerts) Host.Alerts.Add(alert);
+            Answer(alert, n => a.SetResult(n >= 0 ? buttons[n] : a.Cancel), () => Host.Answers.TryDequeue(out var v) ? Array.IndexOf(buttons, v as string) : -1);
+        }
+
+        static void Answer(Alert alert, Action<int> result, Func<int> queued)
+        {
+            Action<int> done = n => { alert.Answer = n >= 0 ? alert.Buttons[n] : null; result(n); };
+            if (Host.Interactive)
+                Host.Ask(alert.Title, alert.Message, alert.Buttons, done);
+            else
+            {
+                int n = queued();
+                Host.Write("[alert] " + alert + " -> " + (n >= 0 ? alert.Buttons[n] : "(cancel)"));
+                done(n);
+            }
+        }
+    }
+}
+
+namespace Xamarin.Forms.Platform.Android
+{
+    public class ElementChangedEventArgs<TElement> : EventArgs where TElement : Element
+    {
+        public ElementChangedEventArgs(TElement oldElement, TElement newElement)
+        {
+            OldElement = oldElement;
+            NewElement = newElement;
+        }
+
+        public TElement OldElement { get; }
+        public TElement NewElement { get; }
+    }
+
+    public class PageRenderer : global::Android.Views.ViewGroup
+    {
+        public PageRenderer(Context context) : base(context) { }
+
+        public Page Element { get; private set; }
+
+        public void SetElement(Page element)
+        {
+            var old = Element;
+            Element = element;
+            OnElementChanged(new ElementChangedEventArgs<Page>(old, element));
+        }
+
+        protected virtual void OnElementChanged(ElementChangedEventArgs<Page> e) { }
+    }
+
+    public class FormsAppCompatActivity : global::Android.Support.V7.App.AppCompatActivity
+    {
+        Application application;
+        public static int TabLayoutResource { get; set; }
+        public static int ToolbarResource { get; set; }
+
+        protected override void OnCreate(Bundle savedInstanceState) => base.OnCreate(savedInstanceState);
+
+        /// <summary>Makes the app current and puts its main page on screen.</summary>
+        protected void LoadApplication(Application application)
+        {
+            this.application = application;
+            Application.Current = application;
+            Screen.Load(application);
+            Screen.Update();
+        }
+
+        protected override void OnStart()
+        {
+            base.OnStart();
+            application?.SendStart();
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            application?.SendResume();
+        }
+
+        protected override void OnActivityResult(int requestCode, global::Android.App.Result resultCode, Intent data) =>
+            base.OnActivityResult(requestCode, resultCode, data);
+    }
+}
+
+namespace Xamarin.Essentials
+{
+    public static class Platform
+    {
+        public static void Init(global::Android.App.Activity activity, Bundle bundle) { }
+
+        public static void OnRequestPermissionsResult(int requestCode, string[] permissions, global::Android.Content.PM.Permission[] grantResults) { }
+    }
+}

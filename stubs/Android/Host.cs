@@ -1,0 +1,258 @@
+// Stand-in for the Android system around the app: the UI thread's looper, the activity manager, the
+// console as screen and keyboard, and the process. Launchers and tests drive a run through Host.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Threading;
+using Android.App;
+using Android.Content;
+
+namespace Android.StandIn
+{
+    /// <summary>One thread running a queue of messages, like Android's main looper.</summary>
+    public sealed class Looper
+    {
+        readonly BlockingCollection<Action> queue = new BlockingCollection<Action>();
+        readonly List<Timer> timers = new List<Timer>();
+        public readonly Thread Thread;
+        public DateTime LastBusy = DateTime.UtcNow;
+
+        public Looper()
+        {
+            Thread = new Thread(Loop) { IsBackground = true, Name = "main" };
+            Thread.Start();
+        }
+
+        public bool Running => !queue.IsAddingCompleted;
+
+        void Loop()
+        {
+            foreach (var a in queue.GetConsumingEnumerable())
+            {
+                try { a(); }
+                catch (Exception e) { Host.Write("[host] uncaught on main thread: " + e); }
+                LastBusy = DateTime.UtcNow;
+            }
+        }
+
+        public void Post(Action a)
+        {
+            try { queue.Add(a); } catch (InvalidOperationException) { }
+        }
+
+        public void StartTimer(TimeSpan every, Func<bool> callback)
+        {
+            Timer t = null;
+            lock (timers)
+            {
+                if (!Running) return;
+                t = new Timer(_ => Post(() =>
+                {
+                    if (t != null && !callback()) { lock (timers) timers.Remove(t); t.Dispose(); }
+                }));
+                timers.Add(t);
+            }
+            t.Change(every, every);
+        }
+
+        public void Quit()
+        {
+            lock (timers) { foreach (var t in timers) t.Dispose(); timers.Clear(); }
+            queue.CompleteAdding();
+        }
+    }
+
+    /// <summary>A DisplayAlert or DisplayActionSheet the app showed.</summary>
+    public class Alert
+    {
+        public string Title, Message;
+        public string[] Buttons;
+        public string Answer;
+        public override string ToString() => Title + ": " + Message;
+    }
+
+    /// <summary>A StartActivityForResult to an app outside this one (crop, camera, gallery), waiting for its answer.</summary>
+    public class PendingResult
+    {
+        public Activity From;
+        public Intent Intent;
+        public int RequestCode;
+        public void Reply(Result result, Intent data = null) => Host.Post(() => From.DeliverResult(RequestCode, result, data));
+    }
+
+    public static class Host
+    {
+        static Looper looper;
+        static readonly object gate = new object();
+
+        /// <summary>True when a person answers dialogs at the console (the launcher); tests leave it false.</summary>
+        public static bool Interactive;
+        /// <summary>Answers for DisplayAlert (bool or button text) and DisplayActionSheet (button text), in order.</summary>
+        public static readonly ConcurrentQueue<object> Answers = new ConcurrentQueue<object>();
+        public static readonly List<Alert> Alerts = new List<Alert>();
+        public static readonly List<AlertDialog> Dialogs = new List<AlertDialog>();
+        public static readonly List<Intent> Intents = new List<Intent>();
+        public static readonly List<Activity> Activities = new List<Activity>();
+        public static readonly List<PendingResult> PendingResults = new List<PendingResult>();
+        /// <summary>Type names of the pages shown, in order.</summary>
+        public static readonly List<string> Shown = new List<string>();
+        public static Action<string> Output = Console.WriteLine;
+
+        /// <summary>Set when the app ended its process (Process.KillProcess); a test host is not killed.</summary>
+        public static volatile bool Killed;
+        public static event Action Exited;
+
+        public static Looper Looper => looper;
+        public static bool IsMainThread => looper != null && Thread.CurrentThread == looper.Thread;
+
+        public static void Write(string line)
+        {
+            try { Output?.Invoke(line); } catch { }
+        }
+
+        /// <summary>Starts a fresh main thread; an earlier one ends with its timers.</summary>
+        public static void Start()
+        {
+            lock (gate)
+            {
+                looper?.Quit();
+                looper = new Looper();
+                Killed = false;
+            }
+            var home = System.Environment.GetEnvironmentVariable("HOME");
+            if (!string.IsNullOrEmpty(home))
+                System.IO.Directory.CreateDirectory(System.IO.Path.Combine(home, "Documents"));
+        }
+
+        internal static void EnsureStarted()
+        {
+            if (looper == null || !looper.Running) Start();
+        }
+
+        public static void Post(Action a)
+        {
+            EnsureStarted();
+            looper.Post(a);
+        }
+
+        /// <summary>Runs code on the main thread and waits for it.</summary>
+        public static T Run<T>(Func<T> f)
+        {
+            if (IsMainThread) return f();
+            T result = default; Exception error = null;
+            using (var done = new ManualResetEventSlim())
+            {
+                Post(() => { try { result = f(); } catch (Exception e) { error = e; } finally { done.Set(); } });
+                if (!done.Wait(TimeSpan.FromSeconds(30))) throw new TimeoutException("main thread busy");
+            }
+            if (error != null) throw new TargetInvocationException(error);
+            return result;
+        }
+
+        public static void Run(Action a) => Run<object>(() => { a(); return null; });
+
+        /// <summary>The activity the manifest marks MainLauncher in the given assembly.</summary>
+        public static Type MainLauncher(Assembly app) =>
+            app.GetTypes().First(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+
+        /// <summary>Starts a fresh main thread and the given activity on it with an empty intent, as the launcher does.</summary>
+        public static Activity Launch(Type activity)
+        {
+            Start();
+            var intent = new Intent(null, activity);
+            lock (Intents) Intents.Add(intent);
+            return Run(() => Create(intent));
+        }
+
+        internal static Activity Create(Intent intent, Activity caller = null, int requestCode = -1)
+        {
+            var a = (Activity)Activator.CreateInstance(intent.Type, true);
+            a.Intent = intent;
+            a.Caller = caller; a.RequestCode = requestCode;
+            lock (Activities) Activities.Add(a);
+            Write("[host] activity " + intent.Type.Name);
+            a.PerformCreate();
+            return a;
+        }
+
+        internal static void StartActivity(Context from, Intent intent, int requestCode = -1)
+        {
+            lock (Intents) Intents.Add(intent);
+            if (intent.Type != null)
+            {
+                Post(() => Create(intent, from as Activity, requestCode));
+                return;
+            }
+            Write("[host] intent " + intent.Action);
+            if (requestCode >= 0 && from is Activity a)
+                lock (PendingResults) PendingResults.Add(new PendingResult { From = a, Intent = intent, RequestCode = requestCode });
+        }
+
+        /// <summary>Process.KillProcess: the main loop ends; the launcher then exits.</summary>
+        public static void Kill()
+        {
+            Write("[host] process killed");
+            Killed = true;
+            looper?.Quit();
+            Exited?.Invoke();
+        }
+
+        /// <summary>Blocks until the main loop ended, or the timeout passed.</summary>
+        public static bool WaitForExit(TimeSpan timeout)
+        {
+            var l = looper;
+            return l == null || l.Thread.Join(timeout);
+        }
+
+        // ---- the console as screen and keyboard ----
+        static BlockingCollection<string> lines;
+        public static volatile bool InputEnded;
+
+        /// <summary>Starts the console reader (once), so the launcher can see the input end.</summary>
+        public static void ListenToConsole()
+        {
+            lock (gate)
+                if (lines == null)
+                {
+                    lines = new BlockingCollection<string>();
+                    new Thread(() =>
+                    {
+                        string l;
+                        while ((l = Console.ReadLine()) != null) lines.Add(l.Trim());
+                        InputEnded = true;
+                        lines.CompleteAdding();
+                    }) { IsBackground = true }.Start();
+                }
+        }
+
+        static string ReadLine()
+        {
+            ListenToConsole();
+            try { return lines.Take(); } catch (InvalidOperationException) { return null; }
+        }
+
+        /// <summary>
+        /// Shows a choice on the console and reads the typed number or text off the main thread; the
+        /// choice (index, or -1 when input ended) is delivered on the main thread.
+        /// </summary>
+        internal static void Ask(string title, string message, string[] options, Action<int> chosen)
+        {
+            Write("[dialog] " + title + (string.IsNullOrEmpty(message) ? "" : "\n  " + message));
+            for (int i = 0; i < options.Length; i++) Write("  " + (i + 1) + ") " + options[i]);
+            new Thread(() =>
+            {
+                while (true)
+                {
+                    var l = ReadLine();
+                    if (l == null) { Post(() => chosen(-1)); return; }
+                    int n = Array.FindIndex(options, o => string.Equals(o, l, StringComparison.OrdinalIgnoreCase));
+                    if (n < 0 && int.TryParse(l, out var k) && k >= 1 && k <= options.Length) n = k - 1;
+                    if (n >= 0) { Write("  -> " + options[n]); Post(() => chosen(n)); return; }
+                    Write("  type 1-" + options.Length);
+                }
+            }) { IsBackground = true }.Start();
+        }
+    }
+}
