@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using Robotics.Mobile.Core.Bluetooth.LE;
-using Briteren.Model;
 using Briteren.Protocol;
 
 using Xamarin.Essentials;

@@ -3,21 +3,14 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
-using Briteren.Dao;
 using Briteren.Protocol;
 using Briteren.Resources;
-using Briteren.Views.Cells;
 using Xamarin.Essentials;
-using Briteren.Messages;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
-using Briteren.Views.base_;
 using Microcharts.Forms;
 using Microcharts;
 using SkiaSharp;
 using System.Net.Http;
-using Briteren.Controls;
-using static Briteren.Dao.Sleepdata;
-using CardView = Briteren.Controls.CardView;
 
 namespace Briteren
 {

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Briteren
 {
-	[XamlFilePath("Styles\\Colors.xaml")]
 	public partial class Colors : ResourceDictionary
 	{
 		public Colors()

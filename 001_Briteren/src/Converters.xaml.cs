@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Briteren
 {
-    [XamlFilePath("Styles\\Converters.xaml")]
     public partial class Converters : ResourceDictionary
     {
         public Converters()

@@ -10,7 +10,6 @@ using Xamarin.Essentials;
 
 namespace Briteren
 {
-    [XamlFilePath("Views/Pages/DeviceList.xaml")]
     public partial class DeviceList : ContentPage
     {
         public static IAdapter adapter = null;

@@ -3,7 +3,6 @@ using Xamarin.Forms.Xaml;
 
 namespace Briteren
 {
-	[XamlFilePath("Styles\\Fonts.xaml")]
 	public partial class Fonts : ResourceDictionary
 	{
 		public Fonts()

@@ -4,7 +4,6 @@ using Mvvmicro;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Briteren.Protocol;
-using Briteren.ViewModels;
 using Xamarin.Essentials;
 
 

@@ -7,7 +7,6 @@ using Xamarin.Essentials;
 using Briteren.Protocol;
 using Mvvmicro;
 using Microcharts;
-using Briteren.Model;
 
 namespace Briteren
 {

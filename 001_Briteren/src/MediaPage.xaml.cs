@@ -1,15 +1,11 @@
 using System;
 using System.IO;
-using Briteren.Utils;
 using Plugin.Media.Abstractions;
 using Xamarin.Forms;
 using SkiaSharp;
 using Plugin.Media;
 using Briteren.Services;
-using Briteren.database;
 using Briteren.Resources;
-using Briteren.Protocol.enums;
-using Briteren.Protocol.JHProtocolObj;
 using Briteren.Protocol;
 using Briteren.ble;
 

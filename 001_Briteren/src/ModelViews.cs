@@ -208,9 +208,9 @@ namespace Briteren
                 if (JHProtocol.Current().moveStatus.Status == 1)
                 {
                     var img = "vwalk.jpg";
-                    if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.MoveStatus.RunWalk_Run) img = "vrun.jpg";
-                    else if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.MoveStatus.RunWalk_Ride) img = "vride.jpg";
-                    else if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.MoveStatus.RunWalk_Climb) img = "vclimb.jpg";
+                    if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.C03K0CMoveStatus.RunWalk_Run) img = "vrun.jpg";
+                    else if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.C03K0CMoveStatus.RunWalk_Ride) img = "vride.jpg";
+                    else if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.C03K0CMoveStatus.RunWalk_Climb) img = "vclimb.jpg";
                     return img;
                 }
                 else
@@ -225,9 +225,9 @@ namespace Briteren
                 if (JHProtocol.Current().moveStatus.Status == 1)
                 {
                     var img = Resource.Walk;
-                    if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.MoveStatus.RunWalk_Run) img = Resource.Run;
-                    else if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.MoveStatus.RunWalk_Ride) img = Resource.Ride;
-                    else if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.MoveStatus.RunWalk_Climb) img = Resource.Climb;
+                    if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.C03K0CMoveStatus.RunWalk_Run) img = Resource.Run;
+                    else if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.C03K0CMoveStatus.RunWalk_Ride) img = Resource.Ride;
+                    else if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.C03K0CMoveStatus.RunWalk_Climb) img = Resource.Climb;
                     return img;
                 }
                 else

@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 using Xamarin.Essentials;
 using Briteren.Protocol;
-using Briteren.Model;
 
 namespace Briteren
 {

@@ -100,7 +100,7 @@ namespace Briteren
             }
             else
             {
-                DisplayAlert(Resources.Resource.NoConnection, null, Resources.Resource.OK);
+                DisplayAlert(Briteren.Resources.Resource.NoConnection, null, Briteren.Resources.Resource.OK);
             }
         }
 

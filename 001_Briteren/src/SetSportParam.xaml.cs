@@ -36,7 +36,7 @@ namespace Briteren
             if (!WalkCell.On && !RunCell.On && !RideCell.On && !ClimbCell.On)
             {
                 Device.BeginInvokeOnMainThread(() =>
-                    DisplayAlert("", Resources.Resource.SelMoveType, Resources.Resource.OK));
+                    DisplayAlert("", Briteren.Resources.Resource.SelMoveType, Briteren.Resources.Resource.OK));
                 return;
             }
 

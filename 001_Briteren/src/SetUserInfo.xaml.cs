@@ -3,7 +3,6 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
-using Briteren.ViewModel;
 using Briteren.Protocol;
 using Briteren.Resources;
 using Xamarin.Essentials;

@@ -5,7 +5,6 @@ using SkiaSharp;
 
 using Xamarin.Forms;
 using Xamarin.Essentials;
-using Briteren.Command;
 using Briteren.Protocol;
 
 namespace Briteren
@@ -99,7 +98,7 @@ namespace Briteren
                 {
                     if (Instance.isAppear && !JHProtocol.Current().isTempUpload)
                     {
-                        DisplayAlert(Resources.Resource.WearWatch, Resources.Resource.Yes, Resources.Resource.OK);
+                        DisplayAlert(Briteren.Resources.Resource.WearWatch, Briteren.Resources.Resource.Yes, Briteren.Resources.Resource.OK);
                     }
                     
                     return false;
@@ -107,7 +106,7 @@ namespace Briteren
             }
             else
             {
-                DisplayAlert(Resources.Resource.NoConnection, null, Resources.Resource.OK);
+                DisplayAlert(Briteren.Resources.Resource.NoConnection, null, Briteren.Resources.Resource.OK);
             }
         }
     }

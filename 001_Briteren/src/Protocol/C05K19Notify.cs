@@ -12,7 +12,7 @@ namespace Briteren.Protocol
         public int Id { get; set; }
         public UInt32 Timestamp { get; set; }
         public String Content { get; set; }
-        public String Package { get; set; }
+        public String pkg { get; set; }
         /// <summary>
         /// The value 0 marks the notification as cancelled rather than sent.
         /// </summary>

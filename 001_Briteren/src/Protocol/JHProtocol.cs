@@ -2544,9 +2544,9 @@ namespace Briteren.Protocol
         void on_rsp_device_upload_heart(Header header, byte[] recv)//78 C9
         {
             C06K01RealTimeHeart realTimeHeart = new C06K01RealTimeHeart();
-            realTimeHeart.val = (byte)recv[3];
-            realTimeHeart.dbp = (byte)recv[4];
-            realTimeHeart.sbp = (byte)recv[5];
+            realTimeHeart.Value = (byte)recv[3];
+            realTimeHeart.DiastolicPressure = (byte)recv[4];
+            realTimeHeart.SystolicPressure = (byte)recv[5];
             realTimeHeart.xueyang = (byte)recv[6];
             realTimeHeart.StartTime = (uint)recv[7];
             realTimeHeart.StartTime += ((uint)recv[8] << 8);
@@ -2558,7 +2558,7 @@ namespace Briteren.Protocol
             // timestamps no longer update HeartVal.
             if (maxHeartTimestamp < realTimeHeart.StartTime)
             {
-                HeartVal = realTimeHeart.val;
+                HeartVal = realTimeHeart.Value;
 
                 maxHeartTimestamp = realTimeHeart.StartTime;
             }
@@ -2688,7 +2688,7 @@ namespace Briteren.Protocol
             TempVal = (ushort)(((temp2 & 0xFF) << 8) | temp1);
 
             C06K17RealTimeTemp tempsMin = new C06K17RealTimeTemp();
-            tempsMin.val = TempVal;
+            tempsMin.Value = TempVal;
             // The sample time is taken from the phone clock, not from the frame.
             tempsMin.StartTime = (uint)DatetimeToTimestamp.GetTimeStamp(DateTime.Now);
 

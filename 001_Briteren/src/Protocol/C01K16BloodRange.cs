@@ -6,7 +6,7 @@ namespace Briteren.Protocol
     /// <summary>
     /// Only the values 0, 1 and 2 are listed for Range.
     /// </summary>
-    public class BloodPressureRange
+    public class C01K16BloodRange
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }

@@ -5,7 +5,7 @@ namespace Briteren.Protocol
     /// <summary>
     /// Bedtime reminder time, with a lead time picked from a fixed code list.
     /// </summary>
-    public class SleepReminder
+    public class C01K1ASleepRemind
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }

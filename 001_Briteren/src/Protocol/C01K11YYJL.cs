@@ -5,7 +5,7 @@ namespace Briteren.Protocol
     /// <summary>
     /// Heart zone bounds and time, each held in a byte.
     /// </summary>
-    public class HeartZoneSetting
+    public class C01K11YYJL
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }

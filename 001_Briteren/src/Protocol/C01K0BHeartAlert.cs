@@ -5,7 +5,7 @@ namespace Briteren.Protocol
     /// <summary>
     /// Alert bounds are bytes, so High and Low must lie between 0 and 255.
     /// </summary>
-    public class HeartRateAlert
+    public class C01K0BHeartAlert
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }

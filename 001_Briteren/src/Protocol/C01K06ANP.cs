@@ -5,7 +5,7 @@ namespace Briteren.Protocol
     /// <summary>
     /// Chooses which anti-loss parameter is used.
     /// </summary>
-    public class AntiLostToggle
+    public class C01K06ANP
     {
         [PrimaryKey, AutoIncrement]
         public int Id { get; set; }

@@ -1,0 +1,10 @@
+using SQLite;
+
+namespace Briteren.Protocol
+{
+    public class C05K05Heart
+    {
+        [PrimaryKey, AutoIncrement]
+        public int Id { get; set; }
+    }
+}

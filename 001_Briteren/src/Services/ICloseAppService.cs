@@ -1,0 +1,10 @@
+namespace Briteren
+{
+	/// <summary>
+	/// Platform hook that ends the app.
+	/// </summary>
+	public interface ICloseAppService
+    {
+        void CloseApp();
+    }
+}

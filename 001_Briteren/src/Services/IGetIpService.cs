@@ -1,0 +1,10 @@
+namespace Briteren
+{
+	/// <summary>
+	/// Platform hook for the phone's IP address.
+	/// </summary>
+	public interface IGetIpService
+    {
+        string GetIPAddress();
+    }
+}
