@@ -27,10 +27,11 @@ namespace Briteren
             var item = e.Item as HealthListViewModel;
             if (null != item)
             {
-                // overwrite is false, so a view model already registered keeps its date and later
-                // taps do not replace it.
+                // overwrite is false, so a view model already registered keeps its factory; the
+                // page is then given the tapped date.
                 Mvvmicro.Container.Default.Register<SportViewModel>(c => new SportViewModel(item.model.Date), overwrite: false);
                 SportPage page = new SportPage();
+                page.Date = item.model.Date;
                 await Navigation.PushAsync(page);
                 //取消选中
                 var listView = (ListView)sender;

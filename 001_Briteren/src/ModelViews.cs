@@ -55,9 +55,6 @@ namespace Briteren
                 Minutes = tmp.Min;
             }
         }
-        /// <summary>
-        /// Minutes is not written back, so a changed time goal is not kept through this method.
-        /// </summary>
         public void saveGoal()
         {
             C01K02Goal gol = SqliteUtil.Current.QueryGoal();
@@ -69,6 +66,7 @@ namespace Briteren
             gol.Kcal = Kcal;
             gol.Dis = Distance;
             gol.Sleep = Sleep;
+            gol.Min = Minutes;
             SqliteUtil.Current.UpdateGoal(gol);
             
         }

@@ -84,6 +84,7 @@ namespace Briteren
         {
             RaiseProperty("Sleeps");
             RaiseProperty("LastSleeps");
+            RaiseProperty("LastSleepsChart");
         }
     }
 }

@@ -125,10 +125,8 @@ namespace Briteren
 
         public C01K02Goal QueryGoal(int id)
         {
-            var item = new C01K02Goal();
             var items = db.Query<C01K02Goal>("SELECT * FROM C01K02Goal WHERE Id = ?", id).FirstOrDefault();
-            if (items == null) return item;
-            else return items;
+            return items;
         }
 
         public C01K02Goal QueryGoal()
@@ -150,8 +148,6 @@ namespace Briteren
         public void UpdateGoal(C01K02Goal model)
         {
 
-            // QueryGoal(int) never returns null; it falls back to a new C01K02Goal. So this branch
-            // always updates, and model.Id takes the fallback's Id whenever no row exists.
             var modelExit = QueryGoal(model.Id);
             if (modelExit == null)
             {
