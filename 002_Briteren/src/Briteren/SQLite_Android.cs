@@ -5,7 +5,7 @@ using Briteren.Droid;
 using Java.Lang;
 using Environment = System.Environment;
 
-[assembly: Xamarin.Forms.Dependency(typeof(SQLite_Android))]
+[assembly: Xamarin.Forms.Dependency(typeof(Briteren.SQLite_Android))]
 
 namespace Briteren
 {

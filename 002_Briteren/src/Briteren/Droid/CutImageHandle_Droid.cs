@@ -13,6 +13,8 @@ using Application = Android.App.Application;
 using BmpConvert = Com.Jieli.Bmp_convert.BmpConvert;
 using IOnConvertListener = Com.Jieli.Bmp_convert.IOnConvertListener;
 
+[assembly: Xamarin.Forms.Dependency(typeof(Briteren.Droid.CutImageHandle_Droid))]
+
 namespace Briteren.Droid
 {
     /// <summary>
