@@ -41,9 +41,8 @@ namespace Xamarin.Forms
         {
             Context = activity;
             Host.EnsureStarted();
-            if (!(Device.PlatformServices is PlatformServices))
-                Device.PlatformServices = new PlatformServices();
             if (registered) return;
+            Device.PlatformServices = new PlatformServices();
             registered = true;
             DependencyService.Register<ISystemResourcesProvider, SystemResources>();
             MessagingCenter.Subscribe<Page, AlertArguments>(typeof(Forms), "Xamarin.SendAlert", (p, a) => Screen.OnAlert(a));
@@ -97,8 +96,26 @@ namespace Xamarin.Forms
         static readonly ConditionalWeakTable<Page, object> watched = new ConditionalWeakTable<Page, object>();
         static readonly ConditionalWeakTable<Page, object> renderers = new ConditionalWeakTable<Page, object>();
 
+        /// <summary>A typed line: a tab's number or title selects it; "back" is the back button.</summary>
+        static void Command(string line)
+        {
+            if (line == "back")
+            {
+                if (app?.MainPage?.Navigation.ModalStack.Count > 0) app.MainPage.Navigation.PopModalAsync();
+                else app?.MainPage?.SendBackButtonPressed();
+                return;
+            }
+            var all = Chain().OfType<TabbedPage>().ToList();
+            var tabs = all.LastOrDefault(t => t.Children.Any(c => string.Equals(c.Title, line, StringComparison.OrdinalIgnoreCase))) ?? all.FirstOrDefault();
+            var tab = tabs?.Children.FirstOrDefault(c => string.Equals(c.Title, line, StringComparison.OrdinalIgnoreCase))
+                ?? (int.TryParse(line, out var n) && n >= 1 && n <= tabs?.Children.Count ? tabs.Children[n - 1] : null);
+            if (tab != null) tabs.CurrentPage = tab;
+            else Host.Write("[host] nothing to tap for '" + line + "'");
+        }
+
         internal static void Load(Application application)
         {
+            Host.Command = Command;
             app = application;
             shown = new List<Page>();
             app.PropertyChanged += (s, e) => { if (e.PropertyName == "MainPage") Changed(); };
@@ -137,6 +154,8 @@ namespace Xamarin.Forms
                 lock (Host.Shown) Host.Shown.Add(p.GetType().Name);
                 p.SendAppearing();
                 Render(p);
+                if (p is TabbedPage t)
+                    Host.Write("[tabs] " + string.Join("  ", t.Children.Select((c, i) => (i + 1) + ") " + c.Title)) + "  (type a number or a title; back)");
             }
         }
 

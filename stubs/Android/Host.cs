@@ -207,52 +207,79 @@ namespace Android.StandIn
         }
 
         // ---- the console as screen and keyboard ----
-        static BlockingCollection<string> lines;
+        static bool listening;
+        static Action<string> waiting;
+        static Action<string> command;
+        static readonly Queue<string> typed = new Queue<string>();
         public static volatile bool InputEnded;
 
-        /// <summary>Starts the console reader (once), so the launcher can see the input end.</summary>
+        /// <summary>What a typed line does when no dialog waits for it (taps on the screen).</summary>
+        public static Action<string> Command
+        {
+            get => command;
+            set { command = value; Dispatch(); }
+        }
+
+        /// <summary>Hands typed lines to the dialog on show, else to Command; keeps them until either exists.</summary>
+        static void Dispatch()
+        {
+            while (true)
+            {
+                string line; Action<string> w;
+                lock (typed)
+                {
+                    if (typed.Count == 0 && !InputEnded) return;
+                    if (typed.Count == 0) { w = waiting; waiting = null; w?.Invoke(null); return; }
+                    if (waiting == null && command == null) return;
+                    line = typed.Dequeue();
+                    w = waiting; waiting = null;
+                }
+                if (w != null) w(line);
+                else if (line.Length > 0) Post(() => command?.Invoke(line));
+            }
+        }
+
+        /// <summary>Starts the console reader (once); each line answers the dialog on show, or is a command.</summary>
         public static void ListenToConsole()
         {
             lock (gate)
-                if (lines == null)
+            {
+                if (listening) return;
+                listening = true;
+            }
+            new Thread(() =>
+            {
+                string l;
+                while ((l = Console.ReadLine()) != null)
                 {
-                    lines = new BlockingCollection<string>();
-                    new Thread(() =>
-                    {
-                        string l;
-                        while ((l = Console.ReadLine()) != null) lines.Add(l.Trim());
-                        InputEnded = true;
-                        lines.CompleteAdding();
-                    }) { IsBackground = true }.Start();
+                    lock (typed) typed.Enqueue(l.Trim());
+                    Dispatch();
                 }
-        }
-
-        static string ReadLine()
-        {
-            ListenToConsole();
-            try { return lines.Take(); } catch (InvalidOperationException) { return null; }
+                InputEnded = true;
+                Dispatch();
+            }) { IsBackground = true }.Start();
         }
 
         /// <summary>
-        /// Shows a choice on the console and reads the typed number or text off the main thread; the
-        /// choice (index, or -1 when input ended) is delivered on the main thread.
+        /// Shows a choice on the console and takes the typed number or text; the choice (index, or -1
+        /// when the input ended) is delivered on the main thread.
         /// </summary>
         internal static void Ask(string title, string message, string[] options, Action<int> chosen)
         {
             Write("[dialog] " + title + (string.IsNullOrEmpty(message) ? "" : "\n  " + message));
             for (int i = 0; i < options.Length; i++) Write("  " + (i + 1) + ") " + options[i]);
-            new Thread(() =>
+            Action<string> take = null;
+            take = l =>
             {
-                while (true)
-                {
-                    var l = ReadLine();
-                    if (l == null) { Post(() => chosen(-1)); return; }
-                    int n = Array.FindIndex(options, o => string.Equals(o, l, StringComparison.OrdinalIgnoreCase));
-                    if (n < 0 && int.TryParse(l, out var k) && k >= 1 && k <= options.Length) n = k - 1;
-                    if (n >= 0) { Write("  -> " + options[n]); Post(() => chosen(n)); return; }
-                    Write("  type 1-" + options.Length);
-                }
-            }) { IsBackground = true }.Start();
+                if (l == null) { Post(() => chosen(-1)); return; }
+                int n = Array.FindIndex(options, o => string.Equals(o, l, StringComparison.OrdinalIgnoreCase));
+                if (n < 0 && int.TryParse(l, out var k) && k >= 1 && k <= options.Length) n = k - 1;
+                if (n >= 0) { Write("  -> " + options[n]); Post(() => chosen(n)); return; }
+                Write("  type 1-" + options.Length);
+                lock (typed) waiting = take;
+            };
+            lock (typed) waiting = take;
+            Dispatch();
         }
     }
 }
