@@ -110,7 +110,32 @@ namespace Xamarin.Forms
             var tab = tabs?.Children.FirstOrDefault(c => string.Equals(c.Title, line, StringComparison.OrdinalIgnoreCase))
                 ?? (int.TryParse(line, out var n) && n >= 1 && n <= tabs?.Children.Count ? tabs.Children[n - 1] : null);
             if (tab != null) tabs.CurrentPage = tab;
-            else Host.Write("[host] nothing to tap for '" + line + "'");
+            else if (!Tap(Chain().LastOrDefault(), line)) Host.Write("[host] nothing to tap for '" + line + "'");
+        }
+
+        static bool Is(string a, string b) => string.Equals(a?.Trim(), b, StringComparison.OrdinalIgnoreCase);
+
+        /// <summary>Taps the button, table cell or list item on the page whose text is the given one.</summary>
+        static bool Tap(Element e, string text)
+        {
+            switch (e)
+            {
+                case Button b when Is(b.Text, text):
+                    ((IButtonController)b).SendClicked();
+                    return true;
+                case TableView t:
+                    var cell = t.Root.SelectMany(section => section).OfType<TextCell>().FirstOrDefault(c => Is(c.Text, text));
+                    if (cell == null) return false;
+                    typeof(Cell).GetMethod("OnTapped", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(cell, null);
+                    return true;
+                case ListView l:
+                    var item = (l.ItemsSource ?? new object[0]).Cast<object>()
+                        .FirstOrDefault(i => Is(i.GetType().GetProperty("Name")?.GetValue(i) as string ?? i.ToString(), text));
+                    if (item == null) return false;
+                    l.SelectedItem = item;
+                    return true;
+            }
+            return e != null && ((IElementController)e).LogicalChildren.Any(c => Tap(c, text));
         }
 
         internal static void Load(Application application)
@@ -155,7 +180,7 @@ namespace Xamarin.Forms
                 p.SendAppearing();
                 Render(p);
                 if (p is TabbedPage t)
-                    Host.Write("[tabs] " + string.Join("  ", t.Children.Select((c, i) => (i + 1) + ") " + c.Title)) + "  (type a number or a title; back)");
+                    Host.Write("[tabs] " + string.Join("  ", t.Children.Select((c, i) => (i + 1) + ") " + c.Title)) + "  (type a tab number or title, a button, cell or list item text, or back)");
             }
         }
 
