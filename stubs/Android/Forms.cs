@@ -150,7 +150,7 @@ namespace Xamarin.Forms
 
         static void Changed() => Host.Post(Update);
 
-        static List<Page> Chain()
+        internal static List<Page> Chain()
         {
             var chain = new List<Page>();
             if (app == null) return chain;

@@ -105,6 +105,8 @@ namespace Android.StandIn
         public static event Action Exited;
 
         public static Looper Looper => looper;
+        /// <summary>The pages on screen, outermost first (main or modal page down to the current tab or pushed page).</summary>
+        public static Xamarin.Forms.Page[] OnScreen() => Run(() => Xamarin.Forms.Screen.Chain().ToArray());
         public static bool IsMainThread => looper != null && Thread.CurrentThread == looper.Thread;
 
         public static void Write(string line)
