@@ -130,9 +130,10 @@ namespace Android.StandIn
 
         internal static void EnsureStarted()
         {
-            if (looper == null || !looper.Running) Start();
+            if (looper == null) Start();
         }
 
+        /// <summary>Queues work for the main thread; after the process ended it is dropped.</summary>
         public static void Post(Action a)
         {
             EnsureStarted();
@@ -143,6 +144,7 @@ namespace Android.StandIn
         public static T Run<T>(Func<T> f)
         {
             if (IsMainThread) return f();
+            if (looper != null && !looper.Running) throw new InvalidOperationException("the app's main loop has ended");
             T result = default; Exception error = null;
             using (var done = new ManualResetEventSlim())
             {
