@@ -67,6 +67,7 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
                     return;
                 }
                 watch.Disconnected = () => DeviceDisconnected?.Invoke(this, new DeviceConnectionEventArgs { Device = watch });
+                watch.NewSession();
                 watch.IsConnected = true;
                 DeviceConnected?.Invoke(this, new DeviceConnectionEventArgs { Device = watch });
             });

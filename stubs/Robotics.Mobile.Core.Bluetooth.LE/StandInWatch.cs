@@ -13,15 +13,22 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
         public static readonly Guid WriteId = new Guid("0000ae3b-0000-1000-8000-00805f9b34fb");
         public static readonly Guid NotifyId = new Guid("0000ae3c-0000-1000-8000-00805f9b34fb");
 
-        readonly StandInCharacteristic write = new StandInCharacteristic(WriteId, CharacteristicPropertyType.WriteWithoutResponse);
-        readonly StandInCharacteristic notify = new StandInCharacteristic(NotifyId, CharacteristicPropertyType.Notify | CharacteristicPropertyType.Read);
-        readonly StandInService service;
+        StandInCharacteristic write, notify;
+        StandInService service;
 
         public StandInWatch(string name, Guid id)
         {
             Name = name;
             ID = id;
+        }
+
+        /// <summary>Each connection discovers its own service and characteristics, as a new GATT session does.</summary>
+        internal void NewSession()
+        {
+            write = new StandInCharacteristic(WriteId, CharacteristicPropertyType.WriteWithoutResponse, Written);
+            notify = new StandInCharacteristic(NotifyId, CharacteristicPropertyType.Notify | CharacteristicPropertyType.Read, null);
             service = new StandInService(ServiceId, new ICharacteristic[] { write, notify });
+            Services.Clear();
         }
 
         public event EventHandler ServicesDiscovered;
@@ -32,7 +39,7 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
         internal Action Disconnected;
 
         /// <summary>Every byte array the app wrote, in order.</summary>
-        public List<byte[]> Written => write.Written;
+        public readonly List<byte[]> Written = new List<byte[]>();
 
         public void DiscoverServices()
         {
@@ -47,7 +54,7 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
         /// <summary>Sends bytes to the app on the notify characteristic, once it listens.</summary>
         public void Notify(byte[] value)
         {
-            notify.Notify(value);
+            notify?.Notify(value);
         }
 
         /// <summary>Ends the link as a watch going out of range does.</summary>
@@ -85,14 +92,15 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
 
     class StandInCharacteristic : ICharacteristic
     {
-        public StandInCharacteristic(Guid id, CharacteristicPropertyType properties)
+        public StandInCharacteristic(Guid id, CharacteristicPropertyType properties, List<byte[]> written)
         {
             ID = id;
             Properties = properties;
+            Written = written;
         }
 
         bool updating;
-        public readonly List<byte[]> Written = new List<byte[]>();
+        readonly List<byte[]> Written;
         public event EventHandler<CharacteristicReadEventArgs> ValueUpdated;
         public Guid ID { get; }
         public CharacteristicPropertyType Properties { get; }

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Threading;
 using Android.App;
 using Android.StandIn;
+using Briteren.Protocol;
 using Briteren.Droid;
 using Robotics.Mobile.Core.Bluetooth.LE;
 using Xamarin.Forms;
@@ -78,6 +79,79 @@ namespace Briteren.Tests
                 if (DateTime.UtcNow > end) throw new TimeoutException("waited for " + what);
                 Thread.Sleep(50);
             }
+        }
+
+        /// <summary>
+        /// The app on screen with the watch bound and connected, the watch having answered the time
+        /// frame (clock directory A5XX); starts the app and binds the watch when needed.
+        /// </summary>
+        public static MainPage Connect()
+        {
+            var main = Shows<MainPage>() && !Host.Killed ? Host.OnScreen().OfType<MainPage>().First() : Start();
+            ToRoot();
+            if (!JHProtocol.Current().btConnect)
+            {
+                if (string.IsNullOrEmpty(SqliteUtil.Current.QueryBtInfo().Guid))
+                {
+                    Tap("Mine");
+                    WaitFor<MinePage>();
+                    Tap("Device");
+                    var list = WaitFor<DeviceList>();
+                    WaitFor(() => Run(() => list.FindByName<ListView>("listView").ItemsSource.Cast<object>().Contains(Watch)), "the watch listed");
+                    Tap(Watch.Name);
+                }
+                else
+                    Run(() => DoSportPage.Instance.autoConnect());
+                WaitFor(() => JHProtocol.Current().btConnect, "connection");
+                WaitFor<MainPage>();
+            }
+            Play(1, 0, 0, (byte)'A', (byte)'5', (byte)'X', (byte)'X', 1, 0, 2, 240, 0, 24, 1);
+            WaitFor(() => JHProtocol.Current().isTimeRsp, "time reply");
+            return main;
+        }
+
+        /// <summary>Pops pushed and modal pages back to MainPage.</summary>
+        public static void ToRoot()
+        {
+            Run(() =>
+            {
+                var nav = Xamarin.Forms.Application.Current.MainPage.Navigation;
+                while (nav.ModalStack.Count > 0) nav.PopModalAsync(false);
+                nav.PopToRootAsync(false);
+            });
+            Settle(100);
+        }
+
+        /// <summary>A frame as the watch sends it: cmd, key, total length, payload, 0xFF ^ every earlier byte.</summary>
+        public static byte[] Frame(byte cmd, byte key, params byte[] payload)
+        {
+            var f = new byte[payload.Length + 4];
+            f[0] = cmd; f[1] = key; f[2] = (byte)f.Length;
+            payload.CopyTo(f, 3);
+            f[f.Length - 1] = (byte)f.Take(f.Length - 1).Aggregate(0xFF, (x, b) => x ^ b);
+            return f;
+        }
+
+        /// <summary>Plays the watch: sends one frame to the app (spaced, as the app drops a repeat within 50 ms).</summary>
+        public static void Play(byte cmd, byte key, params byte[] payload)
+        {
+            Watch.Notify(Frame(cmd, key, payload));
+            Thread.Sleep(60);
+        }
+
+        /// <summary>The payloads of the frames the app has written with this cmd and key, oldest first.</summary>
+        public static byte[][] Sent(byte cmd, byte key)
+        {
+            lock (Watch.Written)
+                return Watch.Written.Where(f => f.Length >= 4 && f[0] == cmd && f[1] == key && f[2] == f.Length)
+                    .Select(f => f.Skip(3).Take(f.Length - 4).ToArray()).ToArray();
+        }
+
+        /// <summary>Waits for the app to write a new frame with this cmd and key and returns its payload.</summary>
+        public static byte[] WaitSent(byte cmd, byte key, int before, int seconds = 15)
+        {
+            WaitFor(() => Sent(cmd, key).Length > before, "frame " + cmd + "/" + key, seconds);
+            return Sent(cmd, key)[before];
         }
 
         /// <summary>Lets the main thread finish what is queued (and what that queues).</summary>
