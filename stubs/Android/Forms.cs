@@ -73,10 +73,25 @@ namespace Xamarin.Forms
         public Color GetNamedColor(string name) => Color.Default;
         public async Task<System.IO.Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
             await new HttpClient().GetStreamAsync(uri);
-        public IIsolatedStorageFile GetUserStoreForApplication() => throw new NotSupportedException();
+        public IIsolatedStorageFile GetUserStoreForApplication() => new AppStore();
         public void OpenUriAction(Uri uri) => Host.Write("[host] open " + uri);
         public void QuitApplication() => Host.Kill();
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(new Size(0, 0));
+    }
+
+    /// <summary>The app's private file store (Forms keeps its image cache there): a folder under HOME.</summary>
+    class AppStore : IIsolatedStorageFile
+    {
+        static string Full(string path) =>
+            System.IO.Path.Combine(System.Environment.GetFolderPath(System.Environment.SpecialFolder.UserProfile), ".briteren", "store", path);
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(System.IO.Directory.CreateDirectory(Full(path)));
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(System.IO.Directory.Exists(Full(path)));
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(System.IO.File.Exists(Full(path)));
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult<DateTimeOffset>(System.IO.File.GetLastWriteTime(Full(path)));
+        public Task<System.IO.Stream> OpenFileAsync(string path, System.IO.FileMode mode, System.IO.FileAccess access) =>
+            OpenFileAsync(path, mode, access, System.IO.FileShare.Read);
+        public Task<System.IO.Stream> OpenFileAsync(string path, System.IO.FileMode mode, System.IO.FileAccess access, System.IO.FileShare share) =>
+            Task.FromResult<System.IO.Stream>(new System.IO.FileStream(Full(path), mode, access, share));
     }
 
     /// <summary>Animation frames every 16 ms on the main thread.</summary>
