@@ -1667,6 +1667,7 @@ namespace Briteren.Protocol
                 // The day key is year*10000 + month*100 + day, so month 3, day 5 adds 305 to the
                 // year times 10000.
                 uint currDateTemp = (uint)(dt.Year * 10000 + dt.Month * 100 + dt.Day);
+                uint hourDate = currDate;
                 if (currDate != currDateTemp)// 不是同一天了，把24小时表补齐，并更新healty
                 {
                     // On the first record of each new day, all 24 hourly rows for that day are
@@ -1714,18 +1715,17 @@ namespace Briteren.Protocol
                     distanceBuf = 0;
                     kcalBuf = 0;
                 }
-                // Hours are only compared by hour, not together with the day. A run of records at
-                // the same hour on two different days stays in one bucket, which is flushed under
-                // the later currDate.
-                if (currHour != dt.Hour)// 不是同一个小时了，把sport中的数据汇总到DoSports
+                // A new hour or a new day flushes the hour bucket under the day it was filled on
+                // (hourDate).
+                if (currHour != dt.Hour || hourDate != currDateTemp)// 不是同一个小时了，把sport中的数据汇总到DoSports
                 {
                     if (currHour != 25)
                     {
-                        var s = SqliteUtil.Current.QuerySport(currDate, currHour);
+                        var s = SqliteUtil.Current.QuerySport(hourDate, currHour);
                         if (s == null)
                             s = new Sport();
                         Console.WriteLine("Hour=" + currHour.ToString() + ",Step=" + stepBuf.ToString() + "sp.Step=" + s.Step.ToString());
-                        s.Date = currDate;
+                        s.Date = hourDate;
                         s.Hour = currHour;
                         s.Minute += totalMinBuf1;
                         s.Step += stepBuf1;
@@ -2113,7 +2113,7 @@ namespace Briteren.Protocol
                         });
                     }
                 }
-                moveStatus.Type = moveType;
+                moveStatus.Type = (byte)Math.Max(0, Array.IndexOf(new byte[] { 8, 1, 3, 11 }, moveType));
                 // UseGps is only ever set to 1 here and never cleared.
                 if (useGps == 1)
                     moveStatus.UseGps = 1;
