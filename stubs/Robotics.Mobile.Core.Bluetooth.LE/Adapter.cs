@@ -1,5 +1,5 @@
 // Stand-in for the Robotics BLE library's Android Adapter (the radio is a device): it finds the stand-in
-// watches a run puts in range (Adapter.InRange) and connects to them. Events come from a worker thread,
+// watches a run puts in range (Adapter.InRange) and connects to them; a scan lasts ScanTimeout. Events come from a worker thread,
 // as a radio's callbacks do.
 using System;
 using System.Collections.Generic;
@@ -33,11 +33,27 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
             IsScanning = true;
             Task.Run(async () =>
             {
-                foreach (var watch in Watches())
-                    DeviceDiscovered?.Invoke(this, new DeviceDiscoveredEventArgs { Device = watch });
-                await Task.Delay(ScanTimeout);
+                // A watch advertises while it is in range and not connected: it is found once for
+                // each such spell, also when it comes in range or is let go while the scan runs.
+                var seen = new Dictionary<StandInWatch, int>();
+                var end = DateTime.UtcNow + ScanTimeout;
+                while (IsScanning && DateTime.UtcNow < end)
+                {
+                    foreach (var watch in Watches())
+                    {
+                        int spell;
+                        if (watch.IsConnected || (seen.TryGetValue(watch, out spell) && spell == watch.Spell))
+                            continue;
+                        seen[watch] = watch.Spell;
+                        DeviceDiscovered?.Invoke(this, new DeviceDiscoveredEventArgs { Device = watch });
+                    }
+                    await Task.Delay(100);
+                }
                 if (IsScanning)
+                {
+                    IsScanning = false;
                     ScanTimeoutElapsed?.Invoke(this, EventArgs.Empty);
+                }
             });
         }
 

@@ -36,6 +36,8 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
         public string Name { get; }
         public IList<IService> Services { get; } = new List<IService>();
         public bool IsConnected { get; internal set; }
+        /// <summary>Counts the links that ended; each starts a new spell of advertising.</summary>
+        internal int Spell;
         internal Action Disconnected;
 
         /// <summary>Every byte array the app wrote, in order.</summary>
@@ -61,6 +63,7 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
         public void Drop()
         {
             IsConnected = false;
+            Spell++;
             Disconnected?.Invoke();
         }
     }
