@@ -2538,8 +2538,7 @@ namespace Briteren.Protocol
         }
         /// <summary>
         /// Every heart sample is acknowledged with its start time. HeartVal only follows the newest
-        /// sample seen so far, and it decides whether this sample is stored, even when the sample
-        /// is older.
+        /// sample seen so far; a sample is stored when its own value is above 0.
         /// </summary>
         void on_rsp_device_upload_heart(Header header, byte[] recv)//78 C9
         {
@@ -2564,7 +2563,7 @@ namespace Briteren.Protocol
             }
 
 
-            if (HeartVal > 0)//只存储心率大于0的结果
+            if (realTimeHeart.Value > 0)//只存储心率大于0的结果
             {
                 if (SqliteUtil.Current.QueryC06K01RealTimeHeartByStartTime(realTimeHeart.StartTime) == null)
                 {
