@@ -1,0 +1,239 @@
+// Issue 7: settings and phone jobs from the app's start (goals, user info, units, switches, unbind, find phone,
+// notifications, remote camera, custom watch face, privacy page), with the stand-in watch played by the test.
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Android.App;
+using Android.Service.Notification;
+using Android.StandIn;
+using Briteren.Protocol;
+using Xamarin.Forms;
+using Xunit;
+using static Briteren.Tests.AppHost;
+
+namespace Briteren.Tests
+{
+    [Collection("app")]
+    public class SettingsTests
+    {
+        static JHProtocol P => JHProtocol.Current();
+
+        /// <summary>The watch answers the time frame MinePage's link check sends.</summary>
+        static void TimeReply() => Play(1, 0, 0, (byte)'A', (byte)'5', (byte)'X', (byte)'X', 1, 0, 2, 240, 0, 24, 1);
+
+        static MinePage Mine()
+        {
+            Connect();
+            Tap("Mine");
+            var mine = WaitFor<MinePage>();
+            Settle(100);
+            TimeReply();
+            return mine;
+        }
+
+        /// <summary>The app's process ends (and with it the link); it is started again and reconnects.</summary>
+        static void Restart()
+        {
+            Watch.Drop();
+            WaitFor(() => !P.btConnect, "disconnect");
+            Start();
+            Connect();
+        }
+
+        /// <summary>The OK button in the page's StartCell (a ViewCell the console tap does not reach).</summary>
+        static void Ok(Page page) => Run(() => ((IButtonController)((Grid)page.FindByName<ViewCell>("StartCell").View).Children.OfType<Button>().First()).SendClicked());
+
+        static void Entries(Page page, params (string name, string text)[] cells) =>
+            Run(() => { foreach (var c in cells) page.FindByName<EntryCell>(c.name).Text = c.text; });
+
+        static Alert AlertAfter(int count)
+        {
+            WaitFor(() => Host.Alerts.Count > count, "an alert");
+            return Host.Alerts[count];
+        }
+
+        static byte[] U16(int v) => BitConverter.GetBytes((ushort)v);
+
+        [Fact]
+        public void GoalsAreSentUsedByTheRingsAndKeptAfterARestart_OutOfRangeRefused()
+        {
+            Mine();
+            Tap("GoalSet");
+            var page = WaitFor<SetGoal>();
+            int sent = Sent(1, 2).Length, alerts = Host.Alerts.Count;
+            Entries(page, ("KCalGoalCell", "321"), ("StepGoalCell", "7001"), ("DistanceGoalCell", "4321"), ("TotalMinGoalCell", "241"));
+            Ok(page);
+            Assert.Equal("Input value is illegal", AlertAfter(alerts).Message);
+            Assert.Equal(sent, Sent(1, 2).Length);
+            Assert.True(Shows<SetGoal>());
+
+            Entries(page, ("TotalMinGoalCell", "45"));
+            Ok(page);
+            Assert.Equal(U16(7001).Concat(U16(321)).Concat(U16(4321)).Concat(U16(45)).Concat(new byte[] { 0 }), WaitSent(1, 2, sent));
+            WaitFor(() => !Shows<SetGoal>(), "the page closed");
+            var g = GoalViewModel.Current;
+            Assert.Equal((7001, 321, 4321, 45), ((int)g.Step, (int)g.Kcal, (int)g.Distance, (int)g.Minutes));
+
+            Restart();
+            var read = new GoalViewModel();
+            read.readGoal();
+            Assert.Equal((7001, 321, 4321, 45), ((int)read.Step, (int)read.Kcal, (int)read.Distance, (int)read.Minutes));
+        }
+
+        [Fact]
+        public void UserInfoIsSentStoredAndCarriedByTheNextTimeFrame_OutOfRangeRefused()
+        {
+            Mine();
+            Tap("Personal");
+            var page = WaitFor<SetUserInfo>();
+            int sent = Sent(1, 3).Length, alerts = Host.Alerts.Count;
+            Entries(page, ("WeightCell", "150"), ("HeightCell", "181"));
+            Ok(page);
+            Assert.Equal("Input value is illegal", AlertAfter(alerts).Message);
+            Assert.Equal(sent, Sent(1, 3).Length);
+
+            int times = Sent(1, 0).Length;
+            Entries(page, ("WeightCell", "73"));
+            Ok(page);
+            Assert.Equal(new byte[] { 181, 73, 0, 0 }, WaitSent(1, 3, sent));
+            var info = SqliteUtil.Current.QueryUserInfo();
+            Assert.Equal((73, 181), (info.Weight, info.Height));
+            // Back on MinePage the link check sends the time again, with the new weight and height.
+            var time = WaitSent(1, 0, times);
+            Assert.Equal((73, 181), (time[7], time[8]));
+            TimeReply();
+        }
+
+        [Fact]
+        public void UnitSwitchesAreStoredAndShownWhenReopened()
+        {
+            Mine();
+            var before = SqliteUtil.Current.QueryC01K04Unit();
+            Tap("Unit");
+            var page = WaitFor<UnitPage>();
+            Run(() =>
+            {
+                page.FindByName<SwitchCell>(before.Distance == 0 ? "MileCell" : "KMCell").On = true;
+                page.FindByName<SwitchCell>(before.Weight == 0 ? "LBCell" : "KGCell").On = true;
+                page.FindByName<SwitchCell>(before.TimeForat == 0 ? "H12Cell" : "H24Cell").On = true;
+            });
+            var unit = SqliteUtil.Current.QueryC01K04Unit();
+            Assert.Equal((1 - before.Distance, 1 - before.Weight, 1 - before.TimeForat), (unit.Distance, unit.Weight, unit.TimeForat));
+
+            Tap("back");
+            WaitFor<MinePage>();
+            Tap("Unit");
+            page = WaitFor<UnitPage>();
+            Assert.Equal(new[] { unit.Distance == 1, unit.Weight == 1, unit.TimeForat == 1 },
+                Run(() => new[] { "MileCell", "LBCell", "H12Cell" }.Select(n => page.FindByName<SwitchCell>(n).On).ToArray()));
+        }
+
+        [Fact]
+        public void MineSwitchesSendTheirStateAndStoreItOnTheWatchsReply()
+        {
+            var mine = Mine();
+            var cells = new[] { ("FindDeviceCell", (byte)30), ("MotionLightCell", (byte)19), ("LongSiteCell", (byte)5) };
+            var sent = cells.Select(c => Sent(1, c.Item2).Length).ToArray();
+            var want = Run(() => cells.Select(c => !mine.FindByName<SwitchCell>(c.Item1).On).ToArray());
+            Run(() => { for (int i = 0; i < 3; i++) mine.FindByName<SwitchCell>(cells[i].Item1).On = want[i]; });
+            for (int i = 0; i < 3; i++)
+            {
+                Assert.Equal(new[] { (byte)(want[i] ? 1 : 0) }, WaitSent(1, cells[i].Item2, sent[i]));
+                Play(1, cells[i].Item2, 1);
+            }
+            WaitFor(() => { var s = SqliteUtil.Current.QuerySetting(); return new[] { s.FindDevice, s.MotionLight, s.LongSite }.SequenceEqual(want); },
+                "the states stored", 5);
+
+            Restart();
+            Tap("Mine");
+            mine = WaitFor<MinePage>();
+            Assert.Equal(want, Run(() => cells.Select(c => mine.FindByName<SwitchCell>(c.Item1).On).ToArray()));
+            TimeReply();
+        }
+
+        [Fact]
+        public void UnbindAfterConfirmingForgetsTheWatchWithoutReconnecting_AndTheWatchCanBeBoundAgain()
+        {
+            Mine();
+            int sent = Sent(3, 7).Length;
+            Host.Answers.Enqueue(true);
+            Tap("Device");
+            Assert.Equal(new byte[] { 0 }, WaitSent(3, 7, sent));
+            Play(3, 7, 1);
+            WaitFor(() => !P.btConnect && !Watch.IsConnected, "disconnect");
+            Assert.True(string.IsNullOrEmpty(SqliteUtil.Current.QueryBtInfo().Guid));
+            Run(() => DoSportPage.Instance.autoConnect());
+            System.Threading.Thread.Sleep(2500);
+            Assert.False(Watch.IsConnected);
+
+            Connect();
+            Assert.Equal(Watch.ID.ToString(), SqliteUtil.Current.QueryBtInfo().Guid);
+        }
+
+        [Fact]
+        public void FindPhoneVibratesAndAcksUntilAPageIsOpened()
+        {
+            Connect();
+            Tap("Clock");
+            WaitFor<ClockPrewOpt>();
+            int sent = Sent(1, 13).Length;
+            Play(1, 13);
+            Assert.Equal(new byte[] { 1 }, WaitSent(1, 13, sent));
+            WaitFor(() => Xamarin.Essentials.Vibration.IsVibrating, "vibration", 5);
+            Tap("Mine");
+            WaitFor<MinePage>();
+            WaitFor(() => !Xamarin.Essentials.Vibration.IsVibrating, "vibration stopped", 2);
+            Assert.False(P.isFindPhoneVib);
+        }
+
+        static void Post(string pkg, string ticker) =>
+            new AllaRel().OnNotificationPosted(new StatusBarNotification(pkg, new Notification
+            { TickerText = ticker, When = (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalMilliseconds }));
+
+        [Fact]
+        public void NotificationsAreForwardedInPacks_AndAnAppSwitchedOffIsNot()
+        {
+            const string pkg = "org.standin.chat";
+            var mine = Mine();
+            string text = " " + new string('w', 69);
+            var content = Encoding.Unicode.GetBytes(text);
+            int[] sent = { Sent(5, 25).Length, Sent(5, 26).Length };
+            Post(pkg, "Ann:" + text);
+            Assert.Equal(pkg, SqliteUtil.Current.QueryNotifyAppByPackname(pkg).name);
+            Assert.Contains(SqliteUtil.Current.QueryC05K19Notify(), n => n.pkg == pkg && n.Content == text);
+
+            var announce = WaitSent(5, 25, sent[0], 5);
+            Assert.Equal(U16(2).Concat(U16(content.Length)), announce.Take(4));
+            Play(5, 25, 1);
+            Assert.Equal(content.Take(120), WaitSent(5, 26, sent[1]));
+            Play(5, 26, 1, 1);
+            Assert.Equal(content.Skip(120), WaitSent(5, 26, sent[1] + 1));
+            Play(5, 26, 1, 2);
+            WaitFor(() => !SqliteUtil.Current.QueryC05K19Notify().Any(n => n.pkg == pkg), "the row removed", 3);
+
+            Tap("Notify List");
+            var page = WaitFor<NotifyAppPage>();
+            Run(() =>
+            {
+                var list = (ListView)((StackLayout)((ScrollView)page.Content).Content).Children[0];
+                var cell = ((ITemplatedItemsView<Cell>)list).TemplatedItems.OfType<ViewCell>()
+                    .First(c => ((NotifyAppItemModel)c.BindingContext).packname == pkg);
+                var box = ((StackLayout)((StackLayout)cell.View).Children[0]).Children.OfType<CheckBox>().Single();
+                Assert.True(box.IsChecked);
+                box.IsChecked = false;
+            });
+            Assert.True(SqliteUtil.Current.QueryNotifyAppByPackname(pkg).off);
+            sent[0] = Sent(5, 25).Length;
+            Post(pkg, "Ann: muted");
+            Assert.DoesNotContain(SqliteUtil.Current.QueryC05K19Notify(), n => n.pkg == pkg);
+
+            Tap("back");
+            WaitFor<MinePage>();
+            int intents = Host.Intents.Count;
+            Tap("Notify Switch");
+            Assert.Contains(Host.Intents.Skip(intents), i => i.Action == "android.settings.ACTION_NOTIFICATION_LISTENER_SETTINGS");
+            Assert.Equal(sent[0], Sent(5, 25).Length);
+        }
+    }
+}
