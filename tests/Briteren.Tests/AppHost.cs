@@ -87,7 +87,7 @@ namespace Briteren.Tests
         /// </summary>
         public static MainPage Connect()
         {
-            var main = Shows<MainPage>() && !Host.Killed ? Host.OnScreen().OfType<MainPage>().First() : Start();
+            var main = !Host.Killed && Shows<MainPage>() ? Host.OnScreen().OfType<MainPage>().First() : Start();
             ToRoot();
             if (!JHProtocol.Current().btConnect)
             {

@@ -19,13 +19,16 @@ namespace Briteren.Tests
     {
         static JHProtocol P => JHProtocol.Current();
 
+        /// <summary>A text of the app's Resources (its generated class is internal).</summary>
+        static string R(string name) => (string)typeof(MinePage).Assembly.GetType("Briteren.Resources.Resource").GetProperty(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+
         /// <summary>The watch answers the time frame MinePage's link check sends.</summary>
         static void TimeReply() => Play(1, 0, 0, (byte)'A', (byte)'5', (byte)'X', (byte)'X', 1, 0, 2, 240, 0, 24, 1);
 
         static MinePage Mine()
         {
             Connect();
-            Tap("Mine");
+            Tap(R("Mine"));
             var mine = WaitFor<MinePage>();
             Settle(100);
             TimeReply();
@@ -59,12 +62,12 @@ namespace Briteren.Tests
         public void GoalsAreSentUsedByTheRingsAndKeptAfterARestart_OutOfRangeRefused()
         {
             Mine();
-            Tap("GoalSet");
+            Tap(R("GoalSet"));
             var page = WaitFor<SetGoal>();
             int sent = Sent(1, 2).Length, alerts = Host.Alerts.Count;
             Entries(page, ("KCalGoalCell", "321"), ("StepGoalCell", "7001"), ("DistanceGoalCell", "4321"), ("TotalMinGoalCell", "241"));
             Ok(page);
-            Assert.Equal("Input value is illegal", AlertAfter(alerts).Message);
+            Assert.Equal(R("InvalidValue"), AlertAfter(alerts).Message);
             Assert.Equal(sent, Sent(1, 2).Length);
             Assert.True(Shows<SetGoal>());
 
@@ -85,12 +88,12 @@ namespace Briteren.Tests
         public void UserInfoIsSentStoredAndCarriedByTheNextTimeFrame_OutOfRangeRefused()
         {
             Mine();
-            Tap("Personal");
+            Tap(R("Personal"));
             var page = WaitFor<SetUserInfo>();
             int sent = Sent(1, 3).Length, alerts = Host.Alerts.Count;
             Entries(page, ("WeightCell", "150"), ("HeightCell", "181"));
             Ok(page);
-            Assert.Equal("Input value is illegal", AlertAfter(alerts).Message);
+            Assert.Equal(R("InvalidValue"), AlertAfter(alerts).Message);
             Assert.Equal(sent, Sent(1, 3).Length);
 
             int times = Sent(1, 0).Length;
@@ -110,7 +113,7 @@ namespace Briteren.Tests
         {
             Mine();
             var before = SqliteUtil.Current.QueryC01K04Unit();
-            Tap("Unit");
+            Tap(R("Unit"));
             var page = WaitFor<UnitPage>();
             Run(() =>
             {
@@ -123,7 +126,7 @@ namespace Briteren.Tests
 
             Tap("back");
             WaitFor<MinePage>();
-            Tap("Unit");
+            Tap(R("Unit"));
             page = WaitFor<UnitPage>();
             Assert.Equal(new[] { unit.Distance == 1, unit.Weight == 1, unit.TimeForat == 1 },
                 Run(() => new[] { "MileCell", "LBCell", "H12Cell" }.Select(n => page.FindByName<SwitchCell>(n).On).ToArray()));
@@ -146,7 +149,7 @@ namespace Briteren.Tests
                 "the states stored", 5);
 
             Restart();
-            Tap("Mine");
+            Tap(R("Mine"));
             mine = WaitFor<MinePage>();
             Assert.Equal(want, Run(() => cells.Select(c => mine.FindByName<SwitchCell>(c.Item1).On).ToArray()));
             TimeReply();
@@ -158,7 +161,7 @@ namespace Briteren.Tests
             Mine();
             int sent = Sent(3, 7).Length;
             Host.Answers.Enqueue(true);
-            Tap("Device");
+            Tap(R("Device"));
             Assert.Equal(new byte[] { 0 }, WaitSent(3, 7, sent));
             Play(3, 7, 1);
             WaitFor(() => !P.btConnect && !Watch.IsConnected, "disconnect");
@@ -175,13 +178,13 @@ namespace Briteren.Tests
         public void FindPhoneVibratesAndAcksUntilAPageIsOpened()
         {
             Connect();
-            Tap("Clock");
+            Tap(R("Clock"));
             WaitFor<ClockPrewOpt>();
             int sent = Sent(1, 13).Length;
             Play(1, 13);
             Assert.Equal(new byte[] { 1 }, WaitSent(1, 13, sent));
             WaitFor(() => Xamarin.Essentials.Vibration.IsVibrating, "vibration", 5);
-            Tap("Mine");
+            Tap(R("Mine"));
             WaitFor<MinePage>();
             WaitFor(() => !Xamarin.Essentials.Vibration.IsVibrating, "vibration stopped", 2);
             Assert.False(P.isFindPhoneVib);
@@ -200,7 +203,7 @@ namespace Briteren.Tests
             var content = Encoding.Unicode.GetBytes(text);
             int[] sent = { Sent(5, 25).Length, Sent(5, 26).Length };
             Post(pkg, "Ann:" + text);
-            Assert.Equal(pkg, SqliteUtil.Current.QueryNotifyAppByPackname(pkg).name);
+            WaitFor(() => SqliteUtil.Current.QueryNotifyAppByPackname(pkg)?.name == pkg, "the app stored");
             Assert.Contains(SqliteUtil.Current.QueryC05K19Notify(), n => n.pkg == pkg && n.Content == text);
 
             var announce = WaitSent(5, 25, sent[0], 5);
@@ -212,7 +215,7 @@ namespace Briteren.Tests
             Play(5, 26, 1, 2);
             WaitFor(() => !SqliteUtil.Current.QueryC05K19Notify().Any(n => n.pkg == pkg), "the row removed", 3);
 
-            Tap("Notify List");
+            Tap(R("NotifyList"));
             var page = WaitFor<NotifyAppPage>();
             Run(() =>
             {
@@ -231,9 +234,111 @@ namespace Briteren.Tests
             Tap("back");
             WaitFor<MinePage>();
             int intents = Host.Intents.Count;
-            Tap("Notify Switch");
+            Tap(R("NotifySwitch"));
             Assert.Contains(Host.Intents.Skip(intents), i => i.Action == "android.settings.ACTION_NOTIFICATION_LISTENER_SETTINGS");
             Assert.Equal(sent[0], Sent(5, 25).Length);
+        }
+
+        [Fact]
+        public void RemoteCameraOpensOnThePageShownTakesAPictureAndCloses()
+        {
+            Connect();
+            var activity = (Activity)Xamarin.Forms.Forms.Context;
+            var camera = Plugin.CustomCamera.CrossCustomCamera.Current.CustomCameraView;
+            Play(4, 3, 2);
+            WaitFor<CameraPage>();
+            WaitFor(() => P.camera.opt == 1, "the camera ready");
+            Assert.NotNull(activity.FindViewById<Android.Widget.ImageView>(Briteren.Droid.Resource.Id.imageView));
+            int pictures = camera.Pictures.Count;
+            Play(4, 3, 2);
+            WaitFor(() => camera.Pictures.Count > pictures, "a picture");
+            var picture = camera.Pictures.Last();
+            Assert.Equal(Path.Combine(Android.Content.Context.DataDir, "storage", "DCIM", "Camera"), Path.GetDirectoryName(picture));
+            Assert.True(File.Exists(picture));
+            Play(4, 3, 0);
+            WaitFor(() => activity.IsFinishing, "the camera closed", 3);
+        }
+
+        /// <summary>Taps the button, then answers the picker the app starts as the phone's gallery or camera does.</summary>
+        static string Crop(CuteImagePage page, string button, string action)
+        {
+            int pending = Host.PendingResults.Count;
+            Tap(R(button));
+            WaitFor(() => Host.PendingResults.Count > pending, action);
+            var r = Host.PendingResults[pending];
+            Assert.Equal(action, r.Intent.Action);
+            var output = ((Android.Net.Uri)r.Intent.Extras["output"]).Path;
+            File.WriteAllBytes(output, Enumerable.Range(0, 300).Select(i => (byte)i).ToArray());
+            r.Reply(Result.Ok);
+            WaitFor(() => Run(() => (page.FindByName<Image>("PickImage").Source as FileImageSource)?.File) == output, "the picture shown", 10);
+            return output;
+        }
+
+        [Fact]
+        public void CustomWatchFaceIsCroppedConvertedAndUploaded_NotConnectedIsRefused()
+        {
+            Connect();
+            Tap(R("Clock"));
+            WaitFor<ClockPrewOpt>();
+            Tap(R("CustomWatch"));
+            var page = WaitFor<CuteImagePage>();
+            Crop(page, "FromAlbum", "android.intent.action.PICK");
+            var face = File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(Crop(page, "FromCamera", "android.media.action.IMAGE_CAPTURE")), "bgp_w0"));
+
+            int sent = Sent(8, 1).Length, written = Watch.Written.Count;
+            Tap(R("Set"));
+            var descriptor = WaitSent(8, 1, sent);
+            int packs = (face.Length + 124) / 125;
+            Assert.Equal(U16(packs).Concat(BitConverter.GetBytes((uint)face.Length)), descriptor.Take(6));
+            Assert.Equal("bgp_w0", Encoding.ASCII.GetString(descriptor, 48, descriptor.Length - 48));
+            Play(8, 1, 0, 0, 0);
+            WaitFor(() => Watch.Written.Skip(written).Count(f => f[0] != 8) >= packs, "the data packs", 5);
+            var raw = Watch.Written.Skip(written).Where(f => f[0] != 8).ToArray();
+            Assert.Equal(face, raw.SelectMany(f => f.Skip(3)));
+            Assert.Equal(Enumerable.Range(0, packs), raw.Select(f => (int)BitConverter.ToUInt16(f, 0)));
+            Play(8, 2, 0xFF, 0xFF, 0xFF, 0xFF);
+            WaitFor(() => Run(() => page.FindByName<Label>("sendText").Text) == R("SendSucc"), "success shown", 5);
+            Assert.Equal(1.0, Run(() => page.FindByName<ProgressBar>("progressBar").Progress));
+
+            Watch.Drop();
+            WaitFor(() => !P.btConnect, "disconnect");
+            int alerts = Host.Alerts.Count;
+            Tap(R("Set"));
+            Assert.Equal(R("NoConnection"), AlertAfter(alerts).Title);
+        }
+
+        [Fact]
+        public void PrivacyPageShowsTheTerms_AgreeStoresConsent_NoEndsTheApp()
+        {
+            Mine();
+            Tap(R("UserServ"));
+            var page = WaitFor<UserServPriv>();
+            Assert.Equal(R("UserServContent"), Run(() => ((Label)((StackLayout)((ScrollView)page.Content).Content).Children[0]).Text));
+            Assert.False(Run(() => page.FindByName<Button>("AgreeBtn").IsVisible));
+            Tap("back");
+            WaitFor<MinePage>();
+
+            foreach (var agree in new[] { true, false })
+            {
+                // The consent dialog's link starts the app without consent; MainPage then shows the page with its buttons.
+                ClearConsent();
+                int dialogs = Host.Dialogs.Count;
+                Launch();
+                var link = Dialog(dialogs).Links.First();
+                Run(() => link.PerformClick());
+                page = WaitFor<UserServPriv>();
+                Assert.True(Run(() => page.FindByName<Button>("AgreeBtn").IsVisible && page.FindByName<Button>("NoBtn").IsVisible));
+                Tap(R(agree ? "Agree" : "No"));
+                if (agree)
+                {
+                    WaitFor(() => !Shows<UserServPriv>() && Shows<MainPage>(), "the page closed");
+                    Assert.True(Run(() => DependencyService.Get<IGetPlatformSetting>().GetPlatformSettingPriva()));
+                }
+                else
+                    WaitFor(() => Host.Killed, "the app ended");
+            }
+            Connect();
+            Assert.False(Host.Killed);
         }
     }
 }
