@@ -37,7 +37,10 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
                     DeviceDiscovered?.Invoke(this, new DeviceDiscoveredEventArgs { Device = watch });
                 await Task.Delay(ScanTimeout);
                 if (IsScanning)
+                {
+                    IsScanning = false;
                     ScanTimeoutElapsed?.Invoke(this, EventArgs.Empty);
+                }
             });
         }
 

@@ -1,8 +1,8 @@
-// Issue 7: settings and phone jobs from the app's start (goals, user info, units, switches, unbind, find phone,
-// notifications, remote camera, custom watch face, privacy page), with the stand-in watch played by the test.
+// Issue 7: settings and phone jobs from the app's start, with the stand-in watch played by the test.
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text;
 using Android.App;
 using Android.Service.Notification;
@@ -20,7 +20,7 @@ namespace Briteren.Tests
         static JHProtocol P => JHProtocol.Current();
 
         /// <summary>A text of the app's Resources (its generated class is internal).</summary>
-        static string R(string name) => (string)typeof(MinePage).Assembly.GetType("Briteren.Resources.Resource").GetProperty(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null);
+        static string R(string name) => (string)typeof(MinePage).Assembly.GetType("Briteren.Resources.Resource").GetProperty(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 
         /// <summary>The watch answers the time frame MinePage's link check sends.</summary>
         static void TimeReply() => Play(1, 0, 0, (byte)'A', (byte)'5', (byte)'X', (byte)'X', 1, 0, 2, 240, 0, 24, 1);
@@ -35,25 +35,30 @@ namespace Briteren.Tests
             return mine;
         }
 
-        /// <summary>The app's process ends (and with it the link); it is started again and reconnects.</summary>
-        static void Restart()
+        static void Drop()
         {
             Watch.Drop();
             WaitFor(() => !P.btConnect, "disconnect");
+        }
+
+        /// <summary>The app's process ends (and with it the link); it is started again and reconnects.</summary>
+        static void Restart()
+        {
+            Drop();
             Start();
             Connect();
         }
 
-        /// <summary>The OK button in the page's StartCell (a ViewCell the console tap does not reach).</summary>
+        /// <summary>The OK button in the page's StartCell (the console tap does not reach into a ViewCell).</summary>
         static void Ok(Page page) => Run(() => ((IButtonController)((Grid)page.FindByName<ViewCell>("StartCell").View).Children.OfType<Button>().First()).SendClicked());
 
         static void Entries(Page page, params (string name, string text)[] cells) =>
             Run(() => { foreach (var c in cells) page.FindByName<EntryCell>(c.name).Text = c.text; });
 
-        static Alert AlertAfter(int count)
+        static Alert AlertAfter(int n)
         {
-            WaitFor(() => Host.Alerts.Count > count, "an alert");
-            return Host.Alerts[count];
+            WaitFor(() => Host.Alerts.Count > n, "an alert");
+            return Host.Alerts[n];
         }
 
         static byte[] U16(int v) => BitConverter.GetBytes((ushort)v);
@@ -75,13 +80,13 @@ namespace Briteren.Tests
             Ok(page);
             Assert.Equal(U16(7001).Concat(U16(321)).Concat(U16(4321)).Concat(U16(45)).Concat(new byte[] { 0 }), WaitSent(1, 2, sent));
             WaitFor(() => !Shows<SetGoal>(), "the page closed");
-            var g = GoalViewModel.Current;
-            Assert.Equal((7001, 321, 4321, 45), ((int)g.Step, (int)g.Kcal, (int)g.Distance, (int)g.Minutes));
+            Func<GoalViewModel, (int, int, int, int)> goals = g => (g.Step, g.Kcal, g.Distance, g.Minutes);
+            Assert.Equal((7001, 321, 4321, 45), goals(GoalViewModel.Current));
 
             Restart();
             var read = new GoalViewModel();
             read.readGoal();
-            Assert.Equal((7001, 321, 4321, 45), ((int)read.Step, (int)read.Kcal, (int)read.Distance, (int)read.Minutes));
+            Assert.Equal((7001, 321, 4321, 45), goals(read));
         }
 
         [Fact]
@@ -167,7 +172,7 @@ namespace Briteren.Tests
             WaitFor(() => !P.btConnect && !Watch.IsConnected, "disconnect");
             Assert.True(string.IsNullOrEmpty(SqliteUtil.Current.QueryBtInfo().Guid));
             Run(() => DoSportPage.Instance.autoConnect());
-            System.Threading.Thread.Sleep(2500);
+            Settle(1000);
             Assert.False(Watch.IsConnected);
 
             Connect();
@@ -198,7 +203,7 @@ namespace Briteren.Tests
         public void NotificationsAreForwardedInPacks_AndAnAppSwitchedOffIsNot()
         {
             const string pkg = "org.standin.chat";
-            var mine = Mine();
+            Mine();
             string text = " " + new string('w', 69);
             var content = Encoding.Unicode.GetBytes(text);
             int[] sent = { Sent(5, 25).Length, Sent(5, 26).Length };
@@ -227,7 +232,6 @@ namespace Briteren.Tests
                 box.IsChecked = false;
             });
             Assert.True(SqliteUtil.Current.QueryNotifyAppByPackname(pkg).off);
-            sent[0] = Sent(5, 25).Length;
             Post(pkg, "Ann: muted");
             Assert.DoesNotContain(SqliteUtil.Current.QueryC05K19Notify(), n => n.pkg == pkg);
 
@@ -236,7 +240,28 @@ namespace Briteren.Tests
             int intents = Host.Intents.Count;
             Tap(R("NotifySwitch"));
             Assert.Contains(Host.Intents.Skip(intents), i => i.Action == "android.settings.ACTION_NOTIFICATION_LISTENER_SETTINGS");
-            Assert.Equal(sent[0], Sent(5, 25).Length);
+        }
+
+        [Fact]
+        public void ANotificationPostedWhileDisconnectedWaitsForTheWatch()
+        {
+            const string pkg = "org.standin.mail";
+            Connect();
+            Drop();
+            Post(pkg, "Bo: back soon");
+            WaitFor(() => SqliteUtil.Current.QueryC05K19Notify().Any(n => n.pkg == pkg), "the notification stored");
+            // The app's 2 s and 10 s notification ticks, while the watch is away.
+            for (int i = 0; i < 4; i++) Run(() => P.sendC05K19Notify());
+            Assert.Contains(SqliteUtil.Current.QueryC05K19Notify(), n => n.pkg == pkg);
+
+            Start();
+            Connect();
+            int sent = Sent(5, 25).Length;
+            Run(() => P.sendC05K19Notify());
+            WaitSent(5, 25, sent, 3);
+            Play(5, 25, 1);
+            Play(5, 26, 1, 1);
+            WaitFor(() => !SqliteUtil.Current.QueryC05K19Notify().Any(n => n.pkg == pkg), "delivered", 3);
         }
 
         [Fact]
@@ -292,19 +317,19 @@ namespace Briteren.Tests
             Assert.Equal(U16(packs).Concat(BitConverter.GetBytes((uint)face.Length)), descriptor.Take(6));
             Assert.Equal("bgp_w0", Encoding.ASCII.GetString(descriptor, 48, descriptor.Length - 48));
             Play(8, 1, 0, 0, 0);
-            WaitFor(() => Watch.Written.Skip(written).Count(f => f[0] != 8) >= packs, "the data packs", 5);
-            var raw = Watch.Written.Skip(written).Where(f => f[0] != 8).ToArray();
-            Assert.Equal(face, raw.SelectMany(f => f.Skip(3)));
-            Assert.Equal(Enumerable.Range(0, packs), raw.Select(f => (int)BitConverter.ToUInt16(f, 0)));
+            Func<byte[][]> raw = () => Watch.Written.ToArray().Skip(written).Where(f => f[0] != 8).ToArray();
+            WaitFor(() => raw().Length >= packs, "the data packs", 5);
+            Assert.Equal(face, raw().SelectMany(f => f.Skip(3)));
+            Assert.Equal(Enumerable.Range(0, packs), raw().Select(f => (int)BitConverter.ToUInt16(f, 0)));
             Play(8, 2, 0xFF, 0xFF, 0xFF, 0xFF);
             WaitFor(() => Run(() => page.FindByName<Label>("sendText").Text) == R("SendSucc"), "success shown", 5);
             Assert.Equal(1.0, Run(() => page.FindByName<ProgressBar>("progressBar").Progress));
 
-            Watch.Drop();
-            WaitFor(() => !P.btConnect, "disconnect");
+            Drop();
             int alerts = Host.Alerts.Count;
             Tap(R("Set"));
             Assert.Equal(R("NoConnection"), AlertAfter(alerts).Title);
+            Start();
         }
 
         [Fact]

@@ -807,9 +807,10 @@ namespace Briteren.Protocol
         /// </summary>
         public void sendC05K19Notify()
         {
-            // No notification work starts during a watch-face upload. Stored notifications stay in
+            // No notification work starts during a watch-face upload or while the watch is away,
+            // where an announcement would be dropped yet counted. Stored notifications stay in
             // the database until a later call.
-            if (isBlockRuning) return;
+            if (isBlockRuning || !btConnect) return;
             if (sendNotify == null)
             {
                 var notifys = SqliteUtil.Current.QueryC05K19Notify();
