@@ -22,6 +22,15 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
 
         public bool IsScanning { get; private set; }
 
+        /// <summary>The phone has one radio: a new adapter (a new start of the app) ends the last one's scan.</summary>
+        static Adapter live;
+
+        public Adapter()
+        {
+            live?.StopScanningForDevices();
+            live = this;
+        }
+
         static StandInWatch[] Watches()
         {
             lock (InRange)
