@@ -138,21 +138,14 @@ namespace Briteren.Tests
             AppHost.Tap("Sport");
             var sport = AppHost.WaitFor<DoSportPage>();
             int before = AppHost.Sent(3, 12).Length, alerts = Host.Alerts.Count;
-            lock (Adapter.InRange) Adapter.InRange.Remove(AppHost.Watch); // no reconnect meanwhile
-            try
+            AppHost.Away(() =>
             {
-                AppHost.Watch.Drop();
-                AppHost.WaitFor(() => !JHProtocol.Current().btConnect, "disconnect");
                 AppHost.Run(() => ((IButtonController)sport.FindByName<Button>("OptBtn")).SendClicked());
                 AppHost.Settle();
                 Assert.Equal("No Connection", Host.Alerts.Skip(alerts).Single().Title);
                 Assert.True(AppHost.Shows<DoSportPage>());
                 Assert.Equal(before, AppHost.Sent(3, 12).Length);
-            }
-            finally
-            {
-                lock (Adapter.InRange) Adapter.InRange.Add(AppHost.Watch);
-            }
+            });
             AppHost.Connect();
         }
 

@@ -110,6 +110,22 @@ namespace Briteren.Tests
             return main;
         }
 
+        /// <summary>Takes the watch out of range (the link drops, no scan finds it) while the action runs.</summary>
+        public static void Away(Action action)
+        {
+            lock (Adapter.InRange) Adapter.InRange.Remove(Watch);
+            try
+            {
+                Watch.Drop();
+                WaitFor(() => !JHProtocol.Current().btConnect, "disconnect");
+                action();
+            }
+            finally
+            {
+                lock (Adapter.InRange) Adapter.InRange.Add(Watch);
+            }
+        }
+
         /// <summary>Pops pushed and modal pages back to MainPage.</summary>
         public static void ToRoot()
         {

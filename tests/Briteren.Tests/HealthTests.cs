@@ -250,11 +250,8 @@ namespace Briteren.Tests
         {
             AppHost.Connect();
             var heart = OpenHealth<HeartPage>("Heart Rate");
-            lock (Adapter.InRange) Adapter.InRange.Remove(AppHost.Watch);
-            try
+            AppHost.Away(() =>
             {
-                AppHost.Watch.Drop();
-                AppHost.WaitFor(() => !JHProtocol.Current().btConnect, "disconnect");
                 int heartAsks = AppHost.Sent(3, 1).Length, tempAsks = AppHost.Sent(3, 23).Length, alerts = Host.Alerts.Count;
                 AppHost.Tap("Test");
                 WaitAlert(alerts, "No Connection");
@@ -274,14 +271,8 @@ namespace Briteren.Tests
                 AppHost.Settle();
                 Assert.False(AppHost.Shows<SetSleepPage>());
                 Assert.Equal((heartAsks, tempAsks), (AppHost.Sent(3, 1).Length, AppHost.Sent(3, 23).Length));
-            }
-            finally
-            {
-                // Back in range; a scan the app left marked running would not see it, so start the app again (it reconnects).
-                lock (Adapter.InRange) Adapter.InRange.Add(AppHost.Watch);
-                AppHost.Start();
-                AppHost.WaitFor(() => JHProtocol.Current().btConnect, "reconnect");
-            }
+            });
+            AppHost.Connect();
         }
     }
 }

@@ -247,14 +247,14 @@ namespace Briteren.Tests
         {
             const string pkg = "org.standin.mail";
             Connect();
-            Drop();
-            Post(pkg, "Bo: back soon");
-            WaitFor(() => SqliteUtil.Current.QueryC05K19Notify().Any(n => n.pkg == pkg), "the notification stored");
-            // The app's 2 s and 10 s notification ticks, while the watch is away.
-            for (int i = 0; i < 4; i++) Run(() => P.sendC05K19Notify());
-            Assert.Contains(SqliteUtil.Current.QueryC05K19Notify(), n => n.pkg == pkg);
-
-            Start();
+            Away(() =>
+            {
+                Post(pkg, "Bo: back soon");
+                WaitFor(() => SqliteUtil.Current.QueryC05K19Notify().Any(n => n.pkg == pkg), "the notification stored");
+                // The app's 2 s and 10 s notification ticks, while the watch is away.
+                for (int i = 0; i < 4; i++) Run(() => P.sendC05K19Notify());
+                Assert.Contains(SqliteUtil.Current.QueryC05K19Notify(), n => n.pkg == pkg);
+            });
             Connect();
             int sent = Sent(5, 25).Length;
             Run(() => P.sendC05K19Notify());
@@ -325,11 +325,12 @@ namespace Briteren.Tests
             WaitFor(() => Run(() => page.FindByName<Label>("sendText").Text) == R("SendSucc"), "success shown", 5);
             Assert.Equal(1.0, Run(() => page.FindByName<ProgressBar>("progressBar").Progress));
 
-            Drop();
-            int alerts = Host.Alerts.Count;
-            Tap(R("Set"));
-            Assert.Equal(R("NoConnection"), AlertAfter(alerts).Title);
-            Start();
+            Away(() =>
+            {
+                int alerts = Host.Alerts.Count;
+                Tap(R("Set"));
+                Assert.Equal(R("NoConnection"), AlertAfter(alerts).Title);
+            });
         }
 
         [Fact]
