@@ -130,7 +130,10 @@ namespace Xamarin.Forms
 
         static bool Is(string a, string b) => string.Equals(a?.Trim(), b, StringComparison.OrdinalIgnoreCase);
 
-        /// <summary>Taps the button, table cell or list item on the page whose text is the given one.</summary>
+        /// <summary>
+        /// Taps the button, tappable label, table cell (or a button in one) or list row on the page whose
+        /// text is the given one; a list row is found by any text it shows.
+        /// </summary>
         static bool Tap(Element e, string text)
         {
             switch (e)
@@ -138,16 +141,21 @@ namespace Xamarin.Forms
                 case Button b when Is(b.Text, text):
                     ((IButtonController)b).SendClicked();
                     return true;
+                case Label label when Is(label.Text, text) && label.GestureRecognizers.OfType<TapGestureRecognizer>().Any():
+                    label.GestureRecognizers.OfType<TapGestureRecognizer>().First().SendTapped(label);
+                    return true;
                 case TableView t:
-                    var cell = t.Root.SelectMany(section => section).OfType<TextCell>().FirstOrDefault(c => Is(c.Text, text));
-                    if (cell == null) return false;
+                    var cells = t.Root.SelectMany(section => section).ToList();
+                    var cell = cells.OfType<TextCell>().FirstOrDefault(c => Is(c.Text, text));
+                    if (cell == null) return cells.OfType<ViewCell>().Any(c => Tap(c.View, text));
                     typeof(Cell).GetMethod("OnTapped", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic).Invoke(cell, null);
                     return true;
                 case ListView l:
-                    var item = (l.ItemsSource ?? new object[0]).Cast<object>()
-                        .FirstOrDefault(i => Is(i.GetType().GetProperty("Name")?.GetValue(i) as string ?? i.ToString(), text));
-                    if (item == null) return false;
-                    l.SelectedItem = item;
+                    var items = (l.ItemsSource ?? new object[0]).Cast<object>().ToList();
+                    int row = items.FindIndex(i => Is(i.ToString(), text)
+                        || i.GetType().GetProperties().Any(p => p.PropertyType == typeof(string) && p.GetIndexParameters().Length == 0 && Is(p.GetValue(i) as string, text)));
+                    if (row < 0) return false;
+                    l.NotifyRowTapped(row, null);
                     return true;
             }
             return e != null && ((IElementController)e).LogicalChildren.Any(c => Tap(c, text));

@@ -30,14 +30,10 @@ namespace Briteren.Tests
         static HealthListViewModel Row(HomePage home, uint day) => AppHost.Run(() =>
             HomeList(home).ItemsSource.Cast<HealthListViewModel>().FirstOrDefault(h => h.model.Date == day));
 
-        /// <summary>Taps the home list's row for the day as Android's list renderer does (NotifyRowTapped raises ItemTapped).</summary>
+        /// <summary>Taps the home list's row for the day (it shows the date as yyyy/MM/dd).</summary>
         static SportPage TapDay(HomePage home, uint day)
         {
-            AppHost.Run(() =>
-            {
-                var list = HomeList(home);
-                list.NotifyRowTapped(list.ItemsSource.Cast<HealthListViewModel>().ToList().FindIndex(h => h.model.Date == day), null);
-            });
+            AppHost.Tap($"{day / 10000}/{day / 100 % 100:D2}/{day % 100:D2}");
             SportPage page = null;
             AppHost.WaitFor(() => (page = Host.OnScreen().OfType<SportPage>().FirstOrDefault(p => AppHost.Run(() => ((SportViewModel)p.BindingContext).Date) == day)) != null, "SportPage of " + day);
             return page;
@@ -88,11 +84,8 @@ namespace Briteren.Tests
             AppHost.Tap("START");
             var param = AppHost.WaitFor<SetSportParam>();
             int before = AppHost.Sent(3, 12).Length;
-            AppHost.Run(() =>
-            {
-                param.FindByName<SwitchCell>("RunCell").On = true;
-                ((Button)((Grid)param.FindByName<ViewCell>("StartCell").View).Children[0]).SendClicked();
-            });
+            AppHost.Run(() => param.FindByName<SwitchCell>("RunCell").On = true);
+            AppHost.Tap(Briteren.Resources.Resource.StartMove);
             Assert.Equal(new byte[] { 1, 1, 0 }, AppHost.WaitSent(3, 12, before));
             AppHost.WaitFor<DoSportPage>();
 
@@ -179,11 +172,7 @@ namespace Briteren.Tests
             // DatePickerPage (opened by the date label): OK keeps the chosen range, Recent the latest days.
             DatePickerPage OpenPicker()
             {
-                AppHost.Run(() =>
-                {
-                    var label = ((StackLayout)home.Content).Children.OfType<Label>().First();
-                    ((TapGestureRecognizer)label.GestureRecognizers[0]).SendTapped(label);
-                });
+                AppHost.Tap(AppHost.Run(() => HomeViewModel.Instacne.DateLabel));
                 return AppHost.WaitFor<DatePickerPage>();
             }
             var picker = OpenPicker();

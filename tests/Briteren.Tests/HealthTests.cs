@@ -71,11 +71,7 @@ namespace Briteren.Tests
                 Assert.True(AppHost.Run(() => page.FindByName<Button>("btnToday").IsVisible));
                 Assert.Equal(new[] { "60", "81", "70" }, vm.Hearts.Select(h => h.val));
 
-                AppHost.Run(() =>
-                {
-                    var link = Find<Label>(page, l => l.Text == "See Detail");
-                    ((TapGestureRecognizer)link.GestureRecognizers[0]).SendTapped(link);
-                });
+                AppHost.Tap("See Detail");
                 var detail = AppHost.WaitFor<HeartDetailPage>();
                 var entries = AppHost.Run(() => Find<ChartView>(detail, c => true).Chart.Entries.Select(e => (e.Label, e.Value)).ToArray());
                 Assert.Equal(new[] { ("10", 75f), ("11", 60f) }, entries);
@@ -116,15 +112,13 @@ namespace Briteren.Tests
             {
                 page.FindByName<EntryCell>("HeartGapCell").Text = "17";
                 page.FindByName<SwitchCell>("HeartOnCell").On = on;
-                OkButton(page).SendClicked();
             });
+            AppHost.Tap("OK");
             Assert.Equal(new byte[] { (byte)(on ? 1 : 0), 17 }, AppHost.WaitSent(1, 12, before));
             AppHost.WaitFor<MainPage>();
             AppHost.Play(1, 12, 1);
             AppHost.WaitFor(() => SqliteUtil.Current.QuerySetting() is var s && s.HeartGap == 17 && s.HeartOn == on, "the setting stored", 5);
         }
-
-        static Button OkButton(SetHeartGapPage page) => (Button)((Grid)page.FindByName<ViewCell>("StartCell").View).Children[0];
 
         [Fact]
         public void AnOutOfRangeOrNonNumericIntervalIsRefusedAndNothingIsSent()
@@ -138,7 +132,8 @@ namespace Briteren.Tests
             foreach (var text in new[] { "61", "x" })
             {
                 int alerts = Host.Alerts.Count;
-                AppHost.Run(() => { page.FindByName<EntryCell>("HeartGapCell").Text = text; OkButton(page).SendClicked(); });
+                AppHost.Run(() => page.FindByName<EntryCell>("HeartGapCell").Text = text);
+                AppHost.Tap("OK");
                 WaitAlert(alerts, "");
                 lock (Host.Alerts) Assert.StartsWith(text == "x" ? "Parameter has 0 value" : "Input value is illegal", Host.Alerts.Last().Message);
             }

@@ -49,8 +49,6 @@ namespace Briteren.Tests
             Connect();
         }
 
-        /// <summary>The OK button in the page's StartCell (the console tap does not reach into a ViewCell).</summary>
-        static void Ok(Page page) => Run(() => ((IButtonController)((Grid)page.FindByName<ViewCell>("StartCell").View).Children.OfType<Button>().First()).SendClicked());
 
         static void Entries(Page page, params (string name, string text)[] cells) =>
             Run(() => { foreach (var c in cells) page.FindByName<EntryCell>(c.name).Text = c.text; });
@@ -71,13 +69,13 @@ namespace Briteren.Tests
             var page = WaitFor<SetGoal>();
             int sent = Sent(1, 2).Length, alerts = Host.Alerts.Count;
             Entries(page, ("KCalGoalCell", "321"), ("StepGoalCell", "7001"), ("DistanceGoalCell", "4321"), ("TotalMinGoalCell", "241"));
-            Ok(page);
+            Tap(R("OK"));
             Assert.Equal(R("InvalidValue"), AlertAfter(alerts).Message);
             Assert.Equal(sent, Sent(1, 2).Length);
             Assert.True(Shows<SetGoal>());
 
             Entries(page, ("TotalMinGoalCell", "45"));
-            Ok(page);
+            Tap(R("OK"));
             Assert.Equal(U16(7001).Concat(U16(321)).Concat(U16(4321)).Concat(U16(45)).Concat(new byte[] { 0 }), WaitSent(1, 2, sent));
             WaitFor(() => !Shows<SetGoal>(), "the page closed");
             Func<GoalViewModel, (int, int, int, int)> goals = g => (g.Step, g.Kcal, g.Distance, g.Minutes);
@@ -97,13 +95,13 @@ namespace Briteren.Tests
             var page = WaitFor<SetUserInfo>();
             int sent = Sent(1, 3).Length, alerts = Host.Alerts.Count;
             Entries(page, ("WeightCell", "150"), ("HeightCell", "181"));
-            Ok(page);
+            Tap(R("OK"));
             Assert.Equal(R("InvalidValue"), AlertAfter(alerts).Message);
             Assert.Equal(sent, Sent(1, 3).Length);
 
             int times = Sent(1, 0).Length;
             Entries(page, ("WeightCell", "73"));
-            Ok(page);
+            Tap(R("OK"));
             Assert.Equal(new byte[] { 181, 73, 0, 0 }, WaitSent(1, 3, sent));
             var info = SqliteUtil.Current.QueryUserInfo();
             Assert.Equal((73, 181), (info.Weight, info.Height));
