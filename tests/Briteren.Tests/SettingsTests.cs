@@ -2,12 +2,12 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Text;
 using Android.App;
 using Android.Service.Notification;
 using Android.StandIn;
 using Briteren.Protocol;
+using Resource = Briteren.Resources.Resource;
 using Xamarin.Forms;
 using Xunit;
 using static Briteren.Tests.AppHost;
@@ -19,8 +19,6 @@ namespace Briteren.Tests
     {
         static JHProtocol P => JHProtocol.Current();
 
-        /// <summary>A text of the app's Resources (its generated class is internal).</summary>
-        static string R(string name) => (string)typeof(MinePage).Assembly.GetType("Briteren.Resources.Resource").GetProperty(name, BindingFlags.Static | BindingFlags.NonPublic).GetValue(null);
 
         /// <summary>The watch answers the time frame MinePage's link check sends.</summary>
         static void TimeReply() => Play(1, 0, 0, (byte)'A', (byte)'5', (byte)'X', (byte)'X', 1, 0, 2, 240, 0, 24, 1);
@@ -28,7 +26,7 @@ namespace Briteren.Tests
         static MinePage Mine()
         {
             Connect();
-            Tap(R("Mine"));
+            Tap(Resource.Mine);
             var mine = WaitFor<MinePage>();
             Settle(100);
             TimeReply();
@@ -65,17 +63,17 @@ namespace Briteren.Tests
         public void GoalsAreSentUsedByTheRingsAndKeptAfterARestart_OutOfRangeRefused()
         {
             Mine();
-            Tap(R("GoalSet"));
+            Tap(Resource.GoalSet);
             var page = WaitFor<SetGoal>();
             int sent = Sent(1, 2).Length, alerts = Host.Alerts.Count;
             Entries(page, ("KCalGoalCell", "321"), ("StepGoalCell", "7001"), ("DistanceGoalCell", "4321"), ("TotalMinGoalCell", "241"));
-            Tap(R("OK"));
-            Assert.Equal(R("InvalidValue"), AlertAfter(alerts).Message);
+            Tap(Resource.OK);
+            Assert.Equal(Resource.InvalidValue, AlertAfter(alerts).Message);
             Assert.Equal(sent, Sent(1, 2).Length);
             Assert.True(Shows<SetGoal>());
 
             Entries(page, ("TotalMinGoalCell", "45"));
-            Tap(R("OK"));
+            Tap(Resource.OK);
             Assert.Equal(U16(7001).Concat(U16(321)).Concat(U16(4321)).Concat(U16(45)).Concat(new byte[] { 0 }), WaitSent(1, 2, sent));
             WaitFor(() => !Shows<SetGoal>(), "the page closed");
             Func<GoalViewModel, (int, int, int, int)> goals = g => (g.Step, g.Kcal, g.Distance, g.Minutes);
@@ -91,17 +89,17 @@ namespace Briteren.Tests
         public void UserInfoIsSentStoredAndCarriedByTheNextTimeFrame_OutOfRangeRefused()
         {
             Mine();
-            Tap(R("Personal"));
+            Tap(Resource.Personal);
             var page = WaitFor<SetUserInfo>();
             int sent = Sent(1, 3).Length, alerts = Host.Alerts.Count;
             Entries(page, ("WeightCell", "150"), ("HeightCell", "181"));
-            Tap(R("OK"));
-            Assert.Equal(R("InvalidValue"), AlertAfter(alerts).Message);
+            Tap(Resource.OK);
+            Assert.Equal(Resource.InvalidValue, AlertAfter(alerts).Message);
             Assert.Equal(sent, Sent(1, 3).Length);
 
             int times = Sent(1, 0).Length;
             Entries(page, ("WeightCell", "73"));
-            Tap(R("OK"));
+            Tap(Resource.OK);
             Assert.Equal(new byte[] { 181, 73, 0, 0 }, WaitSent(1, 3, sent));
             var info = SqliteUtil.Current.QueryUserInfo();
             Assert.Equal((73, 181), (info.Weight, info.Height));
@@ -116,7 +114,7 @@ namespace Briteren.Tests
         {
             Mine();
             var before = SqliteUtil.Current.QueryC01K04Unit();
-            Tap(R("Unit"));
+            Tap(Resource.Unit);
             var page = WaitFor<UnitPage>();
             Run(() =>
             {
@@ -129,7 +127,7 @@ namespace Briteren.Tests
 
             Tap("back");
             WaitFor<MinePage>();
-            Tap(R("Unit"));
+            Tap(Resource.Unit);
             page = WaitFor<UnitPage>();
             Assert.Equal(new[] { unit.Distance == 1, unit.Weight == 1, unit.TimeForat == 1 },
                 Run(() => new[] { "MileCell", "LBCell", "H12Cell" }.Select(n => page.FindByName<SwitchCell>(n).On).ToArray()));
@@ -152,7 +150,7 @@ namespace Briteren.Tests
                 "the states stored", 5);
 
             Restart();
-            Tap(R("Mine"));
+            Tap(Resource.Mine);
             mine = WaitFor<MinePage>();
             Assert.Equal(want, Run(() => cells.Select(c => mine.FindByName<SwitchCell>(c.Item1).On).ToArray()));
             TimeReply();
@@ -164,7 +162,7 @@ namespace Briteren.Tests
             Mine();
             int sent = Sent(3, 7).Length;
             Host.Answers.Enqueue(true);
-            Tap(R("Device"));
+            Tap(Resource.Device);
             Assert.Equal(new byte[] { 0 }, WaitSent(3, 7, sent));
             Play(3, 7, 1);
             WaitFor(() => !P.btConnect && !Watch.IsConnected, "disconnect");
@@ -181,13 +179,13 @@ namespace Briteren.Tests
         public void FindPhoneVibratesAndAcksUntilAPageIsOpened()
         {
             Connect();
-            Tap(R("Clock"));
+            Tap(Resource.Clock);
             WaitFor<ClockPrewOpt>();
             int sent = Sent(1, 13).Length;
             Play(1, 13);
             Assert.Equal(new byte[] { 1 }, WaitSent(1, 13, sent));
             WaitFor(() => Xamarin.Essentials.Vibration.IsVibrating, "vibration", 5);
-            Tap(R("Mine"));
+            Tap(Resource.Mine);
             WaitFor<MinePage>();
             WaitFor(() => !Xamarin.Essentials.Vibration.IsVibrating, "vibration stopped", 2);
             Assert.False(P.isFindPhoneVib);
@@ -218,7 +216,7 @@ namespace Briteren.Tests
             Play(5, 26, 1, 2);
             WaitFor(() => !SqliteUtil.Current.QueryC05K19Notify().Any(n => n.pkg == pkg), "the row removed", 3);
 
-            Tap(R("NotifyList"));
+            Tap(Resource.NotifyList);
             var page = WaitFor<NotifyAppPage>();
             Run(() =>
             {
@@ -236,7 +234,7 @@ namespace Briteren.Tests
             Tap("back");
             WaitFor<MinePage>();
             int intents = Host.Intents.Count;
-            Tap(R("NotifySwitch"));
+            Tap(Resource.NotifySwitch);
             Assert.Contains(Host.Intents.Skip(intents), i => i.Action == "android.settings.ACTION_NOTIFICATION_LISTENER_SETTINGS");
         }
 
@@ -286,7 +284,7 @@ namespace Briteren.Tests
         static string Crop(CuteImagePage page, string button, string action)
         {
             int pending = Host.PendingResults.Count;
-            Tap(R(button));
+            Tap(button);
             WaitFor(() => Host.PendingResults.Count > pending, action);
             var r = Host.PendingResults[pending];
             Assert.Equal(action, r.Intent.Action);
@@ -301,15 +299,15 @@ namespace Briteren.Tests
         public void CustomWatchFaceIsCroppedConvertedAndUploaded_NotConnectedIsRefused()
         {
             Connect();
-            Tap(R("Clock"));
+            Tap(Resource.Clock);
             WaitFor<ClockPrewOpt>();
-            Tap(R("CustomWatch"));
+            Tap(Resource.CustomWatch);
             var page = WaitFor<CuteImagePage>();
-            Crop(page, "FromAlbum", "android.intent.action.PICK");
-            var face = File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(Crop(page, "FromCamera", "android.media.action.IMAGE_CAPTURE")), "bgp_w0"));
+            Crop(page, Resource.FromAlbum, "android.intent.action.PICK");
+            var face = File.ReadAllBytes(Path.Combine(Path.GetDirectoryName(Crop(page, Resource.FromCamera, "android.media.action.IMAGE_CAPTURE")), "bgp_w0"));
 
             int sent = Sent(8, 1).Length, written = Watch.Written.Count;
-            Tap(R("Set"));
+            Tap(Resource.Set);
             var descriptor = WaitSent(8, 1, sent);
             int packs = (face.Length + 124) / 125;
             Assert.Equal(U16(packs).Concat(BitConverter.GetBytes((uint)face.Length)), descriptor.Take(6));
@@ -320,14 +318,14 @@ namespace Briteren.Tests
             Assert.Equal(face, raw().SelectMany(f => f.Skip(3)));
             Assert.Equal(Enumerable.Range(0, packs), raw().Select(f => (int)BitConverter.ToUInt16(f, 0)));
             Play(8, 2, 0xFF, 0xFF, 0xFF, 0xFF);
-            WaitFor(() => Run(() => page.FindByName<Label>("sendText").Text) == R("SendSucc"), "success shown", 5);
+            WaitFor(() => Run(() => page.FindByName<Label>("sendText").Text) == Resource.SendSucc, "success shown", 5);
             Assert.Equal(1.0, Run(() => page.FindByName<ProgressBar>("progressBar").Progress));
 
             Away(() =>
             {
                 int alerts = Host.Alerts.Count;
-                Tap(R("Set"));
-                Assert.Equal(R("NoConnection"), AlertAfter(alerts).Title);
+                Tap(Resource.Set);
+                Assert.Equal(Resource.NoConnection, AlertAfter(alerts).Title);
             });
         }
 
@@ -335,9 +333,9 @@ namespace Briteren.Tests
         public void PrivacyPageShowsTheTerms_AgreeStoresConsent_NoEndsTheApp()
         {
             Mine();
-            Tap(R("UserServ"));
+            Tap(Resource.UserServ);
             var page = WaitFor<UserServPriv>();
-            Assert.Equal(R("UserServContent"), Run(() => ((Label)((StackLayout)((ScrollView)page.Content).Content).Children[0]).Text));
+            Assert.Equal(Resource.UserServContent, Run(() => ((Label)((StackLayout)((ScrollView)page.Content).Content).Children[0]).Text));
             Assert.False(Run(() => page.FindByName<Button>("AgreeBtn").IsVisible));
             Tap("back");
             WaitFor<MinePage>();
@@ -352,7 +350,7 @@ namespace Briteren.Tests
                 Run(() => link.PerformClick());
                 page = WaitFor<UserServPriv>();
                 Assert.True(Run(() => page.FindByName<Button>("AgreeBtn").IsVisible && page.FindByName<Button>("NoBtn").IsVisible));
-                Tap(R(agree ? "Agree" : "No"));
+                Tap(agree ? Resource.Agree : Resource.No);
                 if (agree)
                 {
                     WaitFor(() => !Shows<UserServPriv>() && Shows<MainPage>(), "the page closed");
