@@ -50,6 +50,7 @@ namespace Briteren.Tests
                 int asks = AppHost.Sent(3, 1).Length, acks = AppHost.Sent(6, 1).Length;
                 AppHost.Tap("Test");
                 Assert.Equal(new byte[] { 1 }, AppHost.WaitSent(3, 1, asks));
+                AppHost.Play(3, 1, 1);  // the worn watch's status reply
                 Assert.True(AppHost.Run(() => vm.TestVisible && !vm.StartVisible));
 
                 var now = DateTime.Now;
@@ -60,7 +61,7 @@ namespace Briteren.Tests
                 Assert.Single(SqliteUtil.Current.QueryC06K01RealTimeHeartByDate(Day(now)), h => h.StartTime == t);
                 AppHost.WaitFor(() => AppHost.Run(() => vm.HeartVisible && vm.StartVisible && !vm.TestVisible), "the result", 5);
                 Assert.Equal("75 bpm", vm.HeartVal);
-                Assert.Contains(vm.Hearts, h => h.val == "75" && h.bloodpress == "80/120" && h.xueyang == "98" && h.StartTime == now.ToString("HH:mm"));
+                Assert.Contains(vm.Hearts, h => h.val == "75" && h.bloodpress == "80/120" && h.xueyang == "98" && h.StartTime == DatetimeToTimestamp.GetDateTime((int)t).ToString("HH:mm"));
 
                 // Yesterday's samples from the watch; the picker shows that day, its detail the hourly averages.
                 var y = now.Date.AddDays(-1);
@@ -207,6 +208,7 @@ namespace Briteren.Tests
                 int stored = SqliteUtil.Current.QueryC06K17RealTimeTempToday().Count(x => x.Value == 365);
                 AppHost.Tap("Test");
                 Assert.Equal(new byte[] { 1 }, AppHost.WaitSent(3, 23, asks));
+                AppHost.Play(3, 23, 1);  // the worn watch's status reply
                 Assert.True(AppHost.Run(() => vm.TestVisible && !vm.StartVisible));
                 AppHost.Play(6, 11, 0x6D, 0x01);
                 Assert.Equal(new byte[] { 1 }, AppHost.WaitSent(6, 11, acks));
