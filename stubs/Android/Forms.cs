@@ -3,6 +3,7 @@
 // OnAppearing/OnDisappearing as the Android renderers give them, and alerts are answered by the run.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Reflection;
@@ -14,6 +15,7 @@ using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
 using Android.StandIn;
+using Microcharts.Forms;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 
@@ -111,9 +113,23 @@ namespace Xamarin.Forms
         static readonly ConditionalWeakTable<Page, object> watched = new ConditionalWeakTable<Page, object>();
         static readonly ConditionalWeakTable<Page, object> renderers = new ConditionalWeakTable<Page, object>();
 
-        /// <summary>A typed line: a tab's number or title selects it; "back" is the back button.</summary>
+        /// <summary>
+        /// A typed line: a tab's number or title selects it; "back" is the back button; "show" prints the page
+        /// on top and "set n value" sets its field n.
+        /// </summary>
         static void Command(string line)
         {
+            var words = line.Split(new[] { ' ' }, 3);
+            if (Is(line, "show"))
+            {
+                Show();
+                return;
+            }
+            if (words.Length == 3 && Is(words[0], "set") && int.TryParse(words[1], out var field))
+            {
+                Set(field, words[2]);
+                return;
+            }
             if (line == "back")
             {
                 if (app?.MainPage?.Navigation.ModalStack.Count > 0) app.MainPage.Navigation.PopModalAsync();
@@ -152,13 +168,121 @@ namespace Xamarin.Forms
                     return true;
                 case ListView l:
                     var items = (l.ItemsSource ?? new object[0]).Cast<object>().ToList();
-                    int row = items.FindIndex(i => Is(i.ToString(), text)
-                        || i.GetType().GetProperties().Any(p => p.PropertyType == typeof(string) && p.GetIndexParameters().Length == 0 && Is(p.GetValue(i) as string, text)));
+                    int row = items.FindIndex(i => Shows(i, text));
                     if (row < 0) return false;
                     l.NotifyRowTapped(row, null);
                     return true;
+                case SelectableItemsView v:
+                    var item = (v.ItemsSource ?? new object[0]).Cast<object>().FirstOrDefault(i => Shows(i, text));
+                    if (item == null) return false;
+                    v.SelectedItem = item;
+                    return true;
             }
             return e != null && ((IElementController)e).LogicalChildren.Any(c => Tap(c, text));
+        }
+
+        /// <summary>True when the item's own text, or one of its texts, is the given one.</summary>
+        static bool Shows(object item, string text) => Is(item.ToString(), text) || Texts(item).Any(t => Is(t, text));
+
+        static IEnumerable<string> Texts(object item) =>
+            item.GetType().GetProperties().Where(p => p.PropertyType == typeof(string) && p.GetIndexParameters().Length == 0)
+                .Select(p => p.GetValue(item) as string).Where(t => !string.IsNullOrEmpty(t));
+
+        /// <summary>The fields the last show numbered.</summary>
+        static List<Element> fields = new List<Element>();
+
+        /// <summary>Prints what the page on top shows, one line an item; each field that can be set gets its number.</summary>
+        static void Show()
+        {
+            var page = Chain().LastOrDefault();
+            fields = new List<Element>();
+            if (page == null) return;
+            Host.Write("[show] " + page.GetType().Name + (string.IsNullOrEmpty(page.Title) ? "" : " \"" + page.Title + "\""));
+            foreach (var line in Lines(page))
+                Host.Write("  " + line);
+        }
+
+        static string Field(Element e, string text)
+        {
+            fields.Add(e);
+            return "(" + fields.Count + ") " + text;
+        }
+
+        static string OnOff(bool on) => on ? "on" : "off";
+
+        static IEnumerable<string> Text(string text) => string.IsNullOrWhiteSpace(text) ? new string[0] : new[] { text };
+
+        /// <summary>What an element and the elements in it show, a line each; a hidden view shows nothing.</summary>
+        static IEnumerable<string> Lines(Element e)
+        {
+            if (e is VisualElement visual && !visual.IsVisible) return new string[0];
+            switch (e)
+            {
+                case Label l: return Text(l.Text ?? string.Concat(l.FormattedText?.Spans.Select(x => x.Text) ?? new string[0]));
+                case Button b: return string.IsNullOrWhiteSpace(b.Text) ? new string[0] : new[] { "[" + b.Text + "]" };
+                case Entry entry: return new[] { Field(entry, entry.Placeholder + ": " + entry.Text) };
+                case EntryCell cell: return new[] { Field(cell, cell.Label + ": " + cell.Text) };
+                case Switch s: return new[] { Field(s, OnOff(s.IsToggled)) };
+                case SwitchCell cell: return new[] { Field(cell, cell.Text + ": " + OnOff(cell.On)) };
+                case CheckBox c: return new[] { Field(c, OnOff(c.IsChecked)) };
+                case TextCell cell: return Text(cell.Text + (string.IsNullOrEmpty(cell.Detail) ? "" : " - " + cell.Detail));
+                case DatePicker d: return new[] { Field(d, d.Date.ToString("yyyy-MM-dd")) };
+                case TimePicker t: return new[] { Field(t, t.Time.ToString(@"hh\:mm")) };
+                case ProgressBar p: return new[] { "progress " + Math.Round(p.Progress * 100) + " %" };
+                case ChartView c: return new[] { "chart " + string.Join("  ", (c.Chart?.Entries ?? new Microcharts.Entry[0]).Select(x => x.Label + "=" + x.Value)) };
+                case ViewCell cell: return Lines(cell.View);
+                case TableView t: return t.Root.SelectMany(section => Text(section.Title).Concat(section.SelectMany(Lines)));
+                case ListView l: return ((ITemplatedItemsView<Cell>)l).TemplatedItems.Select(cell => Row(Lines(cell), cell.BindingContext));
+                case ItemsView v: return (v.ItemsSource ?? new object[0]).Cast<object>().Select(i => Row(Item(v, i), i));
+            }
+            return ((IElementController)e).LogicalChildren.SelectMany(Lines);
+        }
+
+        /// <summary>What an item of a collection view shows through its template.</summary>
+        static IEnumerable<string> Item(ItemsView v, object item)
+        {
+            var template = v.ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, v) : v.ItemTemplate;
+            if (!(template?.CreateContent() is View view)) return new string[0];
+            view.BindingContext = item;
+            return Lines(view);
+        }
+
+        /// <summary>A list row: what its template shows, else the item's own texts.</summary>
+        static string Row(IEnumerable<string> shown, object item)
+        {
+            var texts = shown.ToList();
+            if (texts.Count == 0 && item != null)
+                texts = Texts(item).DefaultIfEmpty(item.ToString()).ToList();
+            return "- " + string.Join(" | ", texts);
+        }
+
+        /// <summary>Sets field n of the last show as a person would; a value the field can't take changes nothing.</summary>
+        static void Set(int n, string value)
+        {
+            if (n < 1 || n > fields.Count)
+            {
+                Host.Write("[host] no field " + n + " (type show)");
+                return;
+            }
+            bool? on = Is(value, "on") ? true : Is(value, "off") ? false : (bool?)null;
+            switch (fields[n - 1])
+            {
+                case Entry entry: entry.Text = value; entry.SendCompleted(); break;
+                case EntryCell cell: cell.Text = value; cell.SendCompleted(); break;
+                case Switch s when on != null: s.IsToggled = on.Value; break;
+                case SwitchCell cell when on != null: cell.On = on.Value; break;
+                case CheckBox c when on != null: c.IsChecked = on.Value; break;
+                case DatePicker d when DateTime.TryParseExact(value, "yyyy-MM-dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var date):
+                    d.Date = date;
+                    break;
+                case TimePicker t when TimeSpan.TryParseExact(value, @"h\:mm", CultureInfo.InvariantCulture, out var time) && time < TimeSpan.FromDays(1):
+                    t.Time = time;
+                    break;
+                default:
+                    Host.Write("[host] field " + n + " can't take '" + value + "'");
+                    return;
+            }
+            Host.Write("  -> " + value);
         }
 
         internal static void Load(Application application)
@@ -203,7 +327,7 @@ namespace Xamarin.Forms
                 p.SendAppearing();
                 Render(p);
                 if (p is TabbedPage t)
-                    Host.Write("[tabs] " + string.Join("  ", t.Children.Select((c, i) => (i + 1) + ") " + c.Title)) + "  (type a tab number or title, a button, cell or list item text, or back)");
+                    Host.Write("[tabs] " + string.Join("  ", t.Children.Select((c, i) => (i + 1) + ") " + c.Title)) + "  (type a tab number or title, a button, cell or list item text, back, show or set)");
             }
         }
 

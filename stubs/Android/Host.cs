@@ -96,6 +96,8 @@ namespace Android.StandIn
         public static readonly List<Intent> Intents = new List<Intent>();
         public static readonly List<Activity> Activities = new List<Activity>();
         public static readonly List<PendingResult> PendingResults = new List<PendingResult>();
+        /// <summary>Raised with each request for a result that an app outside this one is to answer.</summary>
+        public static event Action<PendingResult> ResultRequested;
         /// <summary>Type names of the pages shown, in order.</summary>
         public static readonly List<string> Shown = new List<string>();
         public static Action<string> Output = Console.WriteLine;
@@ -191,7 +193,11 @@ namespace Android.StandIn
             }
             Write("[host] intent " + intent.Action);
             if (requestCode >= 0 && from is Activity a)
-                lock (PendingResults) PendingResults.Add(new PendingResult { From = a, Intent = intent, RequestCode = requestCode });
+            {
+                var r = new PendingResult { From = a, Intent = intent, RequestCode = requestCode };
+                lock (PendingResults) PendingResults.Add(r);
+                ResultRequested?.Invoke(r);
+            }
         }
 
         /// <summary>Process.KillProcess: the main loop ends; the launcher then exits.</summary>
@@ -217,6 +223,9 @@ namespace Android.StandIn
         static readonly Queue<string> typed = new Queue<string>();
         public static volatile bool InputEnded;
 
+        /// <summary>What the phone or the watch does with a typed line before it taps the screen; true when it took the line.</summary>
+        public static Func<string, bool> Outside;
+
         /// <summary>What a typed line does when no dialog waits for it (taps on the screen).</summary>
         public static Action<string> Command
         {
@@ -239,7 +248,7 @@ namespace Android.StandIn
                     w = waiting; waiting = null;
                 }
                 if (w != null) w(line);
-                else if (line.Length > 0) Post(() => command?.Invoke(line));
+                else if (line.Length > 0 && Outside?.Invoke(line) != true) Post(() => command?.Invoke(line));
             }
         }
 

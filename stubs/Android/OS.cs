@@ -11,7 +11,8 @@ namespace Android.OS
 
     public static class Build
     {
-        public static string Brand => "standin";
+        /// <summary>The phone's brand: BRITEREN_BRAND, else "standin".</summary>
+        public static string Brand => System.Environment.GetEnvironmentVariable("BRITEREN_BRAND") ?? "standin";
     }
 
     public static class Environment

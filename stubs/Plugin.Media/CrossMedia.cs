@@ -18,7 +18,7 @@ namespace Plugin.Media
     {
         static string Folder =>
             Environment.GetEnvironmentVariable("BRITEREN_GALLERY")
-            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "Pictures");
+            ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), "Pictures");
 
         public bool IsPickPhotoSupported => Directory.Exists(Folder);
 

@@ -1,8 +1,9 @@
 // Stand-in for the watch (a device): one GATT service 0000ae3a with the write characteristic 0000ae3b and
 // the notify characteristic 0000ae3c. It keeps every byte array the app writes and never answers by
-// itself: a run plays the watch with Notify.
+// itself: a run plays the watch with Notify, and may answer what the app writes through Wrote.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 
 namespace Robotics.Mobile.Core.Bluetooth.LE
@@ -25,8 +26,8 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
         /// <summary>Each connection discovers its own service and characteristics, as a new GATT session does.</summary>
         internal void NewSession()
         {
-            write = new StandInCharacteristic(WriteId, CharacteristicPropertyType.WriteWithoutResponse, Written);
-            notify = new StandInCharacteristic(NotifyId, CharacteristicPropertyType.Notify | CharacteristicPropertyType.Read, null);
+            write = new StandInCharacteristic(WriteId, CharacteristicPropertyType.WriteWithoutResponse, Written, f => Wrote?.Invoke(f));
+            notify = new StandInCharacteristic(NotifyId, CharacteristicPropertyType.Notify | CharacteristicPropertyType.Read, null, null);
             service = new StandInService(ServiceId, new ICharacteristic[] { write, notify });
             Services.Clear();
         }
@@ -42,6 +43,18 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
 
         /// <summary>Every byte array the app wrote, in order.</summary>
         public readonly List<byte[]> Written = new List<byte[]>();
+        /// <summary>Raised with each byte array the app writes, once it is kept in Written.</summary>
+        public event Action<byte[]> Wrote;
+
+        /// <summary>A frame as the watch sends it: cmd, key, total length, payload, 0xFF ^ every earlier byte.</summary>
+        public static byte[] Frame(byte cmd, byte key, params byte[] payload)
+        {
+            var f = new byte[payload.Length + 4];
+            f[0] = cmd; f[1] = key; f[2] = (byte)f.Length;
+            payload.CopyTo(f, 3);
+            f[f.Length - 1] = (byte)f.Take(f.Length - 1).Aggregate(0xFF, (x, b) => x ^ b);
+            return f;
+        }
 
         public void DiscoverServices()
         {
@@ -95,15 +108,17 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
 
     class StandInCharacteristic : ICharacteristic
     {
-        public StandInCharacteristic(Guid id, CharacteristicPropertyType properties, List<byte[]> written)
+        public StandInCharacteristic(Guid id, CharacteristicPropertyType properties, List<byte[]> written, Action<byte[]> wrote)
         {
             ID = id;
             Properties = properties;
             Written = written;
+            this.wrote = wrote;
         }
 
         bool updating;
         readonly List<byte[]> Written;
+        readonly Action<byte[]> wrote;
         public event EventHandler<CharacteristicReadEventArgs> ValueUpdated;
         public Guid ID { get; }
         public CharacteristicPropertyType Properties { get; }
@@ -115,6 +130,7 @@ namespace Robotics.Mobile.Core.Bluetooth.LE
         {
             lock (Written)
                 Written.Add((byte[])data.Clone());
+            wrote?.Invoke((byte[])data.Clone());
         }
 
         public void StartUpdates()

@@ -139,14 +139,7 @@ namespace Briteren.Tests
         }
 
         /// <summary>A frame as the watch sends it: cmd, key, total length, payload, 0xFF ^ every earlier byte.</summary>
-        public static byte[] Frame(byte cmd, byte key, params byte[] payload)
-        {
-            var f = new byte[payload.Length + 4];
-            f[0] = cmd; f[1] = key; f[2] = (byte)f.Length;
-            payload.CopyTo(f, 3);
-            f[f.Length - 1] = (byte)f.Take(f.Length - 1).Aggregate(0xFF, (x, b) => x ^ b);
-            return f;
-        }
+        public static byte[] Frame(byte cmd, byte key, params byte[] payload) => StandInWatch.Frame(cmd, key, payload);
 
         /// <summary>Plays the watch: sends one frame to the app (spaced, as the app drops a repeat within 50 ms).</summary>
         public static void Play(byte cmd, byte key, params byte[] payload)
