@@ -8,6 +8,7 @@ using Xamarin.Essentials;
 using System.Net.Http;
 using System.Security.Cryptography;
 using System.Collections.Generic;
+using System.Globalization;
 
 
 namespace Briteren
@@ -80,13 +81,12 @@ namespace Briteren
 
             int currTime = DatetimeToTimestamp.GetTimeStamp(DateTime.Now);
 
-            // 1800 seconds is 30 minutes. The stamp below is updated on every resume, so the
-            // window counts from the latest resume, not the latest request.
+            // 1800 seconds is 30 minutes, counted from the latest request.
             if(currTime - lastReqWeatherTime > 1800)
             {                
             	GetWeatherByBaidu();	
+                lastReqWeatherTime = currTime;
             }
-            lastReqWeatherTime = currTime;
 		}
 
         /// <summary>
@@ -173,9 +173,9 @@ namespace Briteren
                     //天气编号：天气情况：0-晴，1-雨，2-多云，3-雪
                     if(text != "" && temp !="")
                     {
-                        // A negative value or one with a decimal point makes ToByte throw; the
-                        // catch then drops the whole update, so nothing is stored or sent.
-                        byte iTemp = Convert.ToByte(temp);
+                        // A negative value goes out as its two's-complement byte (-3 is 253); one
+                        // with a decimal point makes ToSByte throw and the catch drops the update.
+                        byte iTemp = (byte)Convert.ToSByte(temp);
                         Header header = new Header();
                         byte[] data = new byte[2] ;
                         data[0] = iTemp;
@@ -237,7 +237,7 @@ namespace Briteren
                     string ak = "<BAIDU_GEOCODING_AK>";
                     string sk = "<BAIDU_GEOCODING_SK>";
                     string uri = "/reverse_geocoding/v3/";
-                    string strloc = location.Latitude.ToString() + "," + location.Longitude.ToString();
+                    string strloc = location.Latitude.ToString(CultureInfo.InvariantCulture) + "," + location.Longitude.ToString(CultureInfo.InvariantCulture);
 
                     Dictionary<string, string> httpMap = new Dictionary<string, string>();
                     httpMap.Add("ak", ak );
@@ -504,8 +504,8 @@ namespace Briteren
 
             if(temperature.Length > 0 && weather.Length > 0)
             {
-                byte iTemp = Convert.ToByte(temperature);
-                byte iWindpower = Convert.ToByte(windpower);
+                byte iTemp = (byte)Convert.ToSByte(temperature);
+                byte iWindpower = Convert.ToByte(windpower.TrimStart('≤'));
                 byte iHumidity = Convert.ToByte(humidity);
 
                 Header header = new Header();

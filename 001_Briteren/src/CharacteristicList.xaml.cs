@@ -27,20 +27,20 @@ namespace Briteren
 			listView.ItemsSource = characteristics;
 
 			// Discovery can fire more than once; only an empty list is filled, so repeated events
-			// add no duplicates. The add runs on the main thread because the list view is bound to
-			// this collection.
+			// add no duplicates. The check and the add run on the main thread because the list view
+			// is bound to this collection.
 			service.CharacteristicsDiscovered += (sender, e) =>
 			{
-				if (characteristics.Count == 0)
+				Device.BeginInvokeOnMainThread(() =>
 				{
-					Device.BeginInvokeOnMainThread(() =>
+					if (characteristics.Count == 0)
 					{
 						foreach (var c in service.Characteristics)
 						{
 							characteristics.Add(c);
 						}
-					});
-				}
+					}
+				});
 			};
 
 			service.DiscoverCharacteristics();

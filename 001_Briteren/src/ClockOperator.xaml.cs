@@ -44,14 +44,13 @@ namespace Briteren
 
             try
             {
+                JHProtocol.Current().activePage = this; // 设置当前显示的Page
                 //取消查找手机的振动
                 if (JHProtocol.Current().isFindPhoneVib)
                 {
                     Vibration.Cancel();
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
-
-                JHProtocol.Current().activePage = this; // 设置当前显示的Page
             }
             catch (FeatureNotSupportedException)
             {

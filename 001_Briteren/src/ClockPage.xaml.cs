@@ -16,6 +16,8 @@ namespace Briteren
             base.OnAppearing();
             ((ClocksViewModel)BindingContext).CreateMonkeyCollection();
             try {
+                // Registers this page as the active one with the protocol object.
+                Protocol.JHProtocol.Current().activePage = this;
                 // Opening this page silences a running find-phone vibration and clears the flag so
                 // it is not cancelled again.
                 if (Protocol.JHProtocol.Current().isFindPhoneVib)
@@ -23,8 +25,6 @@ namespace Briteren
                     Xamarin.Essentials.Vibration.Cancel();
                     Protocol.JHProtocol.Current().isFindPhoneVib = false;
                 }
-                // Registers this page as the active one with the protocol object.
-                Protocol.JHProtocol.Current().activePage = this;
             }
             catch (Xamarin.Essentials.FeatureNotSupportedException)
             {

@@ -31,12 +31,12 @@ namespace Briteren
             // vibration support; any failure here is swallowed so the page still appears and
             // auto-connect below still runs.
             try {
+                Protocol.JHProtocol.Current().activePage = this;
                 if (Protocol.JHProtocol.Current().isFindPhoneVib)
                 {
                     Xamarin.Essentials.Vibration.Cancel();
                     Protocol.JHProtocol.Current().isFindPhoneVib = false;
                 }
-                Protocol.JHProtocol.Current().activePage = this;
             }
             catch (Xamarin.Essentials.FeatureNotSupportedException)
             {

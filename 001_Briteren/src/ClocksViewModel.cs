@@ -84,6 +84,7 @@ namespace Briteren
             source.Clear();
 
             lastUri = uri;
+            hasSucc = false;
 
             Isloading = true;
             NetMessage = Briteren.Resources.Resource.Loading;
@@ -142,12 +143,14 @@ namespace Briteren
             OnPropertyChanged("Isloading");
             OnPropertyChanged("Monkeys");
             }
-            catch (HttpRequestException e)
+            catch (Exception e)
             {
                 Console.WriteLine("\nException Caught!");
                 Console.WriteLine("Message :{0} ", e.Message);
+                Isloading = false;
                 NetMessage = Briteren.Resources.Resource.LoadFail;
                 OnPropertyChanged("NetMessage");
+                OnPropertyChanged("Isloading");
             }
         }
 

@@ -20,12 +20,12 @@ namespace Briteren
         {
             InitializeComponent();
             // Instance lets protocol callbacks reach the live page for progress and results; the
-            // finalizer clears it.
+            // finalizer clears it while it still points at this page.
             Instance = this;
             sendIndicator.IsVisible = false;
             sendText.IsVisible = false;
         }
-        ~CuteImagePage() { Instance = null; }
+        ~CuteImagePage() { if (Instance == this) Instance = null; }
 
 
 
@@ -42,14 +42,14 @@ namespace Briteren
             }
             try
             {
+                // Registered before the vibration check, so an unsupported-vibration exception
+                // cannot skip this assignment.
+                JHProtocol.Current().activePage = this;
                 if (JHProtocol.Current().isFindPhoneVib)
                 {
                     Vibration.Cancel();
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
-                // Registered after the vibration check, so an unsupported-vibration exception
-                // skips this assignment.
-                JHProtocol.Current().activePage = this;
             }
             catch (Xamarin.Essentials.FeatureNotSupportedException)
             {

@@ -80,6 +80,7 @@ namespace Briteren
 
             try
             {
+                Briteren.Protocol.JHProtocol.Current().activePage = this;
                 // Showing this page ends any find-phone vibration still running and makes this the
                 // protocol's active page.
                 if (Briteren.Protocol.JHProtocol.Current().isFindPhoneVib)
@@ -87,7 +88,6 @@ namespace Briteren
                     Vibration.Cancel();
                     Briteren.Protocol.JHProtocol.Current().isFindPhoneVib = false;
                 }
-                Briteren.Protocol.JHProtocol.Current().activePage = this;
             }
             catch (FeatureNotSupportedException)
             {
@@ -128,8 +128,11 @@ namespace Briteren
 
         void StartScanning(Guid forService)
         {
-            // Clearing first keeps devices from an earlier scan out of the new list.
+            // Clearing first keeps devices from an earlier scan out of the new list; without an
+            // adapter the list stays empty.
             devices.Clear();
+            if (adapter == null)
+                return;
             // Guid.Empty scans without a service filter.
             adapter.StartScanningForDevices(forService);
         }

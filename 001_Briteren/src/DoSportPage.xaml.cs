@@ -14,8 +14,7 @@ namespace Briteren
     public partial class DoSportPage : ContentPage
     {
         /// <summary>
-        /// The last constructed page. The polling timers read isAppear through this field, not
-        /// through the page that started them.
+        /// The last constructed page.
         /// </summary>
         public static DoSportPage Instance = null;
 
@@ -23,6 +22,8 @@ namespace Briteren
 
         public int longStartSecs = 0;
         public bool isAppear = false;
+        // Counts appearing and disappearing; a polling timer ends once it has changed.
+        int visibleChanges = 0;
 
         public bool isSelfDisconnected = false;
 
@@ -30,6 +31,8 @@ namespace Briteren
         public bool isFindService = false;
         
         BtInfo btInfo = null;
+        // The services handler of the latest connection, so it can be detached again.
+        EventHandler onServicesDiscovered = null;
         public static IAdapter adapter = null;
         public static IDevice connecedDevice = null;
 
@@ -76,7 +79,7 @@ namespace Briteren
             isConnecting = false;
 
             if (connecedDevice != null)
-                connecedDevice.ServicesDiscovered += null;
+                connecedDevice.ServicesDiscovered -= onServicesDiscovered;
         }
 
         void AdapterDeviceConnected(object sender, DeviceConnectionEventArgs e)
@@ -103,7 +106,7 @@ namespace Briteren
 
                 // The handler is attached before DiscoverServices is called, so a discovery result
                 // that arrives at once is not missed.
-                connecedDevice.ServicesDiscovered += (object se, EventArgs ea) =>
+                connecedDevice.ServicesDiscovered += onServicesDiscovered = (object se, EventArgs ea) =>
                 {
                     if(isSelfDisconnected)
                     {
@@ -114,7 +117,7 @@ namespace Briteren
                     // the read and write channels.
                     if(JHProtocol.Current().btConnect)
                     {
-                        connecedDevice.ServicesDiscovered += null;
+                        connecedDevice.ServicesDiscovered -= onServicesDiscovered;
                         return;
                     }
 
@@ -142,11 +145,12 @@ namespace Briteren
                                 btInfo.ServiceID = id;
                                 SqliteUtil.Current.UpdateBtInfo(btInfo);
 
-                                connecedDevice.ServicesDiscovered += null;
+                                connecedDevice.ServicesDiscovered -= onServicesDiscovered;
 
                                 // As with services, the handler is attached before
                                 // DiscoverCharacteristics so the first result reaches it.
-                                service.CharacteristicsDiscovered += (object sender1, EventArgs e1) => {
+                                EventHandler onCharacteristicsDiscovered = null;
+                                service.CharacteristicsDiscovered += onCharacteristicsDiscovered = (object sender1, EventArgs e1) => {
                                     if(isSelfDisconnected)
                                     {
                                         return;
@@ -154,7 +158,7 @@ namespace Briteren
 
                                     if(JHProtocol.Current().btConnect)
                                     {
-                                        service.CharacteristicsDiscovered += null;
+                                        service.CharacteristicsDiscovered -= onCharacteristicsDiscovered;
                                         return;
                                     }
 
@@ -244,7 +248,7 @@ namespace Briteren
                                         JHProtocol.Current().btConnect = true;
                                         JHProtocol.Current().sendWatchFails = 0;
                                         JHProtocol.Current().sendC01K00Time();
-                                        service.CharacteristicsDiscovered += null;
+                                        service.CharacteristicsDiscovered -= onCharacteristicsDiscovered;
 
                                         if (MineViewModel.Instance != null)
                                         {
@@ -312,6 +316,7 @@ namespace Briteren
             }
 
             int m = e.Characteristic.Value.Length;
+            msg = BitConverter.ToString(e.Characteristic.Value, 0, m);
 
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() => 
             {
@@ -341,8 +346,8 @@ namespace Briteren
         }
 
         /// <summary>
-        /// The adapter is asked to disconnect only while the protocol link is up. The device
-        /// reference is always cleared, scanning is stopped and the protocol is reset.
+        /// The adapter is asked to disconnect the held device, also when the protocol link never
+        /// came up. The device reference is cleared, scanning is stopped and the protocol is reset.
         /// </summary>
         public void disconnectDevice()
         {
@@ -352,8 +357,7 @@ namespace Briteren
 
             if (connecedDevice != null)
             {
-                if (JHProtocol.Current().btConnect)
-                    adapter.DisconnectDevice(connecedDevice);
+                adapter.DisconnectDevice(connecedDevice);
                 connecedDevice = null;
             }
             
@@ -460,16 +464,17 @@ namespace Briteren
         {
             base.OnAppearing();
             isAppear = true;
+            int changes = ++visibleChanges;
             try
             {
+                // Errors here are swallowed so the rest of the appearing logic still runs.
+                JHProtocol.Current().activePage = this;
                 // Reopening the page stops the find-phone vibration that may still be running.
                 if(JHProtocol.Current().isFindPhoneVib)
                 {
                     Vibration.Cancel();
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
-                // Errors here are swallowed so the rest of the appearing logic still runs.
-                JHProtocol.Current().activePage = this;
             }
             catch(FeatureNotSupportedException)
             {
@@ -490,14 +495,14 @@ namespace Briteren
             }
 
             // While the page is visible and connected, live data is requested at once and then
-            // every 10 seconds. The timer stops by returning false when the page is hidden or a
-            // blocking operation is running.
+            // every 10 seconds. The timer stops by returning false when the page is hidden (also
+            // when hidden and shown again since) or a blocking operation is running.
             if (JHProtocol.Current().btConnect && !JHProtocol.Current().isBlockRuning)
             {
                 JHProtocol.Current().sendC03K09RealTimeData(1, 6, 10);
                 Xamarin.Forms.Device.StartTimer(new TimeSpan(0, 0, 10), () =>
                 {
-                    if (Instance.isAppear && !JHProtocol.Current().isBlockRuning)
+                    if (isAppear && changes == visibleChanges && !JHProtocol.Current().isBlockRuning)
                     {
                         // A move-status command that got no reply is sent again on each tick,
                         // using the last chosen status.
@@ -572,6 +577,7 @@ namespace Briteren
         {
             base.OnDisappearing();
             isAppear = false;
+            int changes = ++visibleChanges;
 
             // On leaving, live data is switched off with mode 0. The request is retried every 10
             // seconds until the device replies or the page reappears.
@@ -581,7 +587,7 @@ namespace Briteren
 
                 Xamarin.Forms.Device.StartTimer(new TimeSpan(0, 0, 10), () =>
                 {
-                    if (!Instance.isAppear)
+                    if (!isAppear && changes == visibleChanges)
                     {
                         if(!JHProtocol.Current().isRealTimeDataRsp)
                         {

@@ -31,8 +31,8 @@ namespace Briteren
         {
             get
             {
-                // Minutes are not zero-padded, so 125 shows as "2:5", not "2:05".
-                return String.Format("{0}:{1}", model.TotalMin / 60, model.TotalMin % 60);
+                // Minutes are zero-padded, so 125 shows as "2:05".
+                return String.Format("{0}:{1:D2}", model.TotalMin / 60, model.TotalMin % 60);
             }
 
         }

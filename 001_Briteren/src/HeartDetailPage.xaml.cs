@@ -36,6 +36,7 @@ namespace Briteren
             base.OnAppearing();
             try
             {
+                JHProtocol.Current().activePage = this;
                 // If a find-phone vibration is running, opening this page stops it and clears the
                 // flag so later pages do not cancel again.
                 if (JHProtocol.Current().isFindPhoneVib)
@@ -43,8 +44,6 @@ namespace Briteren
                     Vibration.Cancel();
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
-                
-                JHProtocol.Current().activePage = this;
             }
             catch (FeatureNotSupportedException)
             {

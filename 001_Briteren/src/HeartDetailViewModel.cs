@@ -58,15 +58,16 @@ namespace Briteren
                         }
                         if (dtTemp.Hour != hour)
                         {
-                            // A run with a zero sum is not emitted, and the hour stays unchanged.
+                            // A run with a zero sum is not emitted; either way the new hour starts a
+                            // run of its own.
                             if (count > 0 && val > 0)
                             {
                                 HeartAverage heartAverage = new HeartAverage(hour, val / count);
                                 heartAverages.Add(heartAverage);
-                                hour = dtTemp.Hour;
-                                val = c.Value;
-                                count = 1;
                             }
+                            hour = dtTemp.Hour;
+                            val = c.Value;
+                            count = 1;
                         }
                         else
                         {

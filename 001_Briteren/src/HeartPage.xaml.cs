@@ -13,7 +13,7 @@ namespace Briteren
     public partial class HeartPage : ContentPage
     {
         /// <summary>
-        /// Holds the last constructed page; the measurement timeout checks isAppear through it.
+        /// Holds the last constructed page.
         /// </summary>
         public static HeartPage Instance;
 
@@ -38,12 +38,12 @@ namespace Briteren
             isAppear = true;
             try
             {
+                JHProtocol.Current().activePage = this;
                 if (JHProtocol.Current().isFindPhoneVib)
                 {
                     Vibration.Cancel();
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
-                JHProtocol.Current().activePage = this;
             }
             catch (FeatureNotSupportedException)
             {
@@ -101,8 +101,8 @@ namespace Briteren
                 Device.StartTimer(new TimeSpan(0, 0, HeartViewModel.totalSecs), () =>
                 {
                     // After totalSecs with no upload, the user is told to wear the watch, but only
-                    // while a page of this type is still visible.
-                    if (Instance.isAppear == true && JHProtocol.Current().isHeartUpload == false)
+                    // while this page is still visible.
+                    if (isAppear == true && JHProtocol.Current().isHeartUpload == false)
                     {
                         DisplayAlert(Resource.WearWatch, null, Resource.OK);
                     }

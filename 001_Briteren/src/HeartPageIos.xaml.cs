@@ -13,8 +13,7 @@ namespace Briteren
     public partial class HeartPageIos : ContentPage
     {
         /// <summary>
-        /// Holds the last constructed page; the measurement timeout reads isAppear through this
-        /// reference rather than through the page that started it.
+        /// Holds the last constructed page.
         /// </summary>
         public static HeartPageIos Instance;
 
@@ -43,12 +42,12 @@ namespace Briteren
             sm.Update();
             try
             {
+                JHProtocol.Current().activePage = this;
                 if (JHProtocol.Current().isFindPhoneVib)
                 {
                     Vibration.Cancel();
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
-                JHProtocol.Current().activePage = this;
             }
             catch (FeatureNotSupportedException)
             {
@@ -96,8 +95,8 @@ namespace Briteren
                 Device.StartTimer(new TimeSpan(0, 0, HeartIosViewModel.totalSecs), () =>
                 {
                     // After totalSecs with no upload, the user is told to wear the watch, but only
-                    // while a page of this type is still visible.
-                    if (Instance.isAppear == true && JHProtocol.Current().isHeartUpload == false)
+                    // while this page is still visible.
+                    if (isAppear == true && JHProtocol.Current().isHeartUpload == false)
                     {
                         DisplayAlert(Resource.WearWatch, null, Resource.OK);
                     }

@@ -52,15 +52,13 @@ namespace Briteren
             base.OnAppearing();
             try
             {
+                // Marks this page as the one currently shown to the protocol layer.
+                JHProtocol.Current().activePage = this;
                 if (JHProtocol.Current().isFindPhoneVib)
                 {
                     Vibration.Cancel();
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
-
-
-                // Marks this page as the one currently shown to the protocol layer.
-                JHProtocol.Current().activePage = this;
 
 
             }

@@ -74,7 +74,8 @@ namespace Briteren
 
         ~MediaPage()
         {
-            Instance = null;
+            if (Instance == this)
+                Instance = null;
         }
 
         // 设置时钟传感器进度条

@@ -43,6 +43,8 @@ namespace Briteren
             isAppear = true;
             try
             {
+                // Marks this page as the active page for the protocol object.
+                JHProtocol.Current().activePage = this;
                 // Showing this page ends an active find-phone vibration and clears its flag so it
                 // is not cancelled again.
                 if (JHProtocol.Current().isFindPhoneVib)
@@ -52,8 +54,6 @@ namespace Briteren
                     Vibration.Cancel();
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
-                // Marks this page as the active page for the protocol object.
-                JHProtocol.Current().activePage = this;
             }
             catch (FeatureNotSupportedException fnsEx)
             {

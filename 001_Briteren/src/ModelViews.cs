@@ -158,18 +158,16 @@ namespace Briteren
                 // dividing by zero.
                 if (JHProtocol.Current().realTimeMove.Distance == 0) return ("0");
                 else if (JHProtocol.Current().realTimeMove.Distance > 1000) { 
-                    // Distance over 1000 is truncated to whole kilometres, e.g. 2500 becomes 2, so
-                    // Min 20 yields 10 per kilometre.
+                    // Minutes per kilometre over the whole distance, e.g. Min 20 over 2500 yields 8.
                     UInt16 dis = (UInt16)(JHProtocol.Current().realTimeMove.Distance / 1000);
                     if (dis == 0) return "0";
-                    else return (JHProtocol.Current().realTimeMove.Min / dis).ToString();
+                    else return (JHProtocol.Current().realTimeMove.Min * 1000 / JHProtocol.Current().realTimeMove.Distance).ToString();
                 }
                 else
                 {
-                    // For Distance from 1 to 1000, the integer quotient 1000 / Distance truncates,
-                    // e.g. Distance 300 gives 3, so Min 10 yields 30; the product is cast to
-                    // UInt16 and wraps above 65535.
-                    UInt32 val = (UInt16)(JHProtocol.Current().realTimeMove.Min * (1000 / JHProtocol.Current().realTimeMove.Distance));
+                    // For Distance from 1 to 1000 the minutes are scaled up to a kilometre before
+                    // dividing, e.g. Min 3 over 80 yields 37.
+                    UInt32 val = (UInt32)(JHProtocol.Current().realTimeMove.Min * 1000 / JHProtocol.Current().realTimeMove.Distance);
                     return (val).ToString();
                 }
             }

@@ -43,6 +43,9 @@ namespace Briteren
             base.OnAppearing();
             try
             {
+                // Registers this page as the active one, so protocol code can tell which screen is
+                // showing.
+                JHProtocol.Current().activePage = this;
                 //识别到手机设备处于寻找的振动中
                 if (JHProtocol.Current().isFindPhoneVib)
                 {
@@ -51,9 +54,6 @@ namespace Briteren
                     //手机设备不处于寻找手机的振动状态
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
-                // Registers this page as the active one, so protocol code can tell which screen is
-                // showing.
-                JHProtocol.Current().activePage = this;
             }
             catch (FeatureNotSupportedException)
             {

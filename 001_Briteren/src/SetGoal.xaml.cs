@@ -99,6 +99,7 @@ namespace Briteren
 			base.OnAppearing();
 			try
 			{
+				JHProtocol.Current().activePage = this;
 				// Stops the find-phone vibration as soon as this page is shown and clears the flag
 				// so it is not cancelled twice.
 				if (JHProtocol.Current().isFindPhoneVib)
@@ -106,7 +107,6 @@ namespace Briteren
 					Vibration.Cancel();
 					JHProtocol.Current().isFindPhoneVib = false;
 				}
-				JHProtocol.Current().activePage = this;
 			}
 			catch (FeatureNotSupportedException)
 			{

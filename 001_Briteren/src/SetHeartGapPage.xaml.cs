@@ -34,11 +34,11 @@ namespace Briteren {
         protected override void OnAppearing() {
             base.OnAppearing();
             try {
+                JHProtocol.Current().activePage = this;
                 if (JHProtocol.Current().isFindPhoneVib) {
                     Xamarin.Essentials.Vibration.Cancel();
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
-                JHProtocol.Current().activePage = this;
             } catch (FeatureNotSupportedException) {
                 // Feature not supported on device
             } catch (Exception e) {

@@ -71,12 +71,11 @@ namespace Briteren
 
         private void Button_Clicked(object sender, EventArgs e)
         {
-            // The page is popped before sending, so the alert and the retries run after it has
-            // left the stack.
-            Navigation.PopAsync();
-
+            // The page closes once the schedule is sent; without a connection it stays with the
+            // alert so the edits are not lost.
             if (JHProtocol.Current().btConnect)
             {
+                Navigation.PopAsync();
                 JHProtocol.Current().sendC01K1DSleep(sleep);
                 // Saved locally only when connected. Without a connection nothing is stored.
                 SqliteUtil.Current.UpdateC01K1DSleep(sleep);

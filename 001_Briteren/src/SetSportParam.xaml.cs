@@ -114,6 +114,7 @@ namespace Briteren
 
             try
             {
+                JHProtocol.Current().activePage = this;
                 // Opening this page stops a running find-my-phone vibration and clears the flag so
                 // it is not cancelled twice.
                 if (JHProtocol.Current().isFindPhoneVib)
@@ -121,8 +122,6 @@ namespace Briteren
                     Xamarin.Essentials.Vibration.Cancel();
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
-
-                JHProtocol.Current().activePage = this;
             }
             catch (FeatureNotSupportedException fnsEx)
             {

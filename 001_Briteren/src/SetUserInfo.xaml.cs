@@ -68,12 +68,12 @@ namespace Briteren
 			base.OnAppearing();
 			try
 			{
+				JHProtocol.Current().activePage = this;
 				if (JHProtocol.Current().isFindPhoneVib)
 				{
 					Vibration.Cancel();
 					JHProtocol.Current().isFindPhoneVib = false;
 				}
-				JHProtocol.Current().activePage = this;
 			}
 			catch (FeatureNotSupportedException)
 			{

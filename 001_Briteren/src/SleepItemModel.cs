@@ -29,12 +29,11 @@ namespace Briteren
         {
             get
             {
-                // Writes 1 into the model itself to avoid dividing by zero. LightMin then reads 1
-                // for this record.
-                if (model.LightMin == 0) model.LightMin = 1;
+                // Zero light sleep counts as 1 here to avoid dividing by zero; the model keeps 0.
+                int lightMin = model.LightMin == 0 ? 1 : model.LightMin;
                 // The deep-to-light ratio picks the icon: 200 deep and 60 light give 3.33, so
                 // "sleep3". No deep sleep shows "awake".
-                float t = model.DeepMin / (float)model.LightMin;
+                float t = model.DeepMin / (float)lightMin;
                 if (model.DeepMin > 0)
                 {
                     if (t > 3) return "sleep3";
@@ -73,11 +72,11 @@ namespace Briteren
         {
             get
             {
-                // Quality 3, 2 and 1 map to 100, 60 and 30 percent. Any other value shows as awake
-                // with 0%.
+                // Quality 3, 2 and 1 map to excellent, good and poor at 100, 60 and 30 percent. Any
+                // other value shows as awake with 0%.
                 if (model.quality == 3) return Resources.Resource.Excellent + "(100%)";
-                else if (model.quality == 2) return Resources.Resource.Excellent + "(60%)";
-                else if (model.quality == 1) return Resources.Resource.Excellent + "(30%)";
+                else if (model.quality == 2) return Resources.Resource.Good + "(60%)";
+                else if (model.quality == 1) return Resources.Resource.Poor + "(30%)";
                 else return Resources.Resource.Awake + "(0%)";
             }
         }

@@ -29,13 +29,13 @@ namespace Briteren {
             // Requests sleep data again on every appearance.
             Protocol.JHProtocol.Current().sendC05K03SleepData(0);
             try {
+                Protocol.JHProtocol.Current().activePage = this;
                 // Stops a running find-phone vibration. Vibration throws
                 // FeatureNotSupportedException on devices without it, and that is ignored.
                 if (Protocol.JHProtocol.Current().isFindPhoneVib) {
                     Xamarin.Essentials.Vibration.Cancel();
                     Protocol.JHProtocol.Current().isFindPhoneVib = false;
                 }
-                Protocol.JHProtocol.Current().activePage = this;
             } catch (FeatureNotSupportedException) {
                 // Feature not supported on device
             } catch (Exception e) {

@@ -36,6 +36,7 @@ namespace Briteren
 
             try
             {
+                JHProtocol.Current().activePage = this;
                 // Same find-my-phone stop as the sport selection page; Cancel can throw
                 // FeatureNotSupportedException, caught below.
                 if (JHProtocol.Current().isFindPhoneVib)
@@ -43,8 +44,6 @@ namespace Briteren
                     Xamarin.Essentials.Vibration.Cancel();
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
-
-                JHProtocol.Current().activePage = this;
 
             }
             catch (FeatureNotSupportedException fnsEx)

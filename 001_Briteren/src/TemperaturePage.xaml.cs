@@ -14,8 +14,7 @@ namespace Briteren
         public bool isAppear = false;
 
         /// <summary>
-        /// Last constructed page, read by the timeout timer to check whether the page is still
-        /// shown.
+        /// Last constructed page.
         /// </summary>
         public static TemperaturePage Instance;
 
@@ -39,14 +38,14 @@ namespace Briteren
 
             try
             {
+                // Marks this page as the active page while it is visible.
+                JHProtocol.Current().activePage = this;
                 if (JHProtocol.Current().isFindPhoneVib)
                 {
                     Vibration.Cancel();
                     JHProtocol.Current().isFindPhoneVib = false;
                 }
 
-                // Marks this page as the active page while it is visible.
-                JHProtocol.Current().activePage = this;
             }
             catch (FeatureNotSupportedException)
             {
@@ -96,7 +95,7 @@ namespace Briteren
                 // upload arrived. It is skipped when the page is no longer visible.
                 Device.StartTimer(new TimeSpan(0, 0, TempViewModel.totalSecs), () =>
                 {
-                    if (Instance.isAppear && !JHProtocol.Current().isTempUpload)
+                    if (isAppear && !JHProtocol.Current().isTempUpload)
                     {
                         DisplayAlert(Briteren.Resources.Resource.WearWatch, Briteren.Resources.Resource.Yes, Briteren.Resources.Resource.OK);
                     }

@@ -78,9 +78,9 @@ public class AllaRel : NotificationListenerService
             // if the app's icon has since changed.
             if (!avaterFile.Exists())
             {
-                avaterFile.CreateNewFile();
-                Java.IO.FileOutputStream fos = new Java.IO.FileOutputStream(avaterFile);
                 var icon = PackageManager.GetApplicationIcon(packageName);
+                avaterFile.CreateNewFile();
+                using Java.IO.FileOutputStream fos = new Java.IO.FileOutputStream(avaterFile);
                 int w = icon.IntrinsicWidth;
                 int h = icon.IntrinsicHeight;
                 Android.Graphics.Bitmap bitmap;

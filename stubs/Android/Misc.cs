@@ -172,7 +172,11 @@ namespace Android.Support.V7.App
 
 namespace Java.Lang
 {
-    public class Object { }
+    public class Object : IDisposable
+    {
+        public void Dispose() => Dispose(true);
+        protected virtual void Dispose(bool disposing) { }
+    }
 
     public class Class : Object
     {
@@ -206,5 +210,6 @@ namespace Java.IO
         public Task WriteAsync(byte[] buffer) => stream.WriteAsync(buffer, 0, buffer.Length);
         public void Flush() => stream.Flush();
         public void Close() => stream.Dispose();
+        protected override void Dispose(bool disposing) => stream.Dispose();
     }
 }

@@ -5,7 +5,12 @@ using Android.StandIn;
 
 namespace Android.OS
 {
-    public class Bundle : Java.Lang.Object { }
+    public class Bundle : Java.Lang.Object
+    {
+        readonly System.Collections.Generic.Dictionary<string, string> strings = new System.Collections.Generic.Dictionary<string, string>();
+        public void PutString(string key, string value) => strings[key] = value;
+        public string GetString(string key) => strings.TryGetValue(key, out var v) ? v : null;
+    }
     public interface IBinder { }
     public interface IParcelable { }
 
@@ -52,11 +57,6 @@ namespace Android.OS
         {
             if (pid == MyPid()) Host.Kill();
         }
-    }
-
-    public static class SystemClock
-    {
-        public static long CurrentThreadTimeMillis() => (long)System.Diagnostics.Process.GetCurrentProcess().TotalProcessorTime.TotalMilliseconds;
     }
 }
 

@@ -59,7 +59,7 @@ namespace Briteren.Tests
             // Workout: 120 steps, 80 m, 5 kcal, 3 min; today: 4321 steps, 350 m, 150 kcal, 45 min.
             AppHost.Play(6, 6, 120, 0, 80, 0, 5, 0, 3, 0, 0xE1, 0x10, 0x5E, 0x01, 150, 0, 45, 0);
             AppHost.WaitFor(() => Vm.Step == "120", "live steps");
-            Assert.Equal(new[] { "80", "5", "3", "36" }, new[] { Vm.Distance, Vm.KCal, Vm.TimeUsed, Vm.Speed });
+            Assert.Equal(new[] { "80", "5", "3", "37" }, new[] { Vm.Distance, Vm.KCal, Vm.TimeUsed, Vm.Speed }); // 37.5 min/km
             var goal = GoalViewModel.Current;
             Assert.Equal(new[] { Math.Min(1f, 45f / goal.Minutes), Math.Min(1f, 350f / goal.Distance), Math.Min(1f, 4321f / goal.Step), Math.Min(1f, 150f / goal.Kcal) },
                 Vm.TodayGoalsChart.Entries.Select(e => e.Value));
@@ -67,6 +67,10 @@ namespace Briteren.Tests
             Assert.Equal(new[] { 4321, 350, 150, 45 }, new int[] { today.Step, today.Distance, today.Kcal, today.Min });
             var live = SqliteUtil.Current.QueryC06K06RealTimeMove();
             Assert.Equal(new[] { 120, 80, 5, 3 }, new int[] { live.Step, live.Distance, live.Kcal, live.Min });
+            // Over a kilometre the pace is taken over the whole distance: 20 min over 2500 m is 8 min/km.
+            AppHost.Play(6, 6, 0xB8, 0x0B, 0xC4, 0x09, 150, 0, 20, 0, 0xE1, 0x10, 0x5E, 0x01, 150, 0, 45, 0);
+            AppHost.WaitFor(() => Vm.Step == "3000", "live steps");
+            Assert.Equal("8", Vm.Speed);
 
             AppHost.Tap("2");
             AppHost.WaitFor(() => AppHost.Sent(3, 9).Last().SequenceEqual(new byte[] { 0, 6, 10 }), "3/9 off");
@@ -167,7 +171,7 @@ namespace Briteren.Tests
             home = ShowHome(); // the tab folds the records into days as it appears
             AppHost.WaitFor(() => Row(home, Day(d1)) != null && Row(home, Day(d2)) != null, "both days listed", 10);
             var r1 = Row(home, Day(d1));
-            Assert.Equal(new[] { d1.ToString("yyyy/MM/dd"), "2000", "150", "75", "2:5" }, new[] { r1.Date, r1.Step, r1.Distance, r1.Kcal, r1.TotalMin });
+            Assert.Equal(new[] { d1.ToString("yyyy/MM/dd"), "2000", "150", "75", "2:05" }, new[] { r1.Date, r1.Step, r1.Distance, r1.Kcal, r1.TotalMin });
 
             // DatePickerPage (opened by the date label): OK keeps the chosen range, Recent the latest days.
             DatePickerPage OpenPicker()

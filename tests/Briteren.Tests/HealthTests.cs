@@ -191,6 +191,19 @@ namespace Briteren.Tests
             Assert.Equal((true, (ushort)2230, (ushort)645), (stored.Status, stored.StartHour, stored.EndHour));
             AppHost.Play(1, 29, 1);
             AppHost.WaitFor(() => JHProtocol.Current().isSleepRsp, "the reply taken", 5);
+
+            // The watch gone before OK: the alert shows and the page stays with its edits.
+            AppHost.Tap("Sleep");
+            AppHost.WaitFor<SetSleepPage>();
+            AppHost.Away(() =>
+            {
+                int alerts = Host.Alerts.Count;
+                AppHost.Tap("OK");
+                WaitAlert(alerts, "No Connection");
+                AppHost.Settle();
+                Assert.True(AppHost.Shows<SetSleepPage>());
+            });
+            AppHost.Connect();
         }
 
         [Fact]

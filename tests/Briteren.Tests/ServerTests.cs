@@ -1,6 +1,7 @@
 // Issue 4: the weather sent to the watch and the built-in watch faces, against stubs/Servers reached as
 // the HTTP proxy.
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -61,6 +62,21 @@ namespace Briteren.Tests
         }
 
         [Fact]
+        public void BelowZeroIsSentAsASignedByteAndTheLocationIsSentTheSameInAnyCulture()
+        {
+            int sent = AppHost.Sent(3, 18).Length;
+            var culture = CultureInfo.DefaultThreadCurrentCulture;
+            CultureInfo.DefaultThreadCurrentCulture = new CultureInfo("de-DE"); // a decimal comma
+            try
+            {
+                Restart("39.93,116.42");
+                // Beijing Dongcheng: -3 degrees is 253, "多云" is sky code 2.
+                Assert.Equal(new byte[] { 253, 2 }, AppHost.WaitSent(3, 18, sent));
+            }
+            finally { CultureInfo.DefaultThreadCurrentCulture = culture; }
+        }
+
+        [Fact]
         public void AbroadDistrictUsesTheAbroadWeatherAndSnowIsSkyCode3()
         {
             int sent = AppHost.Sent(3, 18).Length;
@@ -110,6 +126,14 @@ namespace Briteren.Tests
             AppHost.WaitFor(() => AppHost.Watch.Written.Skip(written).Count(f => f.Length == 128 || f.Length == 3 + 50) >= 3, "the packs");
             AppHost.Play(8, 2, 0xFF, 0xFF, 0xFF, 0xFF);
             AppHost.WaitFor(() => AppHost.Run(() => page.FindByName<Label>("sendText").Text) == Briteren.Resources.Resource.SendSucc, "success shown");
+
+            // The link gone as an upload starts: refused, and the app is not left busy (the Sport tab asks for live data).
+            AppHost.ToRoot();
+            AppHost.Away(() => AppHost.Run(() => JHProtocol.Current().sendWatch(1)));
+            AppHost.Connect();
+            int asks = AppHost.Sent(3, 9).Length;
+            AppHost.Tap("Sport");
+            AppHost.WaitFor(() => AppHost.Sent(3, 9).Skip(asks).Any(p => p.SequenceEqual(new byte[] { 1, 6, 10 })), "live data asked", 5);
         }
 
         /// <summary>Chooses a face in the list as the CollectionView does, and waits for its page.</summary>

@@ -191,9 +191,10 @@ namespace Briteren.Tests
             Assert.False(P.isFindPhoneVib);
         }
 
-        static void Post(string pkg, string ticker) =>
+        /// <summary>The phone posts a notification, When in UTC milliseconds as Android gives it.</summary>
+        static void Post(string pkg, string ticker, double hoursAgo = 0) =>
             new AllaRel().OnNotificationPosted(new StatusBarNotification(pkg, new Notification
-            { TickerText = ticker, When = (long)(DateTime.Now - new DateTime(1970, 1, 1)).TotalMilliseconds }));
+            { TickerText = ticker, When = (long)(DateTime.UtcNow.AddHours(-hoursAgo) - new DateTime(1970, 1, 1)).TotalMilliseconds }));
 
         [Fact]
         public void NotificationsAreForwardedInPacks_AndAnAppSwitchedOffIsNot()
@@ -230,6 +231,13 @@ namespace Briteren.Tests
             Assert.True(SqliteUtil.Current.QueryNotifyAppByPackname(pkg).off);
             Post(pkg, "Ann: muted");
             Assert.DoesNotContain(SqliteUtil.Current.QueryC05K19Notify(), n => n.pkg == pkg);
+
+            // One older than four hours is dropped, not announced.
+            sent[0] = Sent(5, 25).Length;
+            Post("org.standin.news", "News: yesterday's", 5);
+            WaitFor(() => SqliteUtil.Current.QueryNotifyAppByPackname("org.standin.news") != null, "the app stored");
+            WaitFor(() => !SqliteUtil.Current.QueryC05K19Notify().Any(n => n.pkg == "org.standin.news"), "the old one removed", 5);
+            Assert.Equal(sent[0], Sent(5, 25).Length);
 
             Tap("back");
             WaitFor<MinePage>();
@@ -327,6 +335,19 @@ namespace Briteren.Tests
                 Tap(Resource.Set);
                 Assert.Equal(Resource.NoConnection, AlertAfter(alerts).Title);
             });
+
+            // Each crop calls back its own request only, not an earlier one again.
+            var calls = new System.Collections.Generic.List<string>();
+            foreach (var request in new[] { "first", "second" })
+            {
+                int pending = Host.PendingResults.Count;
+                Run(() => DependencyService.Get<Briteren.Services.ICutImageHandle>().StartCutImage(_ => calls.Add(request), 1));
+                WaitFor(() => Host.PendingResults.Count > pending, "the gallery");
+                Host.PendingResults[pending].Reply(Result.Ok);
+                WaitFor(() => Run(() => calls.Contains(request)), request + " called back", 5);
+            }
+            Settle(1500);
+            Assert.Equal(new[] { "first", "second" }, Run(() => calls.ToArray()));
         }
 
         [Fact]

@@ -163,10 +163,10 @@ namespace Briteren.Protocol
         /// and it must match what rcv_check computes on the receiving side. For the frame 01 00 05
         /// 07 ?, the checksum is 0xFF^0x01^0x00^0x05^0x07 = 0xFC.
         /// </summary>
-        void add_check_sum(byte[] send_buffer, byte len)
+        void add_check_sum(byte[] send_buffer, int len)
         {
             byte o_check = 0xFF;
-            ushort i = 0;
+            int i = 0;
             for (i = 0; i < len - 1; i++)
             {
                 o_check ^= send_buffer[i];//要发送的数据
@@ -427,8 +427,8 @@ namespace Briteren.Protocol
         public void send_block(Header header, byte[] data)
         {
             _block = new byte[data.Length + 4];
-            // The length byte wraps modulo 256 for large images. Only the low byte of _send_len
-            // goes into byte 2 and is passed to add_check_sum.
+            // The length byte wraps modulo 256 for large images: only the low byte of _send_len
+            // goes into byte 2. The checksum still closes the whole block.
             _send_len = (byte)(data.Length + 4);
             _block_i = 0;
             if (!btConnect) return;
@@ -440,7 +440,7 @@ namespace Briteren.Protocol
             _block[1] = header.key;
             Buffer.BlockCopy(BitConverter.GetBytes((short)_send_len), 0, _block, 2, 1);
             Buffer.BlockCopy(data, 0, _block, 3, data.Length);
-            add_check_sum(_block, _send_len);
+            add_check_sum(_block, _block.Length);
             send_block_continue();
         }
         public bool isTimeRsp = false;
@@ -814,7 +814,8 @@ namespace Briteren.Protocol
             if (sendNotify == null)
             {
                 var notifys = SqliteUtil.Current.QueryC05K19Notify();
-                var nowTimestamp = DatetimeToTimestamp.GetTimeStamp(DateTime.Now);
+                // Notification stamps are UTC seconds (Android's When / 1000), so now is taken in UTC.
+                var nowTimestamp = DatetimeToTimestamp.GetTimeStamp(DateTime.UtcNow);
                 if (notifys != null && notifys.Count > 0)
                 {
                     // The loop removes notifications from apps that have been turned off, and ones
@@ -831,9 +832,8 @@ namespace Briteren.Protocol
                                 continue;
                             }
                         }
-                        // Both timestamps are divided by 1000 before they are subtracted. The
-                        // difference is compared with 14400, which is four hours in seconds.
-                        if (nowTimestamp / 1000 - (notify.Timestamp / 1000) > 4 * 3600)
+                        // The difference in seconds is compared with 14400, which is four hours.
+                        if (nowTimestamp - notify.Timestamp > 4 * 3600)
                         {
                             SqliteUtil.Current.DelteC05K19Notify(notify);
                         }
@@ -988,6 +988,8 @@ namespace Briteren.Protocol
             isBlockRuning = true;
             if (!Current().btConnect)
             {
+                cleanWatchSend();
+                isBlockRuning = false;
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     if (CuteImagePage.Instance != null)
@@ -1438,11 +1440,12 @@ namespace Briteren.Protocol
             {
                 c8k2rsptime = 0;
                 // If no clock-data reply has set c8k2rsptime within 60 s, the upload is given up
-                // and a reconnect check starts.
+                // and a reconnect check starts, unless this upload has already ended.
+                byte[] uploadData = watchData;
                 Device.StartTimer(TimeSpan.FromMilliseconds(60000), () =>
                 {
 
-                    if (c8k2rsptime == 0)
+                    if (c8k2rsptime == 0 && watchData == uploadData)
                     {
                         Device.BeginInvokeOnMainThread(() =>
                         {
@@ -1564,10 +1567,11 @@ namespace Briteren.Protocol
                 sendC08K02WatchDataByIndex();
                 // Every 120 s this checks whether more than 60 s have passed since the last range
                 // reply. If so, the upload is abandoned. The check repeats until the progress
-                // reaches 100.
+                // reaches 100 or this upload has ended (its image is no longer the one pending).
+                byte[] uploadData = watchData;
                 Device.StartTimer(TimeSpan.FromMilliseconds(120000), () =>
                 {
-                    if (watchPercent >= 100)
+                    if (watchPercent >= 100 || watchData != uploadData)
                         return false;
                     int nowTimestamp = DatetimeToTimestamp.GetTimeStamp(DateTime.Now);
                     if (nowTimestamp - c8k2rsptime > 60)
@@ -2780,9 +2784,8 @@ namespace Briteren.Protocol
                             Device.StartTimer(new TimeSpan(0, 0, 2), () =>
                             {
                                 DoSportPage.Instance.autoConnect();
-                                // This reconnect timer returns true, so autoConnect keeps being
-                                // called every 2 s and this code never stops it.
-                                return true;
+                                // autoConnect is called every 2 s until the link is back.
+                                return !Current().btConnect;
                             });
                             return false;
                         }
@@ -3054,18 +3057,22 @@ namespace Briteren.Protocol
                     {
                         // recv[3] = 1 means the device accepts the announced notification. The
                         // content is then encoded and pack 0 sent. A 60 s timer clears the
-                        // notification in any case, so a stalled transfer does not block the next
-                        // one.
+                        // notification unless a later one has taken its place, so a stalled
+                        // transfer does not block the next one.
                         if (recv[3] == 1)//允许发送数据
                         {
                             if (!isBlockRuning && sendNotify != null)
                             {
                                 bNotifyContent = Encoding.Unicode.GetBytes(sendNotify.Content);
                                 sendC05K1ANotify(0);
+                                C05K19Notify accepted = sendNotify;
                                 Device.StartTimer(TimeSpan.FromMilliseconds(60000), () =>
                                 {
-                                    bNotifyContent = null;
-                                    sendNotify = null;
+                                    if (sendNotify == accepted)
+                                    {
+                                        bNotifyContent = null;
+                                        sendNotify = null;
+                                    }
                                     return false;
                                 });
                             }

@@ -131,6 +131,17 @@ namespace Briteren.Droid
             }
         }
 
+        /// <summary>
+        /// Forms disposes the renderer when the page closes or its activity ends; the polling
+        /// timer stops with it.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+                _timer?.Dispose();
+            base.Dispose(disposing);
+        }
+
         string generatorFilePath()
         {
             string pictureDirectory = Environment.GetExternalStoragePublicDirectory(Environment.DirectoryDcim)

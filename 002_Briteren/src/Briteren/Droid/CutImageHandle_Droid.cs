@@ -29,9 +29,8 @@ namespace Briteren.Droid
             Intent targetAct = new Intent(Context, typeof(MediaPickerActivity));
             targetAct.PutExtra("sourceType", sourceType);
             Context.StartActivity(targetAct);
-            // Handlers are added to a static event and never removed, so each call adds one more
-            // handler and every earlier one also runs on the next crop.
-            MediaPickerActivity.ImageCut += str =>
+            // The static callback is replaced on each call, so only this crop's finish runs.
+            MediaPickerActivity.ImageCut = str =>
             {
                 if (finish != null)
                 {
@@ -68,7 +67,7 @@ namespace Briteren.Droid
             targetAct.PutExtra("path", path);
             Context.StartActivity(targetAct);
             // 静态对象保存对当前类的引用，点击截图后静态对象更改，修改的是同一个对象，否则会创建一个新的对象
-            MediaPickerActivity.ImageCut += str =>
+            MediaPickerActivity.ImageCut = str =>
             {
                 if (finish != null)
                 {

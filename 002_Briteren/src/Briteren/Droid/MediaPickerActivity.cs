@@ -33,6 +33,13 @@ namespace Briteren.Droid
         protected override void OnCreate(Bundle savedInstanceState)
         {
             base.OnCreate(savedInstanceState);
+            // Recreated by the system while the picker was open: its result is still to come, for
+            // the file named before.
+            if (savedInstanceState != null)
+            {
+                sdcardTempFile = new Java.IO.File(savedInstanceState.GetString("sdcardTempFile"));
+                return;
+            }
             String path = Intent.GetStringExtra("path");
             // 存储源图片的临时地址URI不应放在自己的私有文件目录下，否则调用裁剪功能会报权限错误
             if (path != null)
@@ -59,6 +66,12 @@ namespace Briteren.Droid
             }
         }
 
+        protected override void OnSaveInstanceState(Bundle outState)
+        {
+            base.OnSaveInstanceState(outState);
+            outState.PutString("sdcardTempFile", sdcardTempFile.AbsolutePath);
+        }
+
         /// <summary>
         /// 裁剪结束获得图片
         /// </summary>
@@ -78,9 +91,8 @@ namespace Briteren.Droid
         private void CutImage(global::Android.Net.Uri uri)
         {
             String pictureDirectory = GetExternalFilesDir(global::Android.OS.Environment.DirectoryPictures).AbsolutePath;
-            // CurrentThreadTimeMillis is CPU time of this thread, not wall time, so the file name
-            // is only loosely unique.
-            sdcardTempFile = new Java.IO.File(pictureDirectory, "tmp_pic_" + SystemClock.CurrentThreadTimeMillis() + ".jpg");
+            // A fresh GUID keeps each picture from overwriting an earlier one.
+            sdcardTempFile = new Java.IO.File(pictureDirectory, "tmp_pic_" + Guid.NewGuid() + ".jpg");
             ContentValues values = new ContentValues();
             values.Put(Android.Provider.MediaStore.Video.Media.InterfaceConsts.Data, sdcardTempFile.AbsolutePath);
             global::Android.Net.Uri uriImg = ContentResolver.Insert(Android.Provider.MediaStore.Images.Media.ExternalContentUri, values);
@@ -107,7 +119,7 @@ namespace Briteren.Droid
         private void CutImageByImgStore()
         {
             String pictureDirectory = GetExternalFilesDir(global::Android.OS.Environment.DirectoryPictures).AbsolutePath;
-            sdcardTempFile = new Java.IO.File(pictureDirectory, "tmp_pic_" + SystemClock.CurrentThreadTimeMillis() + ".jpg");
+            sdcardTempFile = new Java.IO.File(pictureDirectory, "tmp_pic_" + Guid.NewGuid() + ".jpg");
             // 存储源图片的临时地址URI不应放在自己的私有文件目录下，否则调用裁剪功能会报权限错误
             // 裁剪照片存储位置必须位于共享目录下了（一定不能放在应用的private目录下，否则crop容易失败）
             ContentValues values = new ContentValues();
@@ -116,7 +128,7 @@ namespace Briteren.Droid
             // Pick with crop extras relies on the gallery app honouring them; the cropped image
             // goes to uriImg.
             Intent intent = new Intent("android.intent.action.PICK");
-            intent.SetDataAndType(Android.Provider.MediaStore.Images.Media.InternalContentUri, "image/*");
+            intent.SetDataAndType(Android.Provider.MediaStore.Images.Media.ExternalContentUri, "image/*");
             intent.PutExtra("output", uriImg);
             intent.PutExtra("crop", "true");
             //outputX,outputY 是裁剪图片宽高
@@ -132,7 +144,7 @@ namespace Briteren.Droid
         private void CutImageByCamera()
         {
             String pictureDirectory = GetExternalFilesDir(global::Android.OS.Environment.DirectoryPictures).AbsolutePath;
-            sdcardTempFile = new Java.IO.File(pictureDirectory, "tmp_pic_" + SystemClock.CurrentThreadTimeMillis() + ".jpg");
+            sdcardTempFile = new Java.IO.File(pictureDirectory, "tmp_pic_" + Guid.NewGuid() + ".jpg");
             // 存储源图片的临时地址URI不应放在自己的私有文件目录下，否则调用裁剪功能会报权限错误
             // 裁剪照片存储位置必须位于共享目录下了（一定不能放在应用的private目录下，否则crop容易失败）
             ContentValues values = new ContentValues();

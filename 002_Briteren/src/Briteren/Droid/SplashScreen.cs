@@ -40,9 +40,8 @@ namespace Briteren.Droid
                 LayoutInflater inflater = LayoutInflater.From(this.ApplicationContext);
                 View view = inflater.Inflate(Resource.Layout.Cover, null);
                 AlertDialog.Builder builder = new AlertDialog.Builder(this);
-                // The dialog can be dismissed without choosing, leaving the splash screen open
-                // with neither path taken.
-                builder.SetCancelable(true);
+                // The dialog cannot be dismissed without choosing one of its buttons.
+                builder.SetCancelable(false);
                 builder.SetNegativeButton(this.Resources.GetText(Resource.String.cancel),
                     delegate(object s, DialogClickEventArgs d)
                     {
