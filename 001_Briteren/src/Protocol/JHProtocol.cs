@@ -1729,7 +1729,7 @@ namespace Briteren.Protocol
                         var s = SqliteUtil.Current.QuerySport(hourDate, currHour);
                         if (s == null)
                             s = new Sport();
-                        Console.WriteLine("Hour=" + currHour.ToString() + ",Step=" + stepBuf.ToString() + "sp.Step=" + s.Step.ToString());
+                        Console.WriteLine("Hour=" + currHour.ToString() + ",Step=" + stepBuf1.ToString() + "sp.Step=" + s.Step.ToString());
                         s.Date = hourDate;
                         s.Hour = currHour;
                         s.Minute += totalMinBuf1;
@@ -1789,7 +1789,7 @@ namespace Briteren.Protocol
                     var s = SqliteUtil.Current.QuerySport(currDate, currHour);
                     if (s == null)
                         s = new Sport();
-                    Console.WriteLine("Hour=" + currHour.ToString() + ",Step=" + stepBuf.ToString() + "sp.Step=" + s.Step.ToString());
+                    Console.WriteLine("Hour=" + currHour.ToString() + ",Step=" + stepBuf1.ToString() + "sp.Step=" + s.Step.ToString());
                     s.Date = currDate;
                     s.Hour = currHour;
                     s.Minute += totalMinBuf1;
