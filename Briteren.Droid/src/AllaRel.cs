@@ -117,8 +117,7 @@ public class AllaRel : NotificationListenerService
 
             // Two bytes per UTF-16 code unit, so the 270-byte limit allows 135 code units, e.g. a
             // 136-character message is skipped entirely rather than truncated.
-            Encoding unicode = Encoding.Unicode; //it means UTF-16，这不是unicode，也不是utf-8，utf-32
-            byte[] buffer = unicode.GetBytes(content);
+            byte[] buffer = Encoding.Unicode.GetBytes(content); //it means UTF-16，这不是unicode，也不是utf-8，utf-32
             if (buffer.Length > 270)
             {
                 return;

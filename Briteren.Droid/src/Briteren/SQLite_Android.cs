@@ -34,10 +34,9 @@ namespace Briteren
         {
             if (connection == null)
             {
-                var filename = GetDatabasePath();
                 // The second argument stores DateTime values as ticks; changing it would misread
                 // dates already saved.
-                connection = new SQLiteConnection(filename, true);
+                connection = new SQLiteConnection(GetDatabasePath(), true);
             }
             return connection;
         }

@@ -122,9 +122,8 @@ namespace Briteren.Droid
                 // unique file name.
                 CrossCustomCamera.Current.CustomCameraView.SetSavePath(generatorFilePath());
 
-                TimerCallback timerCallback = new TimerCallback(Tick);
                 // Starts at once and fires every 500 ms.
-                _timer = new System.Threading.Timer(timerCallback, null, 0, tickdelay);
+                _timer = new System.Threading.Timer(Tick, null, 0, tickdelay);
             }
             catch (Exception ex)
             {
@@ -148,8 +147,7 @@ namespace Briteren.Droid
                 .AbsolutePath;
             string pictureDirectoryName = pictureDirectory + "/Camera";
             // A fresh GUID per photo keeps captures from overwriting each other in DCIM/Camera.
-            var path = System.IO.Path.Combine(pictureDirectoryName, string.Format("photo_{0}.jpg", Guid.NewGuid()));
-            return path;
+            return System.IO.Path.Combine(pictureDirectoryName, string.Format("photo_{0}.jpg", Guid.NewGuid()));
         }
 
         void captureButton_Click(object sender, EventArgs e)

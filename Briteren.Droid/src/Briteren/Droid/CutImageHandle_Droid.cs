@@ -30,20 +30,19 @@ namespace Briteren.Droid
             targetAct.PutExtra("sourceType", sourceType);
             Context.StartActivity(targetAct);
             // The static callback is replaced on each call, so only this crop's finish runs.
-            MediaPickerActivity.ImageCut = str =>
+            MediaPickerActivity.ImageCut = croppedPath =>
             {
                 if (finish != null)
                 {
                     try
                     {
                         BmpConvert convert = new BmpConvert();
-                        string outputPath = str;
                         // The output sits in the same folder as the cropped image, cut at the last
                         // '/'.
-                        string outputBinPath = outputPath.Substring(0, outputPath.LastIndexOf("/")) + "/bgp_w0";
+                        string outputBinPath = croppedPath.Substring(0, croppedPath.LastIndexOf("/")) + "/bgp_w0";
                         // Conversion failures are only logged; finish is still called with the
                         // cropped path.
-                        convert.BitmapConvert(outputPath, outputBinPath, null);
+                        convert.BitmapConvert(croppedPath, outputBinPath, null);
                     }
                     catch (Exception e)
                     {
@@ -53,7 +52,7 @@ namespace Briteren.Droid
                     // 防止图片未生成即被调用读取
                     Thread.Sleep(1000);
 
-                    finish(str);
+                    finish(croppedPath);
                 }
             };
         }
@@ -67,16 +66,15 @@ namespace Briteren.Droid
             targetAct.PutExtra("path", path);
             Context.StartActivity(targetAct);
             // 静态对象保存对当前类的引用，点击截图后静态对象更改，修改的是同一个对象，否则会创建一个新的对象
-            MediaPickerActivity.ImageCut = str =>
+            MediaPickerActivity.ImageCut = croppedPath =>
             {
                 if (finish != null)
                 {
                     try
                     {
                         BmpConvert convert = new BmpConvert();
-                        string outputPath = str;
-                        string outputBinPath = outputPath.Substring(0, outputPath.LastIndexOf("/")) + "/bgp_w0";
-                        convert.BitmapConvert(outputPath, outputBinPath, null);
+                        string outputBinPath = croppedPath.Substring(0, croppedPath.LastIndexOf("/")) + "/bgp_w0";
+                        convert.BitmapConvert(croppedPath, outputBinPath, null);
                     }
                     catch (Exception e)
                     {
@@ -86,7 +84,7 @@ namespace Briteren.Droid
                     // 防止图片未生成即被调用读取
                     Thread.Sleep(1000);
 
-                    finish(str);
+                    finish(croppedPath);
                 }
             };
         }

@@ -86,8 +86,7 @@ namespace Briteren.Droid
 
             // Agree comes from the splash screen; without it the listener, permissions, timer and
             // wake lock are never set up.
-            bool Agree = Intent.GetBooleanExtra("Agree", false);
-            if (Agree)
+            if (Intent.GetBooleanExtra("Agree", false))
             {
                 OpenNotifyAndAuth();
             }
@@ -113,9 +112,8 @@ namespace Briteren.Droid
             toggleNotificationListenerServiceAsync(this);
             VerifyBTLocPermissions(this);
 
-            TimerCallback timerCallback = new TimerCallback(Tick);
             // 创建一个三秒间隔的定时器
-            timer = new System.Threading.Timer(timerCallback, null, 0, 3000);
+            timer = new System.Threading.Timer(Tick, null, 0, 3000);
 
             PowerManager powerManager = (PowerManager) GetSystemService("power");
             if (powerManager != null)

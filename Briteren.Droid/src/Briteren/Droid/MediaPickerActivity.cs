@@ -104,10 +104,10 @@ namespace Briteren.Droid
             //outputX,outputY 是裁剪图片宽高
             // 2倍大小让图片失真，防止我们后续做二值化的时候采样不准
             // ，采用统一的算法放大所有裁剪图片后等比例缩小，这样可以采用基于内差技术的放大缩小算法处理图片，这样可以保证失真度要好，原图小于屏幕的大小就没有这个必要了
-            intent.PutExtra("aspectX", (int) JHProtocol.Current().device.LcdWidth * 2);
-            intent.PutExtra("aspectY", (int) JHProtocol.Current().device.LcdHeight * 2);
-            intent.PutExtra("outputX", (int) JHProtocol.Current().device.LcdWidth);
-            intent.PutExtra("outputY", (int) JHProtocol.Current().device.LcdHeight);
+            intent.PutExtra("aspectX", JHProtocol.Current().device.LcdWidth * 2);
+            intent.PutExtra("aspectY", JHProtocol.Current().device.LcdHeight * 2);
+            intent.PutExtra("outputX", JHProtocol.Current().device.LcdWidth);
+            intent.PutExtra("outputY", JHProtocol.Current().device.LcdHeight);
             // The result is written to the output URI rather than returned in the intent, so it is
             // read back from sdcardTempFile.
             intent.PutExtra("return-data", false);
@@ -134,10 +134,10 @@ namespace Briteren.Droid
             //outputX,outputY 是裁剪图片宽高
             // 2倍大小让图片失真，防止我们后续做二值化的时候采样不准
             // ，采用统一的算法放大所有裁剪图片后等比例缩小，这样可以采用基于内差技术的放大缩小算法处理图片，这样可以保证失真度要好，原图小于屏幕的大小就没有这个必要了
-            intent.PutExtra("aspectX", (int) JHProtocol.Current().device.LcdWidth * 2);
-            intent.PutExtra("aspectY", (int) JHProtocol.Current().device.LcdHeight * 2);
-            intent.PutExtra("outputX", (int) JHProtocol.Current().device.LcdWidth);
-            intent.PutExtra("outputY", (int) JHProtocol.Current().device.LcdHeight);
+            intent.PutExtra("aspectX", JHProtocol.Current().device.LcdWidth * 2);
+            intent.PutExtra("aspectY", JHProtocol.Current().device.LcdHeight * 2);
+            intent.PutExtra("outputX", JHProtocol.Current().device.LcdWidth);
+            intent.PutExtra("outputY", JHProtocol.Current().device.LcdHeight);
             StartActivityForResult(intent, PICK_TAKE_CROP_PICTURE);
         }
 
@@ -163,10 +163,10 @@ namespace Briteren.Droid
             //outputX,outputY 是裁剪图片宽高
             // 2倍大小让图片失真，防止我们后续做二值化的时候采样不准
             // ，采用统一的算法放大所有裁剪图片后等比例缩小，这样可以采用基于内差技术的放大缩小算法处理图片，这样可以保证失真度要好，原图小于屏幕的大小就没有这个必要了
-            intent.PutExtra("aspectX", (int) JHProtocol.Current().device.LcdWidth * 2);
-            intent.PutExtra("aspectY", (int) JHProtocol.Current().device.LcdHeight * 2);
-            intent.PutExtra("outputX", (int) JHProtocol.Current().device.LcdWidth);
-            intent.PutExtra("outputY", (int) JHProtocol.Current().device.LcdHeight);
+            intent.PutExtra("aspectX", JHProtocol.Current().device.LcdWidth * 2);
+            intent.PutExtra("aspectY", JHProtocol.Current().device.LcdHeight * 2);
+            intent.PutExtra("outputX", JHProtocol.Current().device.LcdWidth);
+            intent.PutExtra("outputY", JHProtocol.Current().device.LcdHeight);
             StartActivityForResult(intent, PICK_TAKE_CROP_PICTURE);
         }
     }

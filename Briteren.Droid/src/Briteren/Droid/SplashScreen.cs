@@ -34,8 +34,7 @@ namespace Briteren.Droid
             // Consent is stored in the private "setting" preferences; once true, the dialog never
             // shows again.
             ISharedPreferences sp = GetSharedPreferences("setting", FileCreationMode.Private);
-            bool Agree = sp.GetBoolean("Agree", false);
-            if (!Agree)
+            if (!sp.GetBoolean("Agree", false))
             {
                 LayoutInflater inflater = LayoutInflater.From(this.ApplicationContext);
                 View view = inflater.Inflate(Resource.Layout.Cover, null);
