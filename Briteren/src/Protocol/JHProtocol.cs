@@ -233,7 +233,7 @@ namespace Briteren.Protocol
                 // Headers with a message id of 810 or more, or a total length above 64, are
                 // discarded without being buffered. The assembler then stays idle and waits for
                 // the next first packet.
-                if ((int)rcv_header.msg_id >= 810 || rcv_header.length > 64)
+                if ((int)rcv_header.msg_id >= (int)MsgID.msg_id_max || rcv_header.length > 64)
                 {
                     return;
                 }
@@ -304,10 +304,10 @@ namespace Briteren.Protocol
             {
                 for (int i = 0; i < ctrl_queue.Capacity - 1; i++)
                 {
-                    WEAR_CTRL_PACK temppack = ctrl_queue[i];
-                    WEAR_CTRL_PACK temppack2 = ctrl_queue[i + 1];
-                    Buffer.BlockCopy(temppack2.data, 0, temppack.data, 0, temppack2.len);
-                    temppack.len = temppack2.len;
+                    WEAR_CTRL_PACK slot = ctrl_queue[i];
+                    WEAR_CTRL_PACK nextSlot = ctrl_queue[i + 1];
+                    Buffer.BlockCopy(nextSlot.data, 0, slot.data, 0, nextSlot.len);
+                    slot.len = nextSlot.len;
                 }
                 queAddIndex = ctrl_queue.Capacity - 1;
 
@@ -328,9 +328,9 @@ namespace Briteren.Protocol
                 {
                     if (queAddIndex > 0)
                     {
-                        WEAR_CTRL_PACK temppack = ctrl_queue[0];
-                        byte[] sendbuf = new byte[temppack.len];
-                        Buffer.BlockCopy(temppack.data, 0, sendbuf, 0, temppack.len);
+                        WEAR_CTRL_PACK head = ctrl_queue[0];
+                        byte[] sendbuf = new byte[head.len];
+                        Buffer.BlockCopy(head.data, 0, sendbuf, 0, head.len);
                         // If the characteristic is not writable, the head frame is still removed
                         // from the queue. That frame is lost rather than retried.
                         if (chrct_ctrl_w.CanWrite)
@@ -348,10 +348,10 @@ namespace Briteren.Protocol
                         // Slot references held elsewhere therefore never change identity.
                         for (int i = 0; i < queAddIndex - 1; i++) //队头无需处理
                         {
-                            WEAR_CTRL_PACK temppack1 = ctrl_queue[i];
-                            WEAR_CTRL_PACK temppack2 = ctrl_queue[i + 1];
-                            Buffer.BlockCopy(temppack2.data, 0, temppack1.data, 0, temppack2.len);
-                            temppack1.len = temppack2.len;
+                            WEAR_CTRL_PACK slot = ctrl_queue[i];
+                            WEAR_CTRL_PACK nextSlot = ctrl_queue[i + 1];
+                            Buffer.BlockCopy(nextSlot.data, 0, slot.data, 0, nextSlot.len);
+                            slot.len = nextSlot.len;
                         }
                         queAddIndex--;
                         if (queAddIndex < 0) queAddIndex = 0;//保证不出现负数
@@ -492,11 +492,11 @@ namespace Briteren.Protocol
             Header h = new Header();
 
             byte[] buf = new byte[9];
-            Buffer.BlockCopy(BitConverter.GetBytes((ushort)step), 0, buf, 0, 2);
-            Buffer.BlockCopy(BitConverter.GetBytes((ushort)kcal), 0, buf, 2, 2);
-            Buffer.BlockCopy(BitConverter.GetBytes((ushort)dis), 0, buf, 4, 2);
-            Buffer.BlockCopy(BitConverter.GetBytes((ushort)min), 0, buf, 6, 2);
-            buf[8] = (byte)sleep;
+            Buffer.BlockCopy(BitConverter.GetBytes(step), 0, buf, 0, 2);
+            Buffer.BlockCopy(BitConverter.GetBytes(kcal), 0, buf, 2, 2);
+            Buffer.BlockCopy(BitConverter.GetBytes(dis), 0, buf, 4, 2);
+            Buffer.BlockCopy(BitConverter.GetBytes(min), 0, buf, 6, 2);
+            buf[8] = sleep;
             h.cmd = 1;
             h.key = 2;
             send_ctrl(h, buf);
@@ -518,10 +518,10 @@ namespace Briteren.Protocol
             Header h = new Header();
 
             byte[] buf = new byte[4];
-            buf[0] = (byte)height;
-            buf[1] = (byte)weight;
-            buf[2] = (byte)age;
-            buf[3] = (byte)sex;
+            buf[0] = height;
+            buf[1] = weight;
+            buf[2] = age;
+            buf[3] = sex;
             h.cmd = 1;
             h.key = 3;
             send_ctrl(h, buf);
@@ -558,7 +558,7 @@ namespace Briteren.Protocol
         /// isSetHeartMeasureRsp is cleared here and set again by
         /// on_rsp_set_heart_rate_monitoring_mode.
         /// </summary>
-        public void sendC01K0CHeartMeasure(bool on, byte gap)//step 1
+        public void sendC01K0CHeartMeasure(bool on, byte gap)
         {
             Header h = new Header();
 
@@ -577,7 +577,7 @@ namespace Briteren.Protocol
         /// <summary>
         /// isMotionLightRsp is set again by on_rsp_set_wrist_raise_screen_switch.
         /// </summary>
-        public void sendC01K13MotionLight(bool onoff)//step 2
+        public void sendC01K13MotionLight(bool onoff)
         {
             Header h = new Header();
 
@@ -606,8 +606,8 @@ namespace Briteren.Protocol
                 buf[0] = (byte)1;
             else
                 buf[0] = (byte)0;
-            Buffer.BlockCopy(BitConverter.GetBytes((ushort)sleep.StartHour), 0, buf, 1, 2);
-            Buffer.BlockCopy(BitConverter.GetBytes((ushort)sleep.EndHour), 0, buf, 3, 2);
+            Buffer.BlockCopy(BitConverter.GetBytes(sleep.StartHour), 0, buf, 1, 2);
+            Buffer.BlockCopy(BitConverter.GetBytes(sleep.EndHour), 0, buf, 3, 2);
             h.cmd = 1;
             h.key = 29;
             send_ctrl(h, buf);
@@ -731,13 +731,13 @@ namespace Briteren.Protocol
                 case 0:
                     buf[1] = 8;
                     break;
-                case 1:
+                case C03K0CMoveStatus.RunWalk_Run:
                     buf[1] = 1;
                     break;
-                case 2:
+                case C03K0CMoveStatus.RunWalk_Ride:
                     buf[1] = 3;
                     break;
-                case 3:
+                case C03K0CMoveStatus.RunWalk_Climb:
                     buf[1] = 11;
                     break;
                 default:
@@ -781,7 +781,7 @@ namespace Briteren.Protocol
             uint u_time = 0;
             isHistoryMoveDataRsp = false; //发送命令前，置位响应标记，发送完成，响应回调后对标记复位
             lastTimeC05K01 = DatetimeToTimestamp.GetTimeStamp(DateTime.Now);
-            Buffer.BlockCopy(BitConverter.GetBytes((uint)u_time), 0, buf, 0, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(u_time), 0, buf, 0, 4);
             h.cmd = 5;
             h.key = 1;
             send_ctrl(h, buf);
@@ -794,7 +794,7 @@ namespace Briteren.Protocol
         {
             Header h = new Header();
             byte[] buf = new byte[4];
-            Buffer.BlockCopy(BitConverter.GetBytes((uint)sleep_date), 0, buf, 0, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(sleep_date), 0, buf, 0, 4);
             h.cmd = 5;
             h.key = 3;
             send_ctrl(h, buf);
@@ -857,12 +857,11 @@ namespace Briteren.Protocol
                 {
                     sendNotify.sendtimes++;
                     Header h = new Header();
-                    Encoding uni = Encoding.Unicode;
 
                     byte[] buf = new byte[9];
                     // The content is UTF-16, which uses 2 bytes per character, so each 120-byte
                     // data pack holds 60 characters.
-                    byte[] content = uni.GetBytes(sendNotify.Content);
+                    byte[] content = Encoding.Unicode.GetBytes(sendNotify.Content);
 
                     // This rounds up. 250 bytes gives 250/120 = 2 with 10 left over, so 3 packs.
                     ushort packnum = (ushort)(content.Length / notifyPacklen);  //每包120字节
@@ -1010,7 +1009,6 @@ namespace Briteren.Protocol
             // send failed, a reconnect check starts, and the upload flag is cleared.
             Device.StartTimer(TimeSpan.FromMilliseconds(10000), () =>
             {
-                int nowTimestamp = DatetimeToTimestamp.GetTimeStamp(DateTime.Now);
                 if (!isSendWatchRsp)
                 {
                     Device.BeginInvokeOnMainThread(() =>
@@ -1205,7 +1203,7 @@ namespace Briteren.Protocol
                     }
                     // Header bytes 0-1 hold the pack index, low byte first on little-endian. Byte
                     // 2 is left at 0 unless the device reports a non-zero ClientVer.
-                    Buffer.BlockCopy(BitConverter.GetBytes((ushort)currWatchPack), 0, buf, 0, 2);
+                    Buffer.BlockCopy(BitConverter.GetBytes(currWatchPack), 0, buf, 0, 2);
                     Buffer.BlockCopy(watchData, offset, buf, watchHearderlen, haslen);
                     currWatchPack++;
 
@@ -1283,8 +1281,8 @@ namespace Briteren.Protocol
             if (windex == null) return;
             // The range runs from windex.start up to, but not including, windex.end packs. The end
             // offset is capped at the image length, so the last pack can be short.
-            int offset1 = windex.end * (packLen - watchHearderlen);
-            if (offset1 > watchData.Length) offset1 = watchData.Length;
+            int endOffset = windex.end * (packLen - watchHearderlen);
+            if (endOffset > watchData.Length) endOffset = watchData.Length;
             Device.StartTimer(TimeSpan.FromMilliseconds(sendGap), () =>
             {
                 if (watchData == null)
@@ -1295,7 +1293,7 @@ namespace Briteren.Protocol
                 // windex.start moves forward after each pack, so the offset grows by 125 each tick
                 // until it reaches the end offset.
                 int offset = windex.start * (packLen - watchHearderlen);
-                int haslen = offset1 - offset;
+                int haslen = endOffset - offset;
                 if (haslen > 0)
                 {
                     byte[] buf = null;
@@ -1336,8 +1334,6 @@ namespace Briteren.Protocol
                     // device's completion reply moves it to 100.
                     if (watchPercent + 2 < 97)
                         watchPercent += 2;
-                    else
-                        watchPercent = watchPercent;
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         if (ClockOperator.Instance != null)
@@ -1366,17 +1362,17 @@ namespace Briteren.Protocol
         /// </summary>
         void on_rsp_clock_info(Header header, byte[] recv)
         {
-            byte b1 = recv[3];
-            byte b2 = recv[4];
-            byte b3 = recv[5];
+            byte status = recv[3];
+            byte packLow = recv[4];
+            byte packHigh = recv[5];
             isSendWatchRsp = true;
             sendWatchFails = 0;
-            ushort pack = (ushort)(((b3 & 0xFF) << 8) | b2);
+            ushort pack = (ushort)(((packHigh & 0xFF) << 8) | packLow);
             // Code 4 means the face already exists, which is reported as success. Codes 2 and 6
             // mean the device is busy and code 1 means not enough storage; both fail. Code 5
             // starts a 60 s wait for the first range reply. Any other code means send data from
             // the given pack.
-            if (b1 == 4)
+            if (status == 4)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -1396,7 +1392,7 @@ namespace Briteren.Protocol
                 watchData = null;
                 isBlockRuning = false;
             }
-            else if (b1 == 2 || b1 == 6)
+            else if (status == 2 || status == 6)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -1416,7 +1412,7 @@ namespace Briteren.Protocol
                 watchData = null;
                 isBlockRuning = false;
             }
-            else if (b1 == 1)
+            else if (status == 1)
             {
                 Device.BeginInvokeOnMainThread(() =>
                 {
@@ -1436,7 +1432,7 @@ namespace Briteren.Protocol
                 watchData = null;
                 isBlockRuning = false;
             }
-            else if (b1 == 5)//开始上传图片
+            else if (status == 5)//开始上传图片
             {
                 c8k2rsptime = 0;
                 // If no clock-data reply has set c8k2rsptime within 60 s, the upload is given up
@@ -1479,19 +1475,19 @@ namespace Briteren.Protocol
         /// </summary>
         void on_rsp_clock_data(Header header, byte[] recv)
         {
-            byte temp1;
-            byte temp2;
+            byte lowByte;
+            byte highByte;
             ushort num;
             isSendWatchRsp = true;
-            temp1 = recv[3];
-            temp2 = recv[4];
-            indexStart = (short)(((temp2 & 0xFF) << 8) | temp1);
+            lowByte = recv[3];
+            highByte = recv[4];
+            indexStart = (short)(((highByte & 0xFF) << 8) | lowByte);
             // Records when the last range reply arrived. Both the 60 s start wait and the 120 s
             // watchdog use this time.
             c8k2rsptime = DatetimeToTimestamp.GetTimeStamp(DateTime.Now);
-            temp1 = recv[5];
-            temp2 = recv[6];
-            indexEnd = (short)(((temp2 & 0xFF) << 8) | temp1);
+            lowByte = recv[5];
+            highByte = recv[6];
+            indexEnd = (short)(((highByte & 0xFF) << 8) | lowByte);
             Console.WriteLine("indexStart:" + indexStart.ToString() + ",indexEnd=" + indexEnd.ToString());
             Device.BeginInvokeOnMainThread(() =>
             {
@@ -1551,12 +1547,12 @@ namespace Briteren.Protocol
                 while (index < (num - 1))
                 {
                     WatchIndex w = new WatchIndex();
-                    temp1 = recv[index];
-                    temp2 = recv[index + 1];
-                    w.start = (short)(((temp2 & 0xFF) << 8) | temp1);
-                    temp1 = recv[index + 2];
-                    temp2 = recv[index + 3];
-                    w.end = (short)(((temp2 & 0xFF) << 8) | temp1);
+                    lowByte = recv[index];
+                    highByte = recv[index + 1];
+                    w.start = (short)(((highByte & 0xFF) << 8) | lowByte);
+                    lowByte = recv[index + 2];
+                    highByte = recv[index + 3];
+                    w.end = (short)(((highByte & 0xFF) << 8) | lowByte);
                     index += 4;
                     Console.WriteLine("need rang:" + w.start.ToString() + "," + w.end.ToString());
                     // Pairs containing -1 are skipped, so only real ranges are queued for
@@ -1638,10 +1634,10 @@ namespace Briteren.Protocol
             // 25 can never be a real hour, so the first record always starts a new hour bucket
             // without flushing an empty one.
             byte currHour = 25;
-            byte totalMinBuf1 = 0;
-            ushort stepBuf1 = 0;
-            ushort distanceBuf1 = 0;
-            ushort kcalBuf1 = 0;
+            byte hourMinBuf = 0;
+            ushort hourStepBuf = 0;
+            ushort hourDistanceBuf = 0;
+            ushort hourKcalBuf = 0;
             Console.WriteLine("calculateHealth====");
             // Records with the same StartTime are removed from both the database and the list
             // before counting. Only the first of each is kept.
@@ -1729,21 +1725,21 @@ namespace Briteren.Protocol
                         var s = SqliteUtil.Current.QuerySport(hourDate, currHour);
                         if (s == null)
                             s = new Sport();
-                        Console.WriteLine("Hour=" + currHour.ToString() + ",Step=" + stepBuf1.ToString() + "sp.Step=" + s.Step.ToString());
+                        Console.WriteLine("Hour=" + currHour.ToString() + ",Step=" + hourStepBuf.ToString() + "sp.Step=" + s.Step.ToString());
                         s.Date = hourDate;
                         s.Hour = currHour;
-                        s.Minute += totalMinBuf1;
-                        s.Step += stepBuf1;
-                        s.Distance += distanceBuf1;
-                        s.Kcal += kcalBuf1;
+                        s.Minute += hourMinBuf;
+                        s.Step += hourStepBuf;
+                        s.Distance += hourDistanceBuf;
+                        s.Kcal += hourKcalBuf;
                         Console.WriteLine("add sp.Step=" + s.Step.ToString());
                         SqliteUtil.Current.UpdateSport(s);
                     }
                     currHour = (byte)dt.Hour;
-                    totalMinBuf1 = 0;
-                    stepBuf1 = 0;
-                    distanceBuf1 = 0;
-                    kcalBuf1 = 0;
+                    hourMinBuf = 0;
+                    hourStepBuf = 0;
+                    hourDistanceBuf = 0;
+                    hourKcalBuf = 0;
                 }
                 // Minutes are whole minutes from the record's start and stop time in seconds,
                 // rounded down. A record 150 s long counts as 2.
@@ -1754,10 +1750,10 @@ namespace Briteren.Protocol
 
                 // The hourly minute sum is a byte, so it wraps modulo 256. The daily sums are
                 // ushorts and wrap above 65535.
-                totalMinBuf1 += (byte)((sport.StopTime - sport.StartTime) / 60);
-                stepBuf1 += sport.Step;
-                distanceBuf1 += sport.Distance;
-                kcalBuf1 += sport.Kcal;
+                hourMinBuf += (byte)((sport.StopTime - sport.StartTime) / 60);
+                hourStepBuf += sport.Step;
+                hourDistanceBuf += sport.Distance;
+                hourKcalBuf += sport.Kcal;
 
                 sport.IsCal = 1;
             }
@@ -1789,13 +1785,13 @@ namespace Briteren.Protocol
                     var s = SqliteUtil.Current.QuerySport(currDate, currHour);
                     if (s == null)
                         s = new Sport();
-                    Console.WriteLine("Hour=" + currHour.ToString() + ",Step=" + stepBuf1.ToString() + "sp.Step=" + s.Step.ToString());
+                    Console.WriteLine("Hour=" + currHour.ToString() + ",Step=" + hourStepBuf.ToString() + "sp.Step=" + s.Step.ToString());
                     s.Date = currDate;
                     s.Hour = currHour;
-                    s.Minute += totalMinBuf1;
-                    s.Step += stepBuf1;
-                    s.Distance += distanceBuf1;
-                    s.Kcal += kcalBuf1;
+                    s.Minute += hourMinBuf;
+                    s.Step += hourStepBuf;
+                    s.Distance += hourDistanceBuf;
+                    s.Kcal += hourKcalBuf;
                     Console.WriteLine("add sp.Step=" + s.Step.ToString());
                     SqliteUtil.Current.UpdateSport(s);
                 }
@@ -1818,19 +1814,18 @@ namespace Briteren.Protocol
         void on_rsp_set_time(Header header, byte[] recv)//74 81
         {
             byte[] buf = new byte[4];
-            byte tmpbyte = recv[3];
             Array.Copy(recv, 4, buf, 0, 4);
             device.ClockDir = Encoding.ASCII.GetString(buf);
             device.ClientVer = recv[8];
-            byte tmpbyte1 = recv[9];
-            byte tmpbyte2 = recv[10];
-            device.DriverSpace = (ushort)(((tmpbyte2 & 0xFF) << 8) | tmpbyte1);
-            tmpbyte1 = recv[11];
-            tmpbyte2 = recv[12];
-            device.LcdWidth = (ushort)(((tmpbyte2 & 0xFF) << 8) | tmpbyte1);
-            tmpbyte1 = recv[13];
-            tmpbyte2 = recv[14];
-            device.LcdHeight = (ushort)(((tmpbyte2 & 0xFF) << 8) | tmpbyte1);
+            byte lowByte = recv[9];
+            byte highByte = recv[10];
+            device.DriverSpace = (ushort)(((highByte & 0xFF) << 8) | lowByte);
+            lowByte = recv[11];
+            highByte = recv[12];
+            device.LcdWidth = (ushort)(((highByte & 0xFF) << 8) | lowByte);
+            lowByte = recv[13];
+            highByte = recv[14];
+            device.LcdHeight = (ushort)(((highByte & 0xFF) << 8) | lowByte);
             // This flag is what check_conn polls to see that the link is alive.
             isTimeRsp = true;
         }
@@ -2043,7 +2038,6 @@ namespace Briteren.Protocol
         }
         void on_rsp_ctrl_heart(Header header, byte[] recv)//77 A1
         {
-            byte status = recv[3];
             isHeartStatusRsp = true;
         }
         void on_rsp_ctrl_blood_pressure_switch(Header header, byte[] recv)//77 A2
@@ -2158,13 +2152,13 @@ namespace Briteren.Protocol
                     moveStatus.Type = 0;
                     break;
                 case 1://跑步
-                    moveStatus.Type = 1;
+                    moveStatus.Type = C03K0CMoveStatus.RunWalk_Run;
                     break;
                 case 3:
-                    moveStatus.Type = 2;
+                    moveStatus.Type = C03K0CMoveStatus.RunWalk_Ride;
                     break;
                 case 11:
-                    moveStatus.Type = 3;
+                    moveStatus.Type = C03K0CMoveStatus.RunWalk_Climb;
                     break;
             }
             isMoveStatusRsp = true;//收到运动状态变更应答后，置位为true，之前发送时复位
@@ -2272,59 +2266,59 @@ namespace Briteren.Protocol
         void on_rsp_sync_data_motion(Header header, byte[] recv)//78 B2
         {
 
-            C05K02Sport temp = new C05K02Sport();
-            temp.IsCal = 0;
+            C05K02Sport sport = new C05K02Sport();
+            sport.IsCal = 0;
             isHistoryMoveDataRsp = true;
-            temp.StartTime = 0;
-            temp.StartTime = recv[3];
-            temp.StartTime += (uint)recv[4] << 8;
-            temp.StartTime += (uint)recv[5] << 16;
-            temp.StartTime += (uint)recv[6] << 24;
+            sport.StartTime = 0;
+            sport.StartTime = recv[3];
+            sport.StartTime += (uint)recv[4] << 8;
+            sport.StartTime += (uint)recv[5] << 16;
+            sport.StartTime += (uint)recv[6] << 24;
 
-            temp.StopTime = 0;
-            temp.StopTime = recv[7];
-            temp.StopTime += (uint)recv[8] << 8;
-            temp.StopTime += (uint)recv[9] << 16;
-            temp.StopTime += (uint)recv[10] << 24;
+            sport.StopTime = 0;
+            sport.StopTime = recv[7];
+            sport.StopTime += (uint)recv[8] << 8;
+            sport.StopTime += (uint)recv[9] << 16;
+            sport.StopTime += (uint)recv[10] << 24;
 
-            temp.Step = 0;
-            temp.Step = recv[11];
-            temp.Step += (ushort)(recv[12] << 8);
+            sport.Step = 0;
+            sport.Step = recv[11];
+            sport.Step += (ushort)(recv[12] << 8);
 
-            temp.Distance = 0;
-            temp.Distance = recv[13];
-            temp.Distance += (ushort)(recv[14] << 8);
+            sport.Distance = 0;
+            sport.Distance = recv[13];
+            sport.Distance += (ushort)(recv[14] << 8);
 
-            temp.Kcal = 0;
-            temp.Kcal = recv[15];
-            temp.Kcal += (ushort)(recv[16] << 8);
+            sport.Kcal = 0;
+            sport.Kcal = recv[15];
+            sport.Kcal += (ushort)(recv[16] << 8);
 
             Console.Write("on_rsp_sync_data_motion");
-            Console.Write(temp.StartTime);
+            Console.Write(sport.StartTime);
             Console.Write(",");
-            Console.Write(temp.StopTime);
+            Console.Write(sport.StopTime);
             Console.Write(",");
-            Console.Write((int)temp.Step);
+            Console.Write((int)sport.Step);
             Console.Write(",");
-            Console.Write((int)temp.Distance);
+            Console.Write((int)sport.Distance);
             Console.Write(",");
-            Console.Write((int)temp.Kcal);
+            Console.Write((int)sport.Kcal);
             Console.Write(",");
 
             // A record is only stored if its start time is new and later than device_factory_time.
             // Earlier timestamps are skipped, but they are still acknowledged.
-            if (SqliteUtil.Current.QueryC05K02SportByStartTime(temp.StartTime) == null)
+            if (SqliteUtil.Current.QueryC05K02SportByStartTime(sport.StartTime) == null)
             {
-                if (temp.StartTime > device_factory_time)
+                if (sport.StartTime > device_factory_time)
                 {
                     Console.Write("add sport");
-                    SqliteUtil.Current.UpdateC05K02Sport(temp);
+                    SqliteUtil.Current.UpdateC05K02Sport(sport);
                 }
             }
             Header h = new Header();
 
             byte[] buf = new byte[4];
-            Buffer.BlockCopy(BitConverter.GetBytes(temp.StartTime), 0, buf, 0, 4);
+            Buffer.BlockCopy(BitConverter.GetBytes(sport.StartTime), 0, buf, 0, 4);
             h.cmd = 5;
             h.key = 1;
             Current().send_ctrl(h, buf);
@@ -2337,13 +2331,13 @@ namespace Briteren.Protocol
         /// </summary>
         void on_rsp_sync_data_device_block(Header header, byte[] recv)//78 B6
         {//防切图数据响应函数
-            byte temp1 = recv[3];
-            byte temp2 = recv[4];
-            ushort index = (ushort)(((temp2 & 0xFF) << 8) | temp1);
+            byte lowByte = recv[3];
+            byte highByte = recv[4];
+            ushort index = (ushort)(((highByte & 0xFF) << 8) | lowByte);
 
-            temp1 = recv[5];
-            temp2 = recv[6];
-            ushort total_bytes = (ushort)(((temp2 & 0xFF) << 8) | temp1);
+            lowByte = recv[5];
+            highByte = recv[6];
+            ushort total_bytes = (ushort)(((highByte & 0xFF) << 8) | lowByte);
             List<C05K02Sport> sports = new List<C05K02Sport>();
             byte isFinish = 0;
             Console.WriteLine("block curr_bytes=" + total_bytes.ToString() + ",syncData.curr_bytes=" + syncData.curr_bytes.ToString()
@@ -2362,45 +2356,45 @@ namespace Briteren.Protocol
             byte[] buf = new byte[sportStructLen];
             for (int i = 0; i < haslen; i++)
             {
-                C05K02Sport temp = new C05K02Sport();
-                temp.IsCal = 0;
+                C05K02Sport sport = new C05K02Sport();
+                sport.IsCal = 0;
                 Buffer.BlockCopy(syncData.block, i * sportStructLen, buf, 0, sportStructLen);
-                temp.StartTime = 0;
-                temp.StartTime = buf[0];
-                temp.StartTime += (uint)buf[1] << 8;
-                temp.StartTime += (uint)buf[2] << 16;
-                temp.StartTime += (uint)buf[3] << 24;
+                sport.StartTime = 0;
+                sport.StartTime = buf[0];
+                sport.StartTime += (uint)buf[1] << 8;
+                sport.StartTime += (uint)buf[2] << 16;
+                sport.StartTime += (uint)buf[3] << 24;
 
-                temp.StopTime = 0;
-                temp.StopTime = buf[4];
-                temp.StopTime += (uint)buf[5] << 8;
-                temp.StopTime += (uint)buf[6] << 16;
-                temp.StopTime += (uint)buf[7] << 24;
+                sport.StopTime = 0;
+                sport.StopTime = buf[4];
+                sport.StopTime += (uint)buf[5] << 8;
+                sport.StopTime += (uint)buf[6] << 16;
+                sport.StopTime += (uint)buf[7] << 24;
 
-                temp.Step = 0;
-                temp.Step = buf[8];
-                temp.Step += (ushort)(buf[9] << 8);
+                sport.Step = 0;
+                sport.Step = buf[8];
+                sport.Step += (ushort)(buf[9] << 8);
 
-                temp.Distance = 0;
-                temp.Distance = buf[10];
-                temp.Distance += (ushort)(buf[11] << 8);
+                sport.Distance = 0;
+                sport.Distance = buf[10];
+                sport.Distance += (ushort)(buf[11] << 8);
 
-                temp.Kcal = 0;
-                temp.Kcal = buf[12];
-                temp.Kcal += (ushort)(buf[13] << 8);
+                sport.Kcal = 0;
+                sport.Kcal = buf[12];
+                sport.Kcal += (ushort)(buf[13] << 8);
 
-                Console.Write(temp.StartTime);
+                Console.Write(sport.StartTime);
                 Console.Write(",");
-                Console.Write(temp.StopTime);
+                Console.Write(sport.StopTime);
                 Console.Write(",");
-                Console.Write((int)temp.Step);
+                Console.Write((int)sport.Step);
                 Console.Write(",");
-                Console.Write((int)temp.Distance);
+                Console.Write((int)sport.Distance);
                 Console.Write(",");
-                Console.Write((int)temp.Kcal);
+                Console.Write((int)sport.Kcal);
                 Console.Write(",");
 
-                if (SqliteUtil.Current.QueryC05K02SportByStartTime(temp.StartTime) != null)
+                if (SqliteUtil.Current.QueryC05K02SportByStartTime(sport.StartTime) != null)
                 {
                     Console.WriteLine("QueryC05K02SportByStartTime Exist");
                 }
@@ -2408,14 +2402,14 @@ namespace Briteren.Protocol
                 {
                     // The same cutoff idea as device_factory_time, but with its own fixed value.
                     // Start times at or below it are not stored.
-                    if (temp.StartTime > 1594684333)
+                    if (sport.StartTime > 1594684333)
                     {
                         bool isExits = false;
                         // Duplicates inside the same block are also skipped, since the database
                         // check cannot see records that are not saved yet.
                         foreach (var p in sports)
                         {
-                            if (p.StartTime == temp.StartTime)
+                            if (p.StartTime == sport.StartTime)
                             {
                                 isExits = true;
                                 Console.WriteLine("isExits = true");
@@ -2423,7 +2417,7 @@ namespace Briteren.Protocol
                             }
                         }
                         if (!isExits)
-                            sports.Add(temp);
+                            sports.Add(sport);
                     }
                 }
             }
@@ -2452,11 +2446,11 @@ namespace Briteren.Protocol
             }
             Header h = new Header();
 
-            byte[] buf1 = new byte[1];
-            buf1[0] = isFinish;
+            byte[] ackBuf = new byte[1];
+            ackBuf[0] = isFinish;
             h.cmd = 5;
             h.key = 128;
-            Current().send_ctrl(h, buf1);
+            Current().send_ctrl(h, ackBuf);
         }
         /// <summary>
         /// The sleep record is keyed by a four-byte date at offset 3. A zero date is ignored and
@@ -2548,11 +2542,11 @@ namespace Briteren.Protocol
         void on_rsp_device_upload_heart(Header header, byte[] recv)//78 C9
         {
             C06K01RealTimeHeart realTimeHeart = new C06K01RealTimeHeart();
-            realTimeHeart.Value = (byte)recv[3];
-            realTimeHeart.DiastolicPressure = (byte)recv[4];
-            realTimeHeart.SystolicPressure = (byte)recv[5];
-            realTimeHeart.xueyang = (byte)recv[6];
-            realTimeHeart.StartTime = (uint)recv[7];
+            realTimeHeart.Value = recv[3];
+            realTimeHeart.DiastolicPressure = recv[4];
+            realTimeHeart.SystolicPressure = recv[5];
+            realTimeHeart.xueyang = recv[6];
+            realTimeHeart.StartTime = recv[7];
             realTimeHeart.StartTime += ((uint)recv[8] << 8);
             realTimeHeart.StartTime += ((uint)recv[9] << 16);
             realTimeHeart.StartTime += ((uint)recv[10] << 24);
@@ -2620,34 +2614,34 @@ namespace Briteren.Protocol
         /// </summary>
         void on_rsp_device_upload_motion_mode(Header header, byte[] recv)//78 CE
         {
-            byte temp1 = recv[3];
-            byte temp2 = recv[4];
+            byte lowByte = recv[3];
+            byte highByte = recv[4];
             if (!isMoveStatusRsp)
                 return;
-            realTimeMove.Step = (ushort)(((temp2 & 0xFF) << 8) | temp1);
-            temp1 = recv[5];
-            temp2 = recv[6];
-            realTimeMove.Distance = (ushort)(((temp2 & 0xFF) << 8) | temp1);
-            temp1 = recv[7];
-            temp2 = recv[8];
-            realTimeMove.Kcal = (ushort)(((temp2 & 0xFF) << 8) | temp1);
-            temp1 = recv[9];
-            temp2 = recv[10];
-            realTimeMove.Min = (ushort)(((temp2 & 0xFF) << 8) | temp1);
-            temp1 = recv[11];
-            temp2 = recv[12];
+            realTimeMove.Step = (ushort)(((highByte & 0xFF) << 8) | lowByte);
+            lowByte = recv[5];
+            highByte = recv[6];
+            realTimeMove.Distance = (ushort)(((highByte & 0xFF) << 8) | lowByte);
+            lowByte = recv[7];
+            highByte = recv[8];
+            realTimeMove.Kcal = (ushort)(((highByte & 0xFF) << 8) | lowByte);
+            lowByte = recv[9];
+            highByte = recv[10];
+            realTimeMove.Min = (ushort)(((highByte & 0xFF) << 8) | lowByte);
+            lowByte = recv[11];
+            highByte = recv[12];
             // Bytes 11-18 are today's totals (step, distance, kcal, minutes). They overwrite the
             // in-memory values and are also saved as the latest today-move row.
-            DoSportViewModel.Instacne.todayHealth.Step = (ushort)(((temp2 & 0xFF) << 8) | temp1);
-            temp1 = recv[13];
-            temp2 = recv[14];
-            DoSportViewModel.Instacne.todayHealth.Distance = (ushort)(((temp2 & 0xFF) << 8) | temp1);
-            temp1 = recv[15];
-            temp2 = recv[16];
-            DoSportViewModel.Instacne.todayHealth.Kcal = (ushort)(((temp2 & 0xFF) << 8) | temp1);
-            temp1 = recv[17];
-            temp2 = recv[18];
-            DoSportViewModel.Instacne.todayHealth.TotalMin = (ushort)(((temp2 & 0xFF) << 8) | temp1);
+            DoSportViewModel.Instacne.todayHealth.Step = (ushort)(((highByte & 0xFF) << 8) | lowByte);
+            lowByte = recv[13];
+            highByte = recv[14];
+            DoSportViewModel.Instacne.todayHealth.Distance = (ushort)(((highByte & 0xFF) << 8) | lowByte);
+            lowByte = recv[15];
+            highByte = recv[16];
+            DoSportViewModel.Instacne.todayHealth.Kcal = (ushort)(((highByte & 0xFF) << 8) | lowByte);
+            lowByte = recv[17];
+            highByte = recv[18];
+            DoSportViewModel.Instacne.todayHealth.TotalMin = (ushort)(((highByte & 0xFF) << 8) | lowByte);
             DoSportViewModel.Instacne.Update();
             C06K0CTodayMove todayMove = new C06K0CTodayMove();
             todayMove.Step = DoSportViewModel.Instacne.todayHealth.Step;
@@ -2686,17 +2680,17 @@ namespace Briteren.Protocol
                 return;//防止并发计算
             }
             lastUploadTempTimestamp = nowtimestamp;
-            byte temp1 = recv[3];
-            byte temp2 = recv[4];
+            byte lowByte = recv[3];
+            byte highByte = recv[4];
             // The raw two-byte value is stored as received, with no unit conversion.
-            TempVal = (ushort)(((temp2 & 0xFF) << 8) | temp1);
+            TempVal = (ushort)(((highByte & 0xFF) << 8) | lowByte);
 
-            C06K17RealTimeTemp tempsMin = new C06K17RealTimeTemp();
-            tempsMin.Value = TempVal;
+            C06K17RealTimeTemp tempSample = new C06K17RealTimeTemp();
+            tempSample.Value = TempVal;
             // The sample time is taken from the phone clock, not from the frame.
-            tempsMin.StartTime = (uint)DatetimeToTimestamp.GetTimeStamp(DateTime.Now);
+            tempSample.StartTime = (uint)DatetimeToTimestamp.GetTimeStamp(DateTime.Now);
 
-            SqliteUtil.Current.UpdateC06K17RealTimeTemp(tempsMin);
+            SqliteUtil.Current.UpdateC06K17RealTimeTemp(tempSample);
             // The page is only refreshed when isTempUpload was already true. A fresh request
             // through sendC03K17TempStatus clears it, so the first sample after a request is
             // stored but not pushed to the page.
