@@ -58,29 +58,25 @@ namespace Briteren
 
         public Health QueryHealth(uint date)
         {
-            var item = db.Query<Health>("SELECT * FROM Health WHERE Date = ?", date).FirstOrDefault();
-            return item;
+            return db.Query<Health>("SELECT * FROM Health WHERE Date = ?", date).FirstOrDefault();
         }
 
         public Health QueryHealthFirst()
         {
             // "limit 0,1" means offset 0, count 1, so this returns the oldest Health row.
-            var item = db.Query<Health>("SELECT * FROM Health order by Date ASC limit 0,1").FirstOrDefault();
-            return item;
+            return db.Query<Health>("SELECT * FROM Health order by Date ASC limit 0,1").FirstOrDefault();
         }
 
         public List<Health> QueryHealths(int pageSize, int offset)
         {
             // SQLite takes LIMIT offset,count, so offset is bound before pageSize. The results run
             // newest first.
-            var items = db.Query<Health>("SELECT * FROM Health order by Date Desc limit ?,?", offset, pageSize).ToList();
-            return items;
+            return db.Query<Health>("SELECT * FROM Health order by Date Desc limit ?,?", offset, pageSize).ToList();
         }
 
         public List<Health> QueryHealthsByDate(uint start, uint end)
         {
-            var items = db.Query<Health>("SELECT * FROM Health where Date>=? and Date<=? order by Date Desc", start, end).ToList();
-            return items;
+            return db.Query<Health>("SELECT * FROM Health where Date>=? and Date<=? order by Date Desc", start, end).ToList();
         }
 
         public void UpdateHealths(List<Health> lists)
@@ -125,16 +121,15 @@ namespace Briteren
 
         public C01K02Goal QueryGoal(int id)
         {
-            var items = db.Query<C01K02Goal>("SELECT * FROM C01K02Goal WHERE Id = ?", id).FirstOrDefault();
-            return items;
+            return db.Query<C01K02Goal>("SELECT * FROM C01K02Goal WHERE Id = ?", id).FirstOrDefault();
         }
 
         public C01K02Goal QueryGoal()
         {
             var item = new C01K02Goal();
-            var items = db.Query<C01K02Goal>("SELECT * FROM C01K02Goal").FirstOrDefault();
-            if (items == null) return item;
-            else return items;
+            var stored = db.Query<C01K02Goal>("SELECT * FROM C01K02Goal").FirstOrDefault();
+            if (stored == null) return item;
+            else return stored;
         }
 
         public void UpdateGoals(List<C01K02Goal> lists)
@@ -178,8 +173,7 @@ namespace Briteren
 
         public C01K03UserInfo QueryUserInfo(int Id)
         {
-            var items = db.Query<C01K03UserInfo>("SELECT * FROM C01K03UserInfo WHERE Id = ?", Id).FirstOrDefault();
-            return items;
+            return db.Query<C01K03UserInfo>("SELECT * FROM C01K03UserInfo WHERE Id = ?", Id).FirstOrDefault();
         }
 
         public C01K03UserInfo QueryUserInfo()
@@ -191,9 +185,9 @@ namespace Briteren
                 Weight = 60,
                 Height = 170
             };
-            var items = db.Query<C01K03UserInfo>("SELECT * FROM C01K03UserInfo").FirstOrDefault();
-            if (items == null) return item;
-            else return items;
+            var stored = db.Query<C01K03UserInfo>("SELECT * FROM C01K03UserInfo").FirstOrDefault();
+            if (stored == null) return item;
+            else return stored;
         }
 
         public void UpdateUserInfo(List<C01K03UserInfo> lists)
@@ -238,8 +232,7 @@ namespace Briteren
 
         public C01K13MotionLight QueryMotionLight(int Id)
         {
-            var items = db.Query<C01K13MotionLight>("SELECT * FROM C01K13MotionLight WHERE Id = ?", Id).FirstOrDefault();
-            return items;
+            return db.Query<C01K13MotionLight>("SELECT * FROM C01K13MotionLight WHERE Id = ?", Id).FirstOrDefault();
         }
 
         /// <summary>
@@ -251,9 +244,9 @@ namespace Briteren
             {
                 OnOff = false
             };
-            var items = db.Query<C01K13MotionLight>("SELECT * FROM C01K13MotionLight").FirstOrDefault();
-            if (items == null) return item;
-            else return items;
+            var stored = db.Query<C01K13MotionLight>("SELECT * FROM C01K13MotionLight").FirstOrDefault();
+            if (stored == null) return item;
+            else return stored;
         }
 
         public void UpdateMotionLight(List<C01K13MotionLight> lists)
@@ -296,14 +289,12 @@ namespace Briteren
 
         public Sport QuerySport(uint date, byte hour)
         {
-            var items = db.Query<Sport>("SELECT * FROM Sport WHERE Date = ? and Hour= ?", date, hour).FirstOrDefault();
-            return items;
+            return db.Query<Sport>("SELECT * FROM Sport WHERE Date = ? and Hour= ?", date, hour).FirstOrDefault();
         }
 
         public List<Sport> QuerySports(uint date)
         {
-            var items = db.Query<Sport>("SELECT * FROM Sport Where Date=? order by Hour", date).ToList();
-            return items;
+            return db.Query<Sport>("SELECT * FROM Sport Where Date=? order by Hour", date).ToList();
         }
 
         public void UpdateSports(List<Sport> lists)
@@ -347,14 +338,12 @@ namespace Briteren
 
         public C03K12TodayWeather QueryC03K12TodayWeather(int Id)
         {
-            var items = db.Query<C03K12TodayWeather>("SELECT * FROM C03K12TodayWeather WHERE Id = ?", Id).FirstOrDefault();
-            return items;
+            return db.Query<C03K12TodayWeather>("SELECT * FROM C03K12TodayWeather WHERE Id = ?", Id).FirstOrDefault();
         }
 
         public C03K12TodayWeather QueryC03K12TodayWeather()
         {
-            var items = db.Query<C03K12TodayWeather>("SELECT * FROM C03K12TodayWeather").FirstOrDefault();
-            return items;
+            return db.Query<C03K12TodayWeather>("SELECT * FROM C03K12TodayWeather").FirstOrDefault();
         }
 
         public void UpdateC03K12TodayWeather(C03K12TodayWeather model)
@@ -390,8 +379,7 @@ namespace Briteren
 
         public C05K02Sport QueryC05K02SportByStartTime(uint StartTime)
         {
-            var items = db.Query<C05K02Sport>("SELECT * FROM C05K02Sport WHERE StartTime= ?", StartTime).FirstOrDefault();
-            return items;
+            return db.Query<C05K02Sport>("SELECT * FROM C05K02Sport WHERE StartTime= ?", StartTime).FirstOrDefault();
         }
 
         public List<C05K02Sport> QueryC05K02SportsOneDay(uint date)
@@ -400,19 +388,16 @@ namespace Briteren
             // 3, 20240315 % 100 = 15. Both bounds are built from that day and end at 23:59:59, so
             // the range covers one calendar day inclusively. A value that isn't a valid date makes
             // the DateTime constructor throw, and nothing here catches it.
-            var timestamp1 = DatetimeToTimestamp.GetTimeStamp(new DateTime((int)date / 10000, (int)(date % 10000) / 100, (int)date % 100, 0, 0, 0));
-            var timestamp2 = DatetimeToTimestamp.GetTimeStamp(new DateTime((int)date / 10000, (int)(date % 10000) / 100, (int)date % 100, 23, 59, 59));
-            var items = db.Query<C05K02Sport>("SELECT * FROM C05K02Sport Where StartTime >=? and StartTime<=? order by StartTime", timestamp1, timestamp2).ToList();
-
-            return items;
+            var dayStart = DatetimeToTimestamp.GetTimeStamp(new DateTime((int)date / 10000, (int)(date % 10000) / 100, (int)date % 100, 0, 0, 0));
+            var dayEnd = DatetimeToTimestamp.GetTimeStamp(new DateTime((int)date / 10000, (int)(date % 10000) / 100, (int)date % 100, 23, 59, 59));
+            return db.Query<C05K02Sport>("SELECT * FROM C05K02Sport Where StartTime >=? and StartTime<=? order by StartTime", dayStart, dayEnd).ToList();
         }
 
         public List<C05K02Sport> QueryC05K02SportsNoCal()
         {
             // IsCal is compared as 0, so the stored field must map to an integer or boolean
             // column.
-            var items = db.Query<C05K02Sport>("SELECT * FROM C05K02Sport Where IsCal == 0 order by StartTime").ToList();
-            return items;
+            return db.Query<C05K02Sport>("SELECT * FROM C05K02Sport Where IsCal == 0 order by StartTime").ToList();
         }
 
         public void UpdateC05K02Sports(List<C05K02Sport> lists)
@@ -471,14 +456,12 @@ namespace Briteren
 
         public List<C05K19Notify> QueryC05K19Notify()
         {
-            var items = db.Query<C05K19Notify>("SELECT * FROM C05K19Notify order by Timestamp desc").ToList();
-            return items;
+            return db.Query<C05K19Notify>("SELECT * FROM C05K19Notify order by Timestamp desc").ToList();
         }
 
         public C05K19Notify QueryC05K19NotifyByTimestamp(uint Timestamp)
         {
-            var items = db.Query<C05K19Notify>("SELECT * FROM C05K19Notify WHERE Timestamp= ?", Timestamp).FirstOrDefault();
-            return items;
+            return db.Query<C05K19Notify>("SELECT * FROM C05K19Notify WHERE Timestamp= ?", Timestamp).FirstOrDefault();
         }
 
         public void UpdateC05K19Notify(C05K19Notify model)
@@ -517,25 +500,23 @@ namespace Briteren
 
         public C06K06RealTimeMove QueryC06K06RealTimeMove(int Id)
         {
-            var items = db.Query<C06K06RealTimeMove>("SELECT * FROM C06K06RealTimeMove WHERE Id = ?", Id).FirstOrDefault();
-            return items;
+            return db.Query<C06K06RealTimeMove>("SELECT * FROM C06K06RealTimeMove WHERE Id = ?", Id).FirstOrDefault();
         }
 
         public List<C06K06RealTimeMove> QueryC06K06RealTimeMoveByStartTime(uint StartTime)
         {
             // More than one move row can share a StartTime. Ordering by Id returns them in
             // insertion order.
-            var items = db.Query<C06K06RealTimeMove>("SELECT * FROM C06K06RealTimeMove WHERE StartTime= ? order by Id asc", StartTime).ToList();
-            return items;
+            return db.Query<C06K06RealTimeMove>("SELECT * FROM C06K06RealTimeMove WHERE StartTime= ? order by Id asc", StartTime).ToList();
         }
 
 
         public C06K06RealTimeMove QueryC06K06RealTimeMove()
         {
             var item = new C06K06RealTimeMove();
-            var items = db.Query<C06K06RealTimeMove>("SELECT * FROM C06K06RealTimeMove").FirstOrDefault();
-            if (items == null) return item;
-            else return items;
+            var stored = db.Query<C06K06RealTimeMove>("SELECT * FROM C06K06RealTimeMove").FirstOrDefault();
+            if (stored == null) return item;
+            else return stored;
         }
 
         public void UpdateC06K06RealTimeMove(List<C06K06RealTimeMove> lists)
@@ -577,14 +558,12 @@ namespace Briteren
 
         public C06K0CTodayMove QueryC06K0CTodayMove(int Id)
         {
-            var items = db.Query<C06K0CTodayMove>("SELECT * FROM C06K0CTodayMove WHERE Id = ?", Id).FirstOrDefault();
-            return items;
+            return db.Query<C06K0CTodayMove>("SELECT * FROM C06K0CTodayMove WHERE Id = ?", Id).FirstOrDefault();
         }
 
         public C06K0CTodayMove QueryC06K0CTodayMove()
         {
-            var items = db.Query<C06K0CTodayMove>("SELECT * FROM C06K0CTodayMove").FirstOrDefault();
-            return items;
+            return db.Query<C06K0CTodayMove>("SELECT * FROM C06K0CTodayMove").FirstOrDefault();
         }
 
         public void UpdateC06K0CTodayMove(C06K0CTodayMove model)
@@ -621,22 +600,20 @@ namespace Briteren
 
         public C06K01RealTimeHeart QueryC06K01RealTimeHeart(int Id)
         {
-            var items = db.Query<C06K01RealTimeHeart>("SELECT * FROM C06K01RealTimeHeart WHERE Id = ?", Id).FirstOrDefault();
-            return items;
+            return db.Query<C06K01RealTimeHeart>("SELECT * FROM C06K01RealTimeHeart WHERE Id = ?", Id).FirstOrDefault();
         }
 
         public C06K01RealTimeHeart QueryC06K01RealTimeHeartByStartTime(uint StartTime)
         {
-            var items = db.Query<C06K01RealTimeHeart>("SELECT * FROM C06K01RealTimeHeart WHERE StartTime= ?", StartTime).FirstOrDefault();
-            return items;
+            return db.Query<C06K01RealTimeHeart>("SELECT * FROM C06K01RealTimeHeart WHERE StartTime= ?", StartTime).FirstOrDefault();
         }
 
         public C06K01RealTimeHeart QueryC06K01RealTimeHeart()
         {
             var item = new C06K01RealTimeHeart();
-            var items = db.Query<C06K01RealTimeHeart>("SELECT * FROM C06K01RealTimeHeart").FirstOrDefault();
-            if (items == null) return item;
-            else return items;
+            var stored = db.Query<C06K01RealTimeHeart>("SELECT * FROM C06K01RealTimeHeart").FirstOrDefault();
+            if (stored == null) return item;
+            else return stored;
         }
 
         public void UpdateC06K01RealTimeHeart(List<C06K01RealTimeHeart> lists)
@@ -673,30 +650,26 @@ namespace Briteren
             // culture putting the date before a space. The query uses StartTime > midnight, so a
             // row stamped exactly at midnight is left out.
             var time = DateTime.Now.ToString();
-            var time1 = time.Substring(0, time.IndexOf(" "));
-            var txtime = Convert.ToDateTime(time1);
-            var timestamp = (uint)DatetimeToTimestamp.GetTimeStamp(txtime);
-            var items = db.Query<C06K01RealTimeHeart>("SELECT * FROM C06K01RealTimeHeart where StartTime>? order by StartTime desc", timestamp).ToList();
-            return items;
+            var datePart = time.Substring(0, time.IndexOf(" "));
+            var todayStart = Convert.ToDateTime(datePart);
+            var timestamp = (uint)DatetimeToTimestamp.GetTimeStamp(todayStart);
+            return db.Query<C06K01RealTimeHeart>("SELECT * FROM C06K01RealTimeHeart where StartTime>? order by StartTime desc", timestamp).ToList();
         }
 
 
         public List<C06K01RealTimeHeart> QueryC06K01RealTimeHeartByDate(uint day)
         {
-            var items = db.Query<C06K01RealTimeHeart>("SELECT * FROM C06K01RealTimeHeart where Date=? order by StartTime asc", day).ToList();
-            return items;
+            return db.Query<C06K01RealTimeHeart>("SELECT * FROM C06K01RealTimeHeart where Date=? order by StartTime asc", day).ToList();
         }
 
         public C06K17RealTimeTemp QueryC06K17RealTimeTemp(int Id)
         {
-            var items = db.Query<C06K17RealTimeTemp>("SELECT * FROM C06K17RealTimeTemp WHERE Id = ?", Id).FirstOrDefault();
-            return items;
+            return db.Query<C06K17RealTimeTemp>("SELECT * FROM C06K17RealTimeTemp WHERE Id = ?", Id).FirstOrDefault();
         }
 
         public C06K17RealTimeTemp QueryC06K17RealTimeTempByStartTime(uint StartTime)
         {
-            var items = db.Query<C06K17RealTimeTemp>("SELECT * FROM C06K17RealTimeTemp WHERE StartTime= ? order by Id asc", StartTime).FirstOrDefault();
-            return items;
+            return db.Query<C06K17RealTimeTemp>("SELECT * FROM C06K17RealTimeTemp WHERE StartTime= ? order by Id asc", StartTime).FirstOrDefault();
         }
 
         public C06K17RealTimeTemp QueryC06K17RealTimeTemp()
@@ -704,9 +677,9 @@ namespace Briteren
             var item = new C06K17RealTimeTemp();
             // This returns the most recent temperature sample, or an empty object when the table
             // is empty.
-            var items = db.Query<C06K17RealTimeTemp>("SELECT * FROM C06K17RealTimeTemp order by StartTime desc").FirstOrDefault();
-            if (items == null) return item;
-            else return items;
+            var stored = db.Query<C06K17RealTimeTemp>("SELECT * FROM C06K17RealTimeTemp order by StartTime desc").FirstOrDefault();
+            if (stored == null) return item;
+            else return stored;
         }
 
         public void UpdateC06K17RealTimeTemp(List<C06K17RealTimeTemp> lists)
@@ -742,27 +715,25 @@ namespace Briteren
             // formatted date at the first space and parses it back. Rows are ordered by Id, not by
             // StartTime, so the order is insertion order.
             var time = DateTime.Now.ToString();
-            var time1 = time.Substring(0, time.IndexOf(" "));
-            var txtime = Convert.ToDateTime(time1);
-            var timestamp = (uint)DatetimeToTimestamp.GetTimeStamp(txtime);
-            var items = db.Query<C06K17RealTimeTemp>("SELECT * FROM C06K17RealTimeTemp where StartTime>? order by Id desc", timestamp).ToList();
-            return items;
+            var datePart = time.Substring(0, time.IndexOf(" "));
+            var todayStart = Convert.ToDateTime(datePart);
+            var timestamp = (uint)DatetimeToTimestamp.GetTimeStamp(todayStart);
+            return db.Query<C06K17RealTimeTemp>("SELECT * FROM C06K17RealTimeTemp where StartTime>? order by Id desc", timestamp).ToList();
         }
 
 
 
         public BtInfo QueryBtInfo(int Id)
         {
-            var items = db.Query<BtInfo>("SELECT * FROM BtInfo WHERE Id = ?", Id).FirstOrDefault();
-            return items;
+            return db.Query<BtInfo>("SELECT * FROM BtInfo WHERE Id = ?", Id).FirstOrDefault();
         }
 
         public BtInfo QueryBtInfo()
         {
             var item = new BtInfo();
-            var items = db.Query<BtInfo>("SELECT * FROM BtInfo").FirstOrDefault();
-            if (items == null) return item;
-            else return items;
+            var stored = db.Query<BtInfo>("SELECT * FROM BtInfo").FirstOrDefault();
+            if (stored == null) return item;
+            else return stored;
         }
 
         public void UpdateBtInfo(List<BtInfo> lists)
@@ -804,16 +775,15 @@ namespace Briteren
 
         public Setting QuerySetting(int Id)
         {
-            var items = db.Query<Setting>("SELECT * FROM Setting WHERE Id = ?", Id).FirstOrDefault();
-            return items;
+            return db.Query<Setting>("SELECT * FROM Setting WHERE Id = ?", Id).FirstOrDefault();
         }
 
         public Setting QuerySetting()
         {
             var item = new Setting();
-            var items = db.Query<Setting>("SELECT * FROM Setting").FirstOrDefault();
-            if (items == null) return item;
-            else return items;
+            var stored = db.Query<Setting>("SELECT * FROM Setting").FirstOrDefault();
+            if (stored == null) return item;
+            else return stored;
         }
 
         public void UpdateSetting(List<Setting> lists)
@@ -856,16 +826,15 @@ namespace Briteren
 
         public C01K04Unit QueryC01K04Unit(int Id)
         {
-            var items = db.Query<C01K04Unit>("SELECT * FROM C01K04Unit WHERE Id = ?", Id).FirstOrDefault();
-            return items;
+            return db.Query<C01K04Unit>("SELECT * FROM C01K04Unit WHERE Id = ?", Id).FirstOrDefault();
         }
 
         public C01K04Unit QueryC01K04Unit()
         {
             var item = new C01K04Unit();
-            var items = db.Query<C01K04Unit>("SELECT * FROM C01K04Unit").FirstOrDefault();
-            if (items == null) return item;
-            else return items;
+            var stored = db.Query<C01K04Unit>("SELECT * FROM C01K04Unit").FirstOrDefault();
+            if (stored == null) return item;
+            else return stored;
         }
 
         public void UpdateC01K04Unit(List<C01K04Unit> lists)
@@ -907,17 +876,16 @@ namespace Briteren
 
         public C01K1DSleep QueryC01K1DSleep(int Id)
         {
-            var items = db.Query<C01K1DSleep>("SELECT * FROM C01K1DSleep WHERE Id = ?", Id).FirstOrDefault();
-            return items;
+            return db.Query<C01K1DSleep>("SELECT * FROM C01K1DSleep WHERE Id = ?", Id).FirstOrDefault();
         }
 
 
         public C01K1DSleep QueryC01K1DSleep()
         {
             var item = new C01K1DSleep();
-            var items = db.Query<C01K1DSleep>("SELECT * FROM C01K1DSleep").FirstOrDefault();
-            if (items == null) return item;
-            else return items;
+            var stored = db.Query<C01K1DSleep>("SELECT * FROM C01K1DSleep").FirstOrDefault();
+            if (stored == null) return item;
+            else return stored;
         }
 
         public void UpdateC01K1DSleep(List<C01K1DSleep> lists)
@@ -960,28 +928,25 @@ namespace Briteren
 
         public List<C05K03Sleep> QueryC05K03Sleep(int pageSize, int offset)
         {
-            var items = db.Query<C05K03Sleep>("SELECT * FROM C05K03Sleep order by Sdate Desc limit ?,?", offset, pageSize).ToList();
-            return items;
+            return db.Query<C05K03Sleep>("SELECT * FROM C05K03Sleep order by Sdate Desc limit ?,?", offset, pageSize).ToList();
         }
 
         public C05K03Sleep QueryC05K03Sleep(uint Sdate)
         {
-            var items = db.Query<C05K03Sleep>("SELECT * FROM C05K03Sleep WHERE Sdate = ?", Sdate).FirstOrDefault();
-            return items;
+            return db.Query<C05K03Sleep>("SELECT * FROM C05K03Sleep WHERE Sdate = ?", Sdate).FirstOrDefault();
         }
 
         public C05K03Sleep QueryC05K03Sleep(uint Sdate, ushort StartTime)
         {
-            var items = db.Query<C05K03Sleep>("SELECT * FROM C05K03Sleep WHERE Sdate = ? And StartTime = ?", Sdate, StartTime).FirstOrDefault();
-            return items;
+            return db.Query<C05K03Sleep>("SELECT * FROM C05K03Sleep WHERE Sdate = ? And StartTime = ?", Sdate, StartTime).FirstOrDefault();
         }
 
         public C05K03Sleep QueryC05K03Sleep()
         {
             var item = new C05K03Sleep();
-            var items = db.Query<C05K03Sleep>("SELECT * FROM C05K03Sleep").FirstOrDefault();
-            if (items == null) return item;
-            else return items;
+            var stored = db.Query<C05K03Sleep>("SELECT * FROM C05K03Sleep").FirstOrDefault();
+            if (stored == null) return item;
+            else return stored;
         }
 
         public void UpdateC05K03Sleep(List<C05K03Sleep> lists)
@@ -1027,14 +992,12 @@ namespace Briteren
 
         public List<NotifyApp> QueryNotifyApp()
         {
-            var items = db.Query<NotifyApp>("SELECT * FROM NotifyApp").ToList();
-            return items;
+            return db.Query<NotifyApp>("SELECT * FROM NotifyApp").ToList();
         }
 
         public NotifyApp QueryNotifyAppByPackname(string packname)
         {
-            var items = db.Query<NotifyApp>("SELECT * FROM NotifyApp where packname=?", packname).FirstOrDefault();
-            return items;
+            return db.Query<NotifyApp>("SELECT * FROM NotifyApp where packname=?", packname).FirstOrDefault();
         }
 
         public void UpdateNotifyApp(NotifyApp model)

@@ -13,9 +13,6 @@ namespace Briteren.Protocol
         public byte Type { get; set; }
         public byte Hour { get; set; }
         public byte Minute { get; set; }
-        /// <summary>
-        /// The name stays as spelled, because it is also the stored column name.
-        /// </summary>
         public byte Rpeate { get; set; }
         public byte Sleep { get; set; }
     }

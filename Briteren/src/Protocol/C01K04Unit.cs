@@ -12,9 +12,6 @@ namespace Briteren.Protocol
         public byte Distance { get; set; }
         public byte Weight { get; set; }
         public byte Temperature { get; set; }
-        /// <summary>
-        /// The column is named after this property, so renaming it changes the schema.
-        /// </summary>
         public byte TimeForat { get; set; }
     }
 }

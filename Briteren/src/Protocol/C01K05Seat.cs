@@ -20,7 +20,7 @@ namespace Briteren.Protocol
         public byte Time2EndMin { get; set; }
         public byte Interval { get; set; } // 0 Hour3 1 Hour2
         /// <summary>
-        /// Repeat pattern byte; the name stays as spelled because it is also the column name.
+        /// Repeat pattern byte.
         /// </summary>
         public byte Repeate { get; set; }
     }

@@ -3,7 +3,7 @@ using SQLite;
 namespace Briteren.Protocol
 {    
     /// <summary>
-    /// Anti-loss parameters; Mode and Rssi pair with the choice in AntiLostToggle.
+    /// Anti-loss parameters; Mode and Rssi pair with the choice in C01K06ANP.
     /// </summary>
     public class C01K07ANPPara
     {
