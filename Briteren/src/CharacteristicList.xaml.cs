@@ -64,9 +64,7 @@ namespace Briteren
             // ignores that second call.
             if (((ListView)sender).SelectedItem == null) return;
             ICharacteristic c = e.SelectedItem as ICharacteristic;
-            ContentPage page = null;
-                page = new CharacteristicDetail(adapter, device, service, c);
-            Navigation.PushAsync(page);
+            Navigation.PushAsync(new CharacteristicDetail(adapter, device, service, c));
             ((ListView)sender).SelectedItem = null;
         }
 

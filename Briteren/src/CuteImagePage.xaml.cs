@@ -78,20 +78,20 @@ namespace Briteren
 
         private async void OnFromAlbumButtonClicked(object sender, EventArgs e)
         {
-            DependencyService.Get<ICutImageHandle>().StartCutImage((string _str) =>
+            DependencyService.Get<ICutImageHandle>().StartCutImage((string croppedPath) =>
             {
                 PickImage.IsVisible = true;
-                PickImage.Source = _str;
-                imgPath = _str;
+                PickImage.Source = croppedPath;
+                imgPath = croppedPath;
             }, 1);
         }
         private void OnFromCameraButtonClicked(object sender, EventArgs e)
         {
-            DependencyService.Get<ICutImageHandle>().StartCutImage((string _str) =>
+            DependencyService.Get<ICutImageHandle>().StartCutImage((string croppedPath) =>
             {
                 PickImage.IsVisible = true;
-                PickImage.Source = _str;
-                imgPath = _str;
+                PickImage.Source = croppedPath;
+                imgPath = croppedPath;
              }, 0);
         }
 

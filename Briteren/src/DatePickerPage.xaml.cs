@@ -44,18 +44,18 @@ namespace Briteren
 
         void OnOKButtonClicked(object sender, EventArgs e)
         {
-            DateTime d1 = startDatePicker.Date;
-            DateTime d2 = endDatePicker.Date;
+            DateTime startDate = startDatePicker.Date;
+            DateTime endDate = endDatePicker.Date;
             
             // Uses the same yyyyMMdd packing as Health.Date so the range compares directly against
             // stored records.
-            uint start = (uint)(d1.Year * 10000 + d1.Month * 100 + d1.Day);
-            uint end = (uint)(d2.Year * 10000 + d2.Month * 100 + d2.Day);
+            uint start = (uint)(startDate.Year * 10000 + startDate.Month * 100 + startDate.Day);
+            uint end = (uint)(endDate.Year * 10000 + endDate.Month * 100 + endDate.Day);
 
 
             HomeViewModel.Instacne._start = start;
             HomeViewModel.Instacne._end = end;
-            HomeViewModel.Instacne.DateLabel = d1.ToString("yyyy/MM/dd") + "-" + d2.ToString("yyyy/MM/dd");
+            HomeViewModel.Instacne.DateLabel = startDate.ToString("yyyy/MM/dd") + "-" + endDate.ToString("yyyy/MM/dd");
 
             Navigation.PopAsync();
             HomeViewModel.Instacne.Update();

@@ -100,7 +100,7 @@ namespace Briteren
                         Color = Config.KCalColor,
                         TextColor = Config.KCalColor,
                         Label = Resources.Resource.Calories,
-                        ValueLabel = $"{(int?)model?.Kcal}/{(int)GoalViewModel.Current.Kcal}",
+                        ValueLabel = $"{model?.Kcal}/{GoalViewModel.Current.Kcal}",
 
                     },
 

@@ -62,8 +62,7 @@ namespace Briteren
                             // run of its own.
                             if (count > 0 && val > 0)
                             {
-                                HeartAverage heartAverage = new HeartAverage(hour, val / count);
-                                heartAverages.Add(heartAverage);
+                                heartAverages.Add(new HeartAverage(hour, val / count));
                             }
                             hour = dtTemp.Hour;
                             val = c.Value;
@@ -78,8 +77,7 @@ namespace Briteren
                     // Emits the last run, which no hour change ever closed.
                     if (count > 0 && val > 0)
                     {
-                        HeartAverage heartAverage = new HeartAverage(hour, val / count);
-                        heartAverages.Add(heartAverage);
+                        heartAverages.Add(new HeartAverage(hour, val / count));
                     }
                 }
                 // No readings for the date yield an empty list.

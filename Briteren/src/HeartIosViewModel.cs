@@ -60,7 +60,7 @@ namespace Briteren
             }
         }
 
-        public string HeartVal2   
+        public string LatestHeartVal   
         {
             get
             {
@@ -191,7 +191,7 @@ namespace Briteren
                     {
                         HeartVal = JHProtocol.Current().HeartVal.ToString();
                         HeartVisible = true;
-                        RaiseProperty("HeartVal2");
+                        RaiseProperty("LatestHeartVal");
                     }
                     return false; // runs again, or false to stop
                 });
@@ -205,7 +205,7 @@ namespace Briteren
         public void Update()
         {
             RaiseProperty("HeartVal");
-            RaiseProperty("HeartVal2");
+            RaiseProperty("LatestHeartVal");
             RaiseProperty("TempVal");
             RaiseProperty("SleepVal");
         }

@@ -122,19 +122,19 @@ namespace Briteren
         {
         }
 
-        private void Button_Clicked(object sender, EventArgs e)
+        private void BtnHeart_Clicked(object sender, EventArgs e)
         {
             // Each button pushes a new page instance, so repeated taps stack duplicates on the
             // navigation stack.
             Navigation.PushAsync(new HeartPage());
         }
 
-        private void Button_Clicked_1(object sender, EventArgs e)
+        private void BtnTemp_Clicked(object sender, EventArgs e)
         {
             Navigation.PushAsync(new TemperaturePage());
         }
 
-        private void Button_Clicked_2(object sender, EventArgs e)
+        private void BtnSleep_Clicked(object sender, EventArgs e)
         {
             Navigation.PushAsync(new SleepPage());
         }

@@ -52,9 +52,9 @@ namespace Briteren
 
                 // The callback fills imgPath; until it runs, imgPath stays empty and the set
                 // button does nothing.
-                Xamarin.Forms.DependencyService.Get<ICutImageHandle>().StartCutImage((_str) => {
-                    image.Source = _str;
-                    imgPath = _str;
+                Xamarin.Forms.DependencyService.Get<ICutImageHandle>().StartCutImage((croppedPath) => {
+                    image.Source = croppedPath;
+                    imgPath = croppedPath;
                 }, file.Path);
 
                 // Disposal of the picked file is deferred 100 ms so the crop service can open
@@ -83,7 +83,7 @@ namespace Briteren
         {
             // val is a percentage, 0 to 100; for example 45 becomes 0.45, the 0 to 1 range
             // ProgressBar expects.
-            progressBar.Progress = (double)((float)val / 100);
+            progressBar.Progress = (float)val / 100;
         }
 
         public void ShowNoConnection()

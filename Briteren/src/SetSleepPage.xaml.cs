@@ -36,8 +36,7 @@ namespace Briteren
         {
             if (args.PropertyName == "Time")
             {
-                string str = _timePickerStart.Time.ToString();
-                string[] split = str.Split(':');
+                string[] split = _timePickerStart.Time.ToString().Split(':');
                 // TimeSpan.ToString gives "hh:mm:ss", so the first two parts are hours and
                 // minutes, e.g. "07:45:00" becomes 745.
                 sleep.StartHour = (ushort)(int.Parse(split[0]) * 100 + int.Parse(split[1]));
@@ -48,8 +47,7 @@ namespace Briteren
         {
             if (args.PropertyName == "Time")
             {
-                string str = _timePickerEnd.Time.ToString();
-                string[] split = str.Split(':');
+                string[] split = _timePickerEnd.Time.ToString().Split(':');
                 sleep.EndHour = (ushort)(int.Parse(split[0]) * 100 + int.Parse(split[1]));
             }
         }
@@ -87,10 +85,10 @@ namespace Briteren
                     // never answers, it keeps sending.
                     if (!JHProtocol.Current().isSleepRsp)
                    {
-                        Device.BeginInvokeOnMainThread(new Action(() =>
+                        Device.BeginInvokeOnMainThread(() =>
                         {
                             JHProtocol.Current().sendC01K1DSleep(sleep);
-                        }));
+                        });
                         return true;
                     }
                     else

@@ -64,7 +64,7 @@ namespace Briteren
             if (RunCell.On)
             {
                 WalkCell.On = RideCell.On = ClimbCell.On = false;
-                JHProtocol.Current().moveStatus.Type = 1;
+                JHProtocol.Current().moveStatus.Type = C03K0CMoveStatus.RunWalk_Run;
             }
         }
 
@@ -73,7 +73,7 @@ namespace Briteren
             if (RideCell.On)
             {
                 RunCell.On = WalkCell.On = ClimbCell.On = false;
-                JHProtocol.Current().moveStatus.Type = 2;
+                JHProtocol.Current().moveStatus.Type = C03K0CMoveStatus.RunWalk_Ride;
             }
         }
 
@@ -82,7 +82,7 @@ namespace Briteren
             if (ClimbCell.On)
             {
                 RunCell.On = RideCell.On = WalkCell.On = false;
-                JHProtocol.Current().moveStatus.Type = 3;
+                JHProtocol.Current().moveStatus.Type = C03K0CMoveStatus.RunWalk_Climb;
             }
         }
 

@@ -116,31 +116,31 @@ namespace Briteren
                 int sm = model.StartTime % 100;
                 int eh = model.StopTime / 100;
                 int em = model.StopTime % 100;
-                int m, t;
+                int hours, minutes;
                 if (model.StartTime < model.StopTime)
                 {
-                    m = eh - sh;
-                    t = em - sm;
+                    hours = eh - sh;
+                    minutes = em - sm;
                     // Borrows an hour when stop minutes are below start minutes.
                     if (em < sm)
                     {
-                        m--;
-                        t += 60;
+                        hours--;
+                        minutes += 60;
                     }
                 }
                 else
                 {
                     // A stop at or before the start counts as past midnight: 2330 to 0715 gives 7
                     // hours 45. Equal times give 24 hours 0.
-                    m = eh + (23 - sh);
-                    t = em + (60 - sm);
-                    if (t >= 60)
+                    hours = eh + (23 - sh);
+                    minutes = em + (60 - sm);
+                    if (minutes >= 60)
                     {
-                        m++;
-                        t -= 60;
+                        hours++;
+                        minutes -= 60;
                     }
                 }
-                return m.ToString() + Resources.Resource.Hour + t.ToString() + Resources.Resource.Minute;
+                return hours.ToString() + Resources.Resource.Hour + minutes.ToString() + Resources.Resource.Minute;
             }
         }
 

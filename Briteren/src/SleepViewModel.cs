@@ -37,16 +37,16 @@ namespace Briteren
         }
 
 
-        private Entry CreateEntry(C05K03Sleep health)
+        private Entry CreateEntry(C05K03Sleep sleep)
         {
             // The label is MM/dd, taken from the yyyyMMdd Sdate.
-            string label = String.Format("{0:D2}", (health.Sdate % 10000) / 100) + "/" + String.Format("{0:D2}", (health.Sdate % 100));
+            string label = String.Format("{0:D2}", (sleep.Sdate % 10000) / 100) + "/" + String.Format("{0:D2}", (sleep.Sdate % 100));
             SKColor color = SKColors.White.WithAlpha(0xB4);
             // Writes 1 into the record when LightMin is 0, as SleepItemModel does. The entry
             // itself uses only DeepMin.
-            if (health.LightMin == 0) health.LightMin = 1;
-            string val = health.DeepMin.ToString();
-            return new Entry(health.DeepMin)
+            if (sleep.LightMin == 0) sleep.LightMin = 1;
+            string val = sleep.DeepMin.ToString();
+            return new Entry(sleep.DeepMin)
             {
                 ValueLabel = val,
                 TextColor = color,

@@ -80,13 +80,13 @@ namespace Briteren
                 // command. Returning false stops the timer.
                 Device.StartTimer(new TimeSpan(0, 0, 2), () =>
                 {
-                    Device.BeginInvokeOnMainThread(new Action(() =>
+                    Device.BeginInvokeOnMainThread(() =>
                     {
                         if (!JHProtocol.Current().isTempStatusRsp)
                         {
                             JHProtocol.Current().sendC03K17TempStatus(1);
                         }
-                    }));
+                    });
 
                     return false;
                 });
