@@ -355,8 +355,7 @@ namespace Briteren
         {
             //首先获取当前IP，不付费的api
             var service = DependencyService.Get<IGetIpService>();
-            string ip = service.GetIPAddress();
-            IpAddr = ip;
+            IpAddr = service.GetIPAddress();
             var client = new HttpClient();            
             client.DefaultRequestHeaders.Add("User-Agent","Mozilla/4.0 (compatible; MSIE 6.0; Windows NT 5.1; SV1; .NET CLR 2.0.40607; .NET CLR 1.1.4322)");
 

@@ -14,7 +14,7 @@ namespace Briteren
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            ((ClocksViewModel)BindingContext).CreateMonkeyCollection();
+            ((ClocksViewModel)BindingContext).CreateClockCollection();
             try {
                 // Registers this page as the active one with the protocol object.
                 Protocol.JHProtocol.Current().activePage = this;

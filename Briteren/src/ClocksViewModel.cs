@@ -22,32 +22,32 @@ namespace Briteren
         /// Static, so every instance shares one HttpClient and its connections.
         /// </summary>
         private static readonly HttpClient client = new HttpClient();
-        public ObservableCollection<ClockModel> Monkeys { get; private set; }
-        public IList<ClockModel> EmptyMonkeys { get; private set; }
+        public ObservableCollection<ClockModel> Clocks { get; private set; }
+        public IList<ClockModel> EmptyClocks { get; private set; }
         private int selectionCount = 1;
         private string lastUri = null;
-        private ClockModel selectedMonkey;
-        public ClockModel SelectedMonkey
+        private ClockModel selectedClock;
+        public ClockModel SelectedClock
         {
-            get { return selectedMonkey; }
+            get { return selectedClock; }
             set
             {
-                if (selectedMonkey != value)
+                if (selectedClock != value)
                 {
-                    selectedMonkey = value;
+                    selectedClock = value;
                 }
             }
         }
 
-        private ObservableCollection<object> selectedMonkeys;
-        public ObservableCollection<object> SelectedMonkeys
+        private ObservableCollection<object> selectedClocks;
+        public ObservableCollection<object> SelectedClocks
         {
-            get { return selectedMonkeys; }
+            get { return selectedClocks; }
             set
             {
-                if (selectedMonkeys != value)
+                if (selectedClocks != value)
                 {
-                    selectedMonkeys = value;
+                    selectedClocks = value;
                 }
             }
         }
@@ -55,16 +55,16 @@ namespace Briteren
         private bool hasSucc = false;
         public bool Isloading { get; private set; }
         public string NetMessage { get; private set; }
-        public string SelectedMonkeyMessage { get; private set; }
+        public string SelectedClockMessage { get; private set; }
 
-        public ICommand MonkeySelectionChangedCommand => new Command(MonkeySelectionChanged);
+        public ICommand ClockSelectionChangedCommand => new Command(ClockSelectionChanged);
 
 
         public ClocksViewModel()
         {
             source = new List<ClockModel>();
         }
-		public async void CreateMonkeyCollection()
+		public async void CreateClockCollection()
         {
             // Without a clock directory there is nothing to list, so the current collection and
             // flags are left as they are.
@@ -131,17 +131,17 @@ namespace Briteren
                 }
                 Console.WriteLine(responseBody);
 			
-            // A new collection replaces the old one, so bindings pick it up through the Monkeys
+            // A new collection replaces the old one, so bindings pick it up through the Clocks
             // change notice raised below.
-            Monkeys = new ObservableCollection<ClockModel>(source);
+            Clocks = new ObservableCollection<ClockModel>(source);
 
             Isloading = false;
             // This writes the field directly, so no property change is raised for the selection.
-            selectedMonkey = Monkeys.FirstOrDefault();
+            selectedClock = Clocks.FirstOrDefault();
             hasSucc = true;
 
             OnPropertyChanged("Isloading");
-            OnPropertyChanged("Monkeys");
+            OnPropertyChanged("Clocks");
             }
             catch (Exception e)
             {
@@ -154,13 +154,13 @@ namespace Briteren
             }
         }
 
-        private async void MonkeySelectionChanged()
+        private async void ClockSelectionChanged()
         {
             // selectionCount numbers selections from 1 and grows on every call.
-            SelectedMonkeyMessage = string.Format("Selection {0}: {1}", selectionCount, SelectedMonkey.Name);
+            SelectedClockMessage = string.Format("Selection {0}: {1}", selectionCount, SelectedClock.Name);
             selectionCount++;
 
-            await Application.Current.MainPage.Navigation.PushAsync(new Briteren.ClockOperator(SelectedMonkey.Name));
+            await Application.Current.MainPage.Navigation.PushAsync(new Briteren.ClockOperator(SelectedClock.Name));
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

@@ -7,7 +7,7 @@ namespace Briteren
 	{
 		public Colors()
 		{
-			// Fills this dictionary from Styles/Colors.xaml; lookups before this find nothing.
+			// Fills this dictionary from Colors.xaml; lookups before this find nothing.
 			InitializeComponent();
 		}
 	}

@@ -7,7 +7,7 @@ namespace Briteren
     {
         public Converters()
         {
-            // Fills this dictionary from Styles/Converters.xaml; lookups before this find nothing.
+            // Fills this dictionary from Converters.xaml; lookups before this find nothing.
             InitializeComponent();
         }
     }

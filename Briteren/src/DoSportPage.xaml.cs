@@ -54,7 +54,7 @@ namespace Briteren
 
             // The handlers are attached to the shared adapter once, when the page is built.
             adapter.DeviceConnected += AdapterDeviceConnected;
-            adapter.DeviceDisconnected += AdapterDeviceConnectFail;
+            adapter.DeviceDisconnected += AdapterDeviceDisconnected;
 
             autoConnect();
         }
@@ -63,7 +63,7 @@ namespace Briteren
         /// A disconnect fails any pending sends on the other pages, on the main thread because they
         /// update the UI. It then resets the protocol and allows a new connection attempt.
         /// </summary>
-        void AdapterDeviceConnectFail(object sender, DeviceConnectionEventArgs e)
+        void AdapterDeviceDisconnected(object sender, DeviceConnectionEventArgs e)
         {
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() => 
             {
@@ -257,8 +257,7 @@ namespace Briteren
                                             // the stored record.
                                             if (JHProtocol.Current().btName.Equals(""))
                                             {
-                                                BtInfo btInfo = SqliteUtil.Current.QueryBtInfo();
-                                                JHProtocol.Current().btName = btInfo.Name;
+                                                JHProtocol.Current().btName = SqliteUtil.Current.QueryBtInfo().Name;
                                             }
                                             MineViewModel.Instance.btName = JHProtocol.Current().btName;
                                         }
@@ -315,8 +314,7 @@ namespace Briteren
                 return;
             }
 
-            int m = e.Characteristic.Value.Length;
-            msg = BitConverter.ToString(e.Characteristic.Value, 0, m);
+            msg = BitConverter.ToString(e.Characteristic.Value, 0, e.Characteristic.Value.Length);
 
             Xamarin.Forms.Device.BeginInvokeOnMainThread(() => 
             {

@@ -7,7 +7,7 @@ namespace Briteren
 	{
 		public Fonts()
 		{
-			// Fills this dictionary from Styles/Fonts.xaml; lookups before this find nothing.
+			// Fills this dictionary from Fonts.xaml; lookups before this find nothing.
 			InitializeComponent();
 		}
 	}

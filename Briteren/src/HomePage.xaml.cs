@@ -128,7 +128,7 @@ namespace Briteren
             this.Navigation.PushAsync(new DatePickerPage());
         }
 
-        void His8_TapGestureRecognizer_Tapped(System.Object sender, System.EventArgs e)
+        void ReqHistory_TapGestureRecognizer_Tapped(System.Object sender, System.EventArgs e)
         {
             this.Navigation.PushAsync(new DatePickerPage());
         }

@@ -167,8 +167,7 @@ namespace Briteren
                 {
                     // For Distance from 1 to 1000 the minutes are scaled up to a kilometre before
                     // dividing, e.g. Min 3 over 80 yields 37.
-                    UInt32 val = (UInt32)(JHProtocol.Current().realTimeMove.Min * 1000 / JHProtocol.Current().realTimeMove.Distance);
-                    return (val).ToString();
+                    return ((UInt32)(JHProtocol.Current().realTimeMove.Min * 1000 / JHProtocol.Current().realTimeMove.Distance)).ToString();
                 }
             }
         }
@@ -220,11 +219,11 @@ namespace Briteren
             {
                 if (JHProtocol.Current().moveStatus.Status == 1)
                 {
-                    var img = Resource.Walk;
-                    if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.C03K0CMoveStatus.RunWalk_Run) img = Resource.Run;
-                    else if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.C03K0CMoveStatus.RunWalk_Ride) img = Resource.Ride;
-                    else if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.C03K0CMoveStatus.RunWalk_Climb) img = Resource.Climb;
-                    return img;
+                    var text = Resource.Walk;
+                    if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.C03K0CMoveStatus.RunWalk_Run) text = Resource.Run;
+                    else if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.C03K0CMoveStatus.RunWalk_Ride) text = Resource.Ride;
+                    else if (JHProtocol.Current().moveStatus.Type == Briteren.Protocol.C03K0CMoveStatus.RunWalk_Climb) text = Resource.Climb;
+                    return text;
                 }
                 else
                     return Resource.FreeExercise;
@@ -364,8 +363,7 @@ namespace Briteren
             get {
                 // Each read runs a fresh database query, so raising Temps reloads today's
                 // readings.
-                var tmp = SqliteUtil.Current.QueryC06K17RealTimeTempToday();
-                return tmp.Select(x => new TempItemModel(x));
+                return SqliteUtil.Current.QueryC06K17RealTimeTempToday().Select(x => new TempItemModel(x));
             }
         
         }

@@ -103,8 +103,8 @@ namespace Briteren.Tests
             AppHost.WaitFor<ClockPrewOpt>();
             AppHost.Tap(Briteren.Resources.Resource.UseBuildInWatch);
             var clocks = (ClocksViewModel)AppHost.WaitFor<ClockPage>().BindingContext;
-            AppHost.WaitFor(() => AppHost.Run(() => clocks.Monkeys?.Count == 3), "the faces listed");
-            Assert.Equal(new[] { "001", "002", "003" }, AppHost.Run(() => clocks.Monkeys.Select(m => m.Name).ToArray()));
+            AppHost.WaitFor(() => AppHost.Run(() => clocks.Clocks?.Count == 3), "the faces listed");
+            Assert.Equal(new[] { "001", "002", "003" }, AppHost.Run(() => clocks.Clocks.Select(m => m.Name).ToArray()));
 
             // A face whose watch file is missing shows the load failure.
             int alerts = Host.Alerts.Count;
@@ -141,8 +141,8 @@ namespace Briteren.Tests
         {
             AppHost.Run(() =>
             {
-                clocks.SelectedMonkey = clocks.Monkeys.First(m => m.Name == name);
-                clocks.MonkeySelectionChangedCommand.Execute(null);
+                clocks.SelectedClock = clocks.Clocks.First(m => m.Name == name);
+                clocks.ClockSelectionChangedCommand.Execute(null);
             });
             return AppHost.WaitFor<ClockOperator>();
         }
